@@ -1,0 +1,25 @@
+using Alvovio.Installation.Model;
+using Alvovio.Installation.NSConfiguration.Tasks;
+using System.Threading.Tasks;
+namespace Alvovio.Installation
+{
+  /// <summary>
+  /// Runs the licensing validation synchronously inside the serial task sequence.
+  /// </summary>
+  internal class LicensesVerificationTask : SerialTask
+  {
+    public override string TaskDescription
+    {
+      get
+      {
+        return UIStrings.ValidateLicenses;
+      }
+    }
+
+    protected override async Task StartImpl()
+    {
+      LicenseManager.Instance.ProcessInstallLicensingValidation();
+      await Alvovio.Installation.Helpers.TaskExtensions.Completed();
+    }
+  }
+}

@@ -1,0 +1,185 @@
+using System;
+using System.Threading;
+using System.Collections;
+using System.Collections.Generic;
+using Alvovio.Installation.Logging;
+
+namespace Alvovio.Installation
+{
+    internal class BackgroundJob
+    {
+        Thread _mgrthread;
+        List<Thread> _threads;
+        List<WaitCallback> _work;
+        Hashtable _threadstate;
+
+        Dictionary<String, ManualResetEvent> _resetEvents;
+
+        public BackgroundJob()
+        {
+            _threads = new List<Thread>();
+            _threadstate = new Hashtable();
+            _mgrthread = new Thread(() => RunManagerThread());
+            _mgrthread.CurrentCulture = EnvironmentInfo.Culture;
+            _mgrthread.CurrentUICulture = EnvironmentInfo.Culture;
+            _work = new List<WaitCallback>();
+            _resetEvents = new Dictionary<string, ManualResetEvent>();
+        }
+
+        public event EventHandler JobStarted;
+        public event EventHandler JobCompleted;
+        public event EventHandler JobAborted;
+
+        void RunManagerThread()
+        {
+            // The count reflects only workers that have already begun running, since pooled
+            // threads add themselves when they start.
+            LogActivity.ReportInfo(String.Format("BackgroundJob - Starting Job: {0} containing {1} worker threads", Name, Threads.Count));
+            if (JobStarted != null)
+                JobStarted(this, EventArgs.Empty);
+
+            StartJobsAndWait();
+
+            LogActivity.ReportInfo(String.Format("BackgroundJob - {0}/{0} Worker threads for Job '{1}' have Completed.", Threads.Count, Name));
+            if (JobCompleted != null)
+                JobCompleted(this, EventArgs.Empty);
+        }
+
+        public IList<Thread> Threads
+        {
+            get { return _threads; }
+        }
+
+        public Hashtable ThreadStateItems
+        {
+            get { return _threadstate; }
+        }
+
+        public void Abort()
+        {
+            LogActivity.ReportInfo(String.Format("BackgroundJob - Abort requested on Job '{0}'", Name));
+       
+            foreach (Thread t in _threads)
+            {
+                // Stopped workers are skipped; others are aborted before JobAborted is raised, and
+                // only then is the manager thread aborted.
+                if(t.ThreadState != ThreadState.Stopped) {
+                    LogActivity.ReportInfo(String.Format("BackgroundJob - Aborting worker thread '{0}'", t.Name));
+                    t.Abort();
+                }
+            }
+
+            if (JobAborted != null)
+                JobAborted(this, EventArgs.Empty);
+            
+            if (_mgrthread.ThreadState != ThreadState.Stopped)
+            {
+                LogActivity.ReportInfo(String.Format("BackgroundJob - Aborting Job '{0}'", Name));
+                _mgrthread.Abort();
+            }
+        }
+
+        public string Name
+        {
+            // The job name is the manager thread's name, which the runtime allows to be set only
+            // once.
+            get { return _mgrthread.Name; }
+            set { _mgrthread.Name = value; }
+        }
+
+        public bool ThreadsActive
+        {
+            get
+            {
+                foreach (Thread th in this.Threads)
+                {
+                    if (th.ThreadState != ThreadState.Stopped)
+                    {
+                        return true;
+                    }
+                }
+                return false;
+            }
+        }
+
+        public ManualResetEvent GetResetEvent(string resetEventId)
+        {
+            if (_resetEvents.ContainsKey(resetEventId))
+                return _resetEvents[resetEventId];
+            else
+                throw new KeyNotFoundException(string.Format("Reset event with id '{0}' not defined",resetEventId));
+        }
+
+        public ManualResetEvent QueueWorkItem(string resetEventId, WaitCallback workMethod)
+        {
+            if (!_resetEvents.ContainsKey(resetEventId))
+            {
+                // Wraps the caller's callback so each pooled thread takes the event id as its name
+                // and registers itself in Threads before running the work with a null state.
+                WaitCallback workmethod = (object state) =>
+                {
+                    Thread.CurrentThread.Name = (String)state;
+                    _threads.Add(Thread.CurrentThread);
+                    LogActivity.ReportInfo(String.Format("BackgroundJob - Executing Job '{0}'", Thread.CurrentThread.Name));
+                    workMethod(null);
+                };
+
+                LogActivity.ReportInfo(String.Format("BackgroundJob - Queueing Job '{0}'", resetEventId));
+                // The item is queued before its event is added, so the work may already be running
+                // when the caller receives the event.
+                ThreadPool.QueueUserWorkItem(workmethod, resetEventId);
+
+                ManualResetEvent mre = new ManualResetEvent(false);
+                // A duplicate id throws below, so each id maps to exactly one queued item and one
+                // event.
+                _resetEvents.Add(resetEventId, mre);
+                return mre;
+            }
+            else
+                throw new ArgumentException(string.Format("Reset event with id '{0}' already defined",resetEventId));
+        }
+
+        void StartJobsAndWait()
+        {
+            // With no queued work, any threads already in the list are started and joined instead
+            // of waiting on events.
+            if (_resetEvents.Count == 0)
+            {
+                StartJobs();
+                WaitForThreads();
+            }
+            else
+            {
+                ManualResetEvent[] handles = new ManualResetEvent[_resetEvents.Count];
+                _resetEvents.Values.CopyTo(handles, 0);
+
+                // The job only finishes when every event returned by QueueWorkItem has been set;
+                // nothing here sets them, so each work method has to.
+                WaitHandle.WaitAll(handles);
+            }
+        }
+
+        void StartJobs()
+        {
+            foreach (Thread thrd in _threads)
+            {
+                thrd.Start();
+            }
+        }
+
+        void WaitForThreads()
+        {
+            foreach (Thread t in this.Threads)
+            {
+                // Only threads in the Running state are joined; a thread that is sleeping or
+                // blocked at that moment is not waited for.
+                if (t.ThreadState == ThreadState.Running)
+                    t.Join();
+            }
+        }
+        public void Start()
+        {
+            _mgrthread.Start();
+        }
+    }
+}
