@@ -15,6 +15,14 @@ namespace AIM_InstallReadinessCheck
         /// <summary>The check returned a result but is not necessarily an error.</summary>
         Warning = 3,
         /// <summary>The check was not successful, indicating that the test failed and the installation can not continue.</summary>
-        Failure = 4
+        Failure = 4,
+        /// <summary>The check failed and blocks the installation; its dependent checks are skipped.</summary>
+        CriticalCheckFailed = 5,
+        /// <summary>No result: the check was not run.</summary>
+        NA = None,
+        /// <summary>Same as Warning.</summary>
+        WARN = Warning,
+        /// <summary>Same as Failure.</summary>
+        FAIL = Failure
     }
 }
