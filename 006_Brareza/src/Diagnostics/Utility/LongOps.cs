@@ -130,7 +130,7 @@ namespace Brareza.Diagnostics.Utility
             }
 
             if (o.GetType().IsEnum)
-                return (int)o;
+                return Convert.ToInt64(o);
 
             // Other types go through their ToString text. For example, 3.0m becomes "3.0", which
             // fails integer parsing and returns d.

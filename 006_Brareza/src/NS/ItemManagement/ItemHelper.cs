@@ -19,6 +19,7 @@ using Brareza.NS.Utilities;
 using Brareza.NS.Serialization;
 using Brareza.NS.DataAccessLayer;
 using Brareza.Database;
+using Brareza.Common.Collections.Generic;
 using Brareza.Profiling.CodeProfiling;
 using Brareza.NS.Installation;
 using Brareza.NS.Installation.Bulk.Installers.Core;
@@ -778,6 +779,48 @@ SET CONCAT_NULL_YIELDS_NULL ON
 				}
 			}
 		}
+
+		/// <summary>
+		/// The items of class T and of the classes derived from it, as registered in
+		/// [ClassBaseClass]; items that do not load are left out.
+		/// </summary>
+		public static IList<T> GetItemsByClass<T>() where T : Item
+		{
+			Set<Guid> guids = GetGuidsByClassAsSet(typeof(T).GUID);
+			List<T> items = new List<T>(guids.Count);
+			foreach (Guid guid in guids)
+			{
+				T item = Item.GetItem<T>(guid);
+				if (item != null)
+					items.Add(item);
+			}
+			return items;
+		}
+
+		/// <summary>
+		/// The guids of the items whose class is classGuid or derives from it.
+		/// </summary>
+		public static Set<Guid> GetGuidsByClassAsSet(Guid classGuid)
+		{
+			Set<Guid> guids = new Set<Guid>(16);
+			using (AdminDatabaseContext context = DatabaseContext<AdminDatabaseContext>.GetContext())
+			{
+				using (SqlCommand command = (SqlCommand)context.CreateCommand(@"
+						select i.[Guid] from [Item] i
+							join [ClassBaseClass] cb on cb.[ClassGuid] = i.[ClassGuid]
+							where cb.[BaseClassGuid] = @ClassGuid "))
+				{
+					command.Parameters.Add("@ClassGuid", SqlDbType.UniqueIdentifier).Value = classGuid;
+					using (SqlDataReader reader = command.ExecuteReader())
+					{
+						while (reader.Read())
+							guids.Add(reader.GetGuid(0));
+					}
+				}
+			}
+			return guids;
+		}
+
 		#region Static Properties
 		private static string LogCategory = "PlatformInterface.ItemHelper";
 		#endregion
