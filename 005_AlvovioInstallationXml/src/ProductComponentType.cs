@@ -1,0 +1,11 @@
+namespace Alvovio.Installation.Xml
+{
+    /// <summary>
+    /// What a product component refers to.
+    /// </summary>
+    public enum ProductComponentType
+    {
+        Product,
+        Package
+    }
+}
