@@ -1,5 +1,5 @@
 using Brareza.NS.ItemManagement;
-using Brareza.NS.Logging;
+using EventLog = Brareza.Diagnostics.Logging.EventLog;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

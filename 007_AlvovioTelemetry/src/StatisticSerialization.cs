@@ -169,7 +169,7 @@ namespace Alvovio.Telemetry
 
             // string based stats don't support averaging - or worse yet the results seem underterministic
             if (stat.ValueType == StatisticValueType.String &&
-                stat.Summarization != StatisticSummarization.First)
+                stat.Summarization != StatisticSummarization.Latest)
             {
                 Logger.Trace("Summarization '{0}' specified for statistic '{1}' in statistics collection {2} is not supported. The statistic will not be collected/reported.", stat.Summarization.ToString("G").ToLower(), stat.Name, itemGuid);
                 return false;

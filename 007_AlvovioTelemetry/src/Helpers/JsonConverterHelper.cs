@@ -1,7 +1,6 @@
 namespace Alvovio.Telemetry.Helpers
 {
-    using Brareza.NS.Logging;
-    using NonLogged;
+    using Brareza.Diagnostics.Logging;
     using Alvovio.Telemetry.Interfaces;
     using System;
     using System.Collections.Generic;

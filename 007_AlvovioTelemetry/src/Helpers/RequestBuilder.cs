@@ -79,6 +79,7 @@ namespace Alvovio.Telemetry.Helpers
                 if (_product != value && PostData.Length > 0)
                 {
                     IsUrlReady = true;
+                    EndNewDataSet();
                 }
                 _product = value;
             }

@@ -14,7 +14,7 @@ namespace Alvovio.Telemetry.Helpers
     using Brareza.NS;
     using Brareza.NS.DataAccessLayer;
     using Brareza.NS.ItemManagement;
-    using Brareza.NS.Logging;
+    using Brareza.Diagnostics.Logging;
 
     using Telemetry.DAL;
     using Telemetry.Items;

@@ -1,7 +1,7 @@
 namespace Alvovio.Telemetry.Helpers
 {
     using Brareza.NS.Exceptions;
-    using Brareza.NS.Logging;
+    using Brareza.Diagnostics.Logging;
     using System;
     using System.Collections.Generic;
     using System.Linq;

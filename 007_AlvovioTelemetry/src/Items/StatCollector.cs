@@ -198,7 +198,7 @@ namespace Alvovio.Telemetry.Items
 
 						// Written even when some providers failed. The date is UTC, formatted
 						// MM/dd/yyyy, with no time part.
-						Configuration.Core.Settings["TelemetryLastCollectionTime"] = DateTime.UtcNow.ToString("MM/dd/yyyy");
+						Brareza.NS.Configuration.Core.Settings["TelemetryLastCollectionTime"] = DateTime.UtcNow.ToString("MM/dd/yyyy");
 						Logger.Information("Taking samples for some statistic(s) in statistics collection {0} succeeded.", Guid);
 						Logger.Trace("Samples for statistics in statistics collection {0} are taken.", Guid);
 					}

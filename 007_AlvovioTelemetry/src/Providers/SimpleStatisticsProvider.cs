@@ -20,7 +20,7 @@ namespace Alvovio.Telemetry.Providers
 		/// </summary>
 		public List<IStatisticValue> GetStatistics(IList<Statistic> statistics, DateTime startTime, DateTime endTime)
 		{
-			IList<StatisticSample> samples = GetStoredSamples(GetStatisticsDistinctValuesIds(statistics), startTime, endTime);
+			List<StatisticSample> samples = GetStoredSamples(GetStatisticsDistinctValuesIds(statistics), startTime, endTime);
 			return StatSummarizer.SummarizeAllStatistics(statistics, samples);
 		}
 

@@ -70,7 +70,7 @@ namespace Alvovio.Telemetry.Providers
                 foreach (Guid usageStatId in ItemHelper.GetGuidsByClassAsSet(Guids.UsageStatisticClass))
                 {
                     // Items of the usage statistic class that do not load are skipped.
-                    IUsageStatistic usageStat = ItemManagement.Item.GetItem<UsageStatistic>(usageStatId);
+                    IUsageStatistic usageStat = Item.GetItem<UsageStatistic>(usageStatId);
                     if (usageStat != null)
                     {
                         usageStatistics.Add(usageStat);

@@ -59,9 +59,9 @@ namespace Alvovio.Telemetry.Summarization
                         }
                         else
                         {
-                            if (currStat.Summarization == StatisticSummarization.First)
+                            if (currStat.Summarization == StatisticSummarization.Latest)
                             {
-                                // First takes the newest sample; if its InstancesValues is null,
+                                // Latest takes the newest sample; if its InstancesValues is null,
                                 // Select throws and the result is an error value. The values are
                                 // copied, so the renaming in CreateStatValue does not change the
                                 // sample.
@@ -194,7 +194,7 @@ namespace Alvovio.Telemetry.Summarization
             {
                 switch (stat.Summarization)
                 {
-                    case StatisticSummarization.First:
+                    case StatisticSummarization.Latest:
                         result = samples.First();
                         break;
 
@@ -204,7 +204,7 @@ namespace Alvovio.Telemetry.Summarization
                         break;
 
                     default:
-                        if (stat.ValueType == StatisticValueType.Number)
+                        if (stat.ValueType == StatisticValueType.Numeric)
                             result = SummarizeNumericStat(stat.Summarization, samples);
                         else
                             result = SummarizeStringStat(stat.Summarization, samples);
