@@ -1,6 +1,7 @@
 using Alvovio.Installation.Model;
 using Alvovio.Installation.NSConfiguration.Tasks;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 
 namespace Alvovio.Installation
 {

@@ -5,6 +5,7 @@ using Alvovio.Installation.NSConfiguration.Tasks;
 using System;
 using System.IO;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using System.Xml.XPath;
 
 namespace Alvovio.Installation

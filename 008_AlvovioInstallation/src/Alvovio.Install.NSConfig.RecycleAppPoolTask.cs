@@ -3,6 +3,7 @@ using Alvovio.Installation.Logging;
 using Alvovio.Installation.NSConfiguration.Tasks;
 using System;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 namespace Alvovio.Installation
 {
   internal class RecycleAppPoolTask : SerialTask

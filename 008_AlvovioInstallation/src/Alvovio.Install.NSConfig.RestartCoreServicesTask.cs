@@ -2,6 +2,7 @@ using Alvovio.Installation.Logging;
 using Alvovio.Installation.NSConfiguration;
 using Alvovio.Installation.NSConfiguration.Tasks;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 namespace Alvovio.Installation
 {
   internal class RestartCoreServicesTask : SerialTask

@@ -1,8 +1,8 @@
 using Brareza.NS.Installation;
 using Alvovio.Installation.Logging;
-using Alvovio.Installation.Product;
 using System;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 
 namespace Alvovio.Installation
 {

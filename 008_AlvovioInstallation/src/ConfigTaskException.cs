@@ -1,5 +1,4 @@
 using System;
-using Alvovio.Installation.Internationalization;
 
 namespace Alvovio.Installation
 {

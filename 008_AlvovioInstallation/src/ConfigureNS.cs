@@ -19,7 +19,6 @@ using Alvovio.Installation.InstallClasses;
 using Alvovio.Installation.InstallClasses.Utils;
 using Alvovio.Installation.NSConfiguration;
 using Alvovio.Installation.NSConfiguration.Tasks;
-using Alvovio.Installation.NSInstallation;
 using System.Security;
 using Alvovio.Installation.Context.WizardProcess;
 using Alvovio.Installation.Logging;

@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using System.Collections.Generic;
 using System.Threading;
-using Alvovio.Installation.Resources;
 using Alvovio.Installation.Logging;
 
 namespace Alvovio.Installation

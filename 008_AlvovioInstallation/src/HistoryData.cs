@@ -3,9 +3,7 @@ using System.Windows;
 using System.Xml;
 using System.IO;
 using Alvovio.Installation.Context;
-using Alvovio.Installation.Collections;
 using Alvovio.Installation.Logging;
-using Alvovio.Installation.Res;
 using Alvovio.Installation.Xml;
 
 namespace Alvovio.Installation

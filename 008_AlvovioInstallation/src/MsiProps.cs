@@ -4,7 +4,7 @@ using System.Text;
 using System.Runtime.InteropServices;
 using System.Security;
 using Alvovio.Installation.InstallClasses;
-using Alvovio.Installation.InstallClasses.MSIInterop;
+using static Alvovio.Installation.InstallClasses.MSIInterop;
 
 namespace Alvovio.Installation
 {

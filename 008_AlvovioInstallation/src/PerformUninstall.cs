@@ -3,7 +3,6 @@ namespace Alvovio.Installation
     using System;
     using System.Collections.Generic;
     using System.Diagnostics;
-    using System.DirectoryServices;
     using System.Globalization;
     using System.IO;
     using System.Linq;
@@ -15,7 +14,7 @@ namespace Alvovio.Installation
     using Alvovio.Installation.Context.WizardProcess;
     using Alvovio.Installation.InstallClasses;
     using Alvovio.Installation.InstallClasses.ErrorHandling;
-    using Alvovio.Installation.InstallClasses.MSIInterop;
+    using static Alvovio.Installation.InstallClasses.MSIInterop;
     using Alvovio.Installation.InstallClasses.PL;
     using Alvovio.Installation.InstallClasses.Utils;
     using Alvovio.Installation.Logging;

@@ -1,11 +1,9 @@
 using System;
 using System.IO;
-using System.Web.Services.Protocols;
 using System.Xml;
 using Alvovio.Installation.Context;
 using Alvovio.Installation.Logging;
 using System.Diagnostics;
-using Alvovio.Installation.CMS.PlatformInterface;
 using Microsoft.Win32;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,6 +12,8 @@ using System.Text;
 using System.Security.Cryptography.X509Certificates;
 using System.Net.Security;
 using Alvovio.Installation.Win32Registry;
+using Alvovio.Installation.Helpers;
+using Alvovio.Telemetry.Interfaces;
 
 namespace Alvovio.Installation
 {
@@ -333,10 +333,10 @@ namespace Alvovio.Installation
                         }
                         tw.WriteStartElement("statistic");
                         tw.WriteAttributeString("name", statistic.Name ?? string.Empty);
-                        // The state is the enum name in lower case, for example Success becomes
-                        // "success".
+                        // The state is the enum name in lower case, for example Available becomes
+                        // "available".
                         tw.WriteAttributeString("state", statistic.Status.ToString("G").ToLower());
-                        if (statistic.Status == StatisticCollectionStatus.Success)
+                        if (statistic.Status == StatisticValueStatus.Success)
                         {
                             tw.WriteStartElement("value");
                             // A null list is written as "undefined" so it can be told apart from

@@ -14,6 +14,8 @@ using System.Web;
 using Alvovio.Installation.Logging;
 using System.Threading;
 using Alvovio.Installation.InstallClasses.Utils;
+using Alvovio.Installation.Helpers;
+using Alvovio.Telemetry.Interfaces;
 #endregion
 #endregion
 

@@ -1,5 +1,6 @@
 #region .Net Directives
 
+using System;
 using System.Collections.Generic;
 using System.Xml;
 using System.IO;
@@ -10,6 +11,7 @@ using System.Xml.Schema;
 #region Alvovio Directives
 using Alvovio.Installation.Xml;
 using Alvovio.Installation.Logging;
+using Alvovio.Telemetry.Interfaces;
 #endregion
 
 namespace Alvovio.Installation
@@ -193,7 +195,7 @@ namespace Alvovio.Installation
                             {
                                 // The parse only checks the state; the parsed status is thrown
                                 // away, and the value's status later comes from its instances.
-                                ValueStatus status = (ValueStatus)System.Enum.Parse(typeof(ValueStatus), state); // throws exception and doesn't get out of this class if not right
+                                ValueStatus status = (ValueStatus)System.Enum.Parse(typeof(ValueStatus), state, true); // throws exception and doesn't get out of this class if not right
                                 
                             }
                             catch (System.Exception e)

@@ -1,4 +1,5 @@
 using Alvovio.Installation.Logging;
+using Alvovio.Telemetry;
 
 namespace Alvovio.Installation
 {

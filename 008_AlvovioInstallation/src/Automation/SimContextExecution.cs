@@ -8,6 +8,7 @@ using System.Xml.Serialization;
 using Alvovio.Installation.Xml;
 using Alvovio.Installation.Context;
 using Alvovio.Installation.Logging;
+using WizardProcess = Alvovio.Installation.Context.WizardProcess;
 
 namespace Alvovio.Installation.Automation
 {

@@ -4,9 +4,7 @@ using System.Security.Cryptography.X509Certificates;
 using System.Threading;
 using Alvovio.Installation.PlatformInterface;
 using System.Windows;
-using Alvovio.Installation.Messaging;
 using Alvovio.Installation.Logging;
-using SIMCommon;
 using System.Reflection;
 
 namespace Alvovio.Installation.Context

@@ -4,8 +4,6 @@ using System.Linq;
 using System.Text;
 using System.IO;
 using System.ComponentModel;
-using Alvovio.Installation.Lib;
-using Alvovio.Installation.ServiceLayer;
 using Alvovio.Installation.Context;
 using Alvovio.Installation.Logging;
 

@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.IO;
 using Alvovio.Installation.Logging;
 using System.Net;
 using System.IO.Compression;
+using Alvovio.Installation.Helpers;
 namespace Alvovio.Installation.Context
 {
     /// <summary>
@@ -37,7 +39,8 @@ namespace Alvovio.Installation.Context
             // Created here and never replaced, so the null checks in CleanStatisticValues and
             // UploadStatsToServer only guard against a future change.
             _statisticValues = new Dictionary<string, IStatisticValue>();
-           
+            // The telemetry server can be named in the registry, as the other configuration settings are.
+            _telemetryServerURL = Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\" + SimRegistry.AimConfigurationKey, "TelemetryServerUrl", null) as string ?? _telemetryServerURL;
         }
         /// <summary>
         /// Detects whether the filter domain answers a HEAD request with status OK.
@@ -68,13 +71,45 @@ namespace Alvovio.Installation.Context
                 }
             }
         }
+        /// <summary>
+        /// Adds the value under key; an existing value is replaced when overWrite is set (or when
+        /// it holds no instances list), otherwise it gets the instances it does not have yet.
+        /// </summary>
         public void AddUpdateStatisticValue(string key, StatisticValue statisticValue, bool overWrite)
         {
-           
+            lock (lockObject)
+            {
+                IStatisticValue current;
+                if (!_statisticValues.TryGetValue(key, out current) || overWrite || current.NamedValues == null || statisticValue.NamedValues == null)
+                {
+                    _statisticValues[key] = statisticValue;
+                }
+                else
+                {
+                    current.NamedValues.AddRange(ChangedNameValues(current.NamedValues, statisticValue.NamedValues));
+                }
+            }
         }
+        /// <summary>
+        /// Adds the statistics of a report file left by an earlier run that was not uploaded, and
+        /// uploads them with the ones collected now.
+        /// </summary>
         public void ReadExistingFileAndUpload()
         {
-           
+            string reportFile = StatUploader.GetTelemetryReportFileWithOlderGuid();
+            if (string.IsNullOrEmpty(reportFile) || !File.Exists(reportFile))
+            {
+                reportFile = StatUploader.GetTelemetryReportFile();
+            }
+            if (File.Exists(reportFile))
+            {
+                bool isValid;
+                foreach (IStatisticValue value in new StatXMLReader().ReadStatisticsXML(reportFile, out isValid))
+                {
+                    AddUpdateStatisticValue(value.Name, (StatisticValue)value, false);
+                }
+            }
+            UploadStatsToServer();
         }
         /// <summary>
         /// delete _statisticValues
@@ -117,6 +152,16 @@ namespace Alvovio.Installation.Context
         /// <param name="statsValues"></param>
         private void UploadStats(List<IStatisticValue> statsValues)
         {
+            lock (lockObject)
+            {
+                // The report file is written grouped by collector, as the uploader sends it.
+                StatUploader.WriteStatisticsToFile(statsValues.OrderBy(s => s.Collector).ThenBy(s => s.Name ?? "Undefined").ToList());
+                StatUploader uploader = new StatUploader { TelemetryServerURL = TelemetryServerURL, OverrideProxySettings = OverrideProxySettings };
+                if (uploader.UploadStatistics(statsValues))
+                {
+                    CleanStatisticValues();
+                }
+            }
         }
         private static object lockObject = new object();
     }

@@ -7,8 +7,6 @@ using System.Text;
 using Microsoft.Win32;
 using Alvovio.Installation.Context;
 using Alvovio.Installation.Logging;
-using Alvovio.Installation.PlatformInterface.Win32;
-using Alvovio.Installation.Resources;
 
 namespace Alvovio.Installation.InstallClasses
 {

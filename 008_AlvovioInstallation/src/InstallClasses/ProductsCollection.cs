@@ -5,15 +5,12 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Security.Permissions;
 using System.Security.Principal;
-using Alvovio.Installation.Common;
 using Alvovio.Installation.Context;
 using Alvovio.Installation.Helpers;
 using Alvovio.Installation.Logging;
 using Alvovio.Installation.PlatformInterface;
-using Alvovio.Installation.Resources;
 using Alvovio.Installation.Xml;
 using Microsoft.Win32;
-using SimXmlParser;
 
 
 namespace Alvovio.Installation.InstallClasses
@@ -63,7 +60,7 @@ namespace Alvovio.Installation.InstallClasses
         /// <value>
         /// <c>true</c> if this instance contains language packs; otherwise, <c>false</c>.
         /// </value>
-        public bool ContainsLanguagePacks => _tree.ContainsProduct(p => p.ProductType == ProdTypeCode.AddOn);
+        public bool ContainsLanguagePacks => _tree.ContainsProduct(p => p.ProductType == ProductType.LangPack);
 
         /// <summary>
         /// Gets a value indicating whether this instance contains documentation packs.
@@ -71,7 +68,7 @@ namespace Alvovio.Installation.InstallClasses
         /// <value>
         /// <c>true</c> if this instance contains documentation packs; otherwise, <c>false</c>.
         /// </value>
-        public bool ContainsDocumentationPacks => _tree.ContainsProduct(p => p.ProductType == ProdTypeCode.Documentation);
+        public bool ContainsDocumentationPacks => _tree.ContainsProduct(p => p.ProductType == ProductType.DocPack);
 
 
         /// <summary>
@@ -80,7 +77,7 @@ namespace Alvovio.Installation.InstallClasses
         /// <value>
         /// <c>true</c> if this instance contains migration wizard; otherwise, <c>false</c>.
         /// </value>
-        public bool ContainsMigrationWizard => _tree.ContainsProduct(p => p.ProductType == ProdTypeCode.AddOnTool);
+        public bool ContainsMigrationWizard => _tree.ContainsProduct(p => p.ProductType == ProductType.MigrationWizardPack);
 
         /// <summary>
         /// Gets a value indicating whether this instance require license.

@@ -2,8 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Alvovio.Installation.Context.Actions;
-using Alvovio.Installation.Context.UpdateProcess;
 using Alvovio.Installation.Context.WizardProcess;
 using Alvovio.Installation.Xml;
 

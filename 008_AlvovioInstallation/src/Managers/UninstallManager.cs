@@ -5,12 +5,7 @@ using System.Threading;
 using System.Collections;
 using System.Resources;
 
-using Alvovio.Installation.ContextManagers;
 using Alvovio.Installation.InstallClasses.PL;
-using System.DirectoryServices;
-using Alvovio.Installation.ServiceLayer;
-using Alvovio.Installation.PackageService;
-using Alvovio.Installation.TaskManagement;
 using Alvovio.Installation.Context;
 using Alvovio.Installation.Xml;
 

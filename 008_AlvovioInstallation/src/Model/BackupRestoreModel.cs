@@ -28,7 +28,7 @@ namespace Alvovio.Installation.Model
         /// A new bitmap is built from the resource every time this property is read. The HBITMAP
         /// that GetHbitmap returns is never freed here.
         /// </summary>
-        public BitmapSource Icon { get { return Imaging.CreateBitmapSourceFromHBitmap(Resources.BrarezaProduct24.GetHbitmap(), IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions()); } }
+        public BitmapSource Icon { get { return Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.BrarezaProduct24.GetHbitmap(), IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions()); } }
         public Guid GroupId { get; set; }
         public Guid ProviderId { get; set; }
         public bool Selectable { get; set; }

@@ -33,13 +33,13 @@ namespace Alvovio.Installation.Model
             switch (errorObject.ErrorType)
             {
                 case ProcessError.ProcessErrorType.kWarning:
-                    bmp = Resources.warning16;
+                    bmp = Properties.Resources.warning16;
                     break;
                 case ProcessError.ProcessErrorType.kFatalError:
-                    bmp = Resources.critical16;
+                    bmp = Properties.Resources.critical16;
                     break;
                 default:
-                    bmp = Resources.Information_16;
+                    bmp = Properties.Resources.Information_16;
                     break;
             }
 

@@ -5,7 +5,6 @@ using System.Text;
 using System.Threading.Tasks;
 using Alvovio.Installation.WPF;
 using Alvovio.Installation.WPF.View;
-using Alvovio.Installation.WPF.Annotations;
 using Alvovio.Installation.Managers;
 using Alvovio.Installation.ViewModel;
 
@@ -129,7 +128,7 @@ namespace Alvovio.Installation.Model
             }
             else
             {
-                message.AppendLine(UIStrings.ApplyLicense_No_Applicable_Licenses.Fmt((_type == LicensingViewModelType.Installed ? UIStrings.Installed : UIStrings.Selected)));
+                message.AppendLine(UIStrings.ApplyLicense_No_Applicable_Licenses.Fmt((_type == LicensingViewModelType.Update ? UIStrings.Installed : UIStrings.Selected)));
                 message.AppendLine();
             }
 

@@ -15,12 +15,12 @@ namespace Alvovio.Installation.Model
   using System.Xml;
 
   using Brareza.NS.Licensing;
-  using Brareza.NS.Licensing.LicensingPolicy;
-  using Brareza.NSCommon;
+  using static Brareza.NS.Licensing.LicensingPolicy;
 
   using Alvovio.Installation;
   using Alvovio.Installation.Context;
   using Alvovio.Installation.Helpers;
+  using Alvovio.Installation.InstallClasses.Utils;
   using Alvovio.Installation.Logging;
   using Alvovio.Installation.Managers;
   using Alvovio.Installation.NSConfiguration;

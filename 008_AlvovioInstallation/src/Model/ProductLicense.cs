@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Brareza.Common.Collections.Generic;
 using Brareza.NS.Licensing;
-using Alvovio.Installation.WPF.Converters;
 using Alvovio.Installation.Xml;
 
 namespace Alvovio.Installation.Model

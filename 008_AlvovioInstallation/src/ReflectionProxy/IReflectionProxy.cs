@@ -40,5 +40,17 @@ namespace ReflectionProxy
 
         [OperationContract()]
         void InstallSqlClassNodes(string configFile, bool installClasses);
+
+        /// <summary>
+        /// The description of the NS data a backup file holds, read with its password.
+        /// </summary>
+        [OperationContract()]
+        string GetNSDataToRestore(string backupFile, string password);
+
+        [OperationContract()]
+        string GetAvailableBackupProviders();
+
+        [OperationContract()]
+        string GetCurrentRepositoryPath();
     }
 }

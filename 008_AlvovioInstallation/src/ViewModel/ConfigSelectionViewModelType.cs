@@ -9,7 +9,6 @@ using Alvovio.Installation.Xml;
 using Alvovio.Installation.Model;
 using Alvovio.Installation.UI;
 using Alvovio.Installation.ViewModel.Dialog;
-using Alvovio.Installation.Context.UpdateProcess;
 using Alvovio.Installation.Properties;
 using Alvovio.Installation.Context.WizardProcess;
 

@@ -1,13 +1,11 @@
 #pragma warning disable 0419
 using System.Windows.Controls;
 using System.Windows;
-using Alvovio.Installation.Context.UpdateProcess;
 using Alvovio.Installation.Managers;
 using Alvovio.Installation.Context.WizardProcess;
 using Alvovio.Installation.Model;
 using Alvovio.Installation.WizardSteps;
 using Alvovio.Installation.Xml;
-using CultureInfoUtilities = Alvovio.Installation.Utilities.CultureInfoUtilities;
 using Alvovio.Installation.UI;
 
 

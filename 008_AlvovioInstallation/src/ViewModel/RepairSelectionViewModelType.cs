@@ -1,6 +1,5 @@
 #pragma warning disable 0419
 using System.Windows;
-using Alvovio.Installation.Context.UpdateProcess;
 using Alvovio.Installation.Context.WizardProcess;
 using Alvovio.Installation.Managers;
 using Alvovio.Installation.Model;

@@ -1,7 +1,6 @@
 #pragma warning disable 0419
 using System;
 using System.Windows;
-using System.Windows.BusyScreen.UI;
 using System.Windows.Interop;
 using System.Windows.Threading;
 

@@ -5,7 +5,7 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Forms;
 using System.IO;
-using Alvovio.Installation.Context.Shared;
+using Alvovio.Installation.Helpers;
 using Alvovio.Installation.InstallClasses;
 using Alvovio.Installation.Logging;
 using Alvovio.Installation.Xml;

@@ -7,12 +7,8 @@ using System.Reflection;
 using System.Threading;
 using System.Web.Services;
 using System.Windows.Forms;
-using Management;
 using Microsoft.Win32;
-using SimXmlParser;
-using Alvovio.Installation.InstallClasses.Operations;
 using Alvovio.Installation.Logging;
-using Alvovio.Installation.ServiceInterface;
 using System.Security;
 using Alvovio.Installation.UI;
 

@@ -46,7 +46,7 @@ namespace Alvovio.Installation.InstallClasses.ErrorHandling
         protected static void RepairPlatform(Xml.Product product, Action<Xml.Package, bool, string> packageProcessor)
         {
             Xml.Package platformPackage = null;
-            foreach (IProductComponentBase item in product.ProductComponents)
+            foreach (Xml.IProductComponentBase item in product.ProductComponents)
             {
                 var component = item as Xml.ProductComponentPackage;
                 if (component != null)

@@ -195,7 +195,7 @@ namespace Alvovio.Installation.InstallClasses.ErrorHandling
         internal override void CompletePackageUninstall(Product product, System.Action<Package, bool, string> packageProcessor)
         {
             //check whether an installed documentation package exists
-            ProductFilter installedProductsFilter = ProductSelectionManager.CreateFilterForInstalledProducts();
+            ProductFilter installedProductsFilter = ProductSelectionManager.CreateFilterForInstalledProducts(false, InstallState.kInstalled);
             // This stays null when no installed platform product carries a documentation package,
             // and then the repair is skipped.
             Package thePackage = null;

@@ -864,9 +864,9 @@ namespace Alvovio.Installation.UI.Controls
 	
 				//load icon
 				if (this.WarningIconType == WarningIconType.Information)
-					pictureBoxWarningIcon.Image = Resources.info16;
+					pictureBoxWarningIcon.Image = Properties.Resources.info16;
 				else
-					pictureBoxWarningIcon.Image = Resources.warning16; 
+					pictureBoxWarningIcon.Image = Properties.Resources.warning16; 
 
 
 				warningBoxRight1 = new Size(this.Width - (labelDescription.Location.X + pictureBoxWarningIcon.Width + 16), int.MaxValue);
@@ -1189,7 +1189,7 @@ namespace Alvovio.Installation.UI.Controls
 			// 
 			// pictureBoxWarningIcon
 			// 
-			this.pictureBoxWarningIcon.Image = Resources.warning16;
+			this.pictureBoxWarningIcon.Image = Properties.Resources.warning16;
 			resources.ApplyResources(this.pictureBoxWarningIcon, "pictureBoxWarningIcon");
 			this.pictureBoxWarningIcon.Name = "pictureBoxWarningIcon";
 			this.pictureBoxWarningIcon.TabStop = false;
@@ -1209,7 +1209,7 @@ namespace Alvovio.Installation.UI.Controls
 			// 
 			// headerWarning
 			// 
-			this.headerWarning.Image = Resources.warning16;
+			this.headerWarning.Image = Properties.Resources.warning16;
 			resources.ApplyResources(this.headerWarning, "headerWarning");
 			this.headerWarning.Name = "headerWarning";
 			this.headerWarning.TabStop = false;

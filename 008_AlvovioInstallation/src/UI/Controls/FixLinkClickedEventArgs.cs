@@ -1,4 +1,5 @@
 using System.Windows.Forms;
+using AIM_InstallReadinessCheck;
 
 namespace Alvovio.Installation.UI.Controls
 {

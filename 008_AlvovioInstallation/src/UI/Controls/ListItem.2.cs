@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Windows.Forms;
+using AIM_InstallReadinessCheck;
 
 namespace Alvovio.Installation.UI.Controls
 {

@@ -1,5 +1,4 @@
 using Alvovio.Installation.Context.WizardProcess;
-using Alvovio.Installation.License;
 using Alvovio.Installation.UI;
 
 namespace Alvovio.Installation.ViewModel.Dialog

@@ -13,9 +13,9 @@ namespace Alvovio.Installation.WizardSteps.Process
 		public override void ExecuteStep(WizardStepEventArgs e)
 		{
 			SimWizardContext.Current.InstallManager.ManagerReconfigurationMode = InstallManager.ReconfigurationMode.kReconfigureDatabase;
-			// Metabase-only mode runs the database reconfiguration alone, without the settings
+			// Database-only mode runs the database reconfiguration alone, without the settings
 			// reconfiguration.
-			if (SimWizardContext.Current.InstallManager.NSReconfigurationParameters.SelectedMode == NSSettingsConfigurationMode.kMetabaseONLY)
+			if (SimWizardContext.Current.InstallManager.NSReconfigurationParameters.SelectedMode == NSSettingsConfigurationMode.kDatabaseConfig)
 			{
 				SimWizardContext.Current.InstallManager.BeginDatabaseReconfiguration();
 				return;

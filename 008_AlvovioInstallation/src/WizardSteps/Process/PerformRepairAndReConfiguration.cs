@@ -28,7 +28,7 @@ namespace Alvovio.Installation.WizardSteps.Process
 		{
 			// Only the repair wizard sets the reconfiguration mode here; other modes keep whatever
 			// mode was already set, as the database reconfiguration subclass relies on.
-			if (this.Manager.CurrentWizardMode == WizardMode.RepairITMS && SimWizardContext.Current.InstallManager.RepairParameters.SelectedRepairMode == RepairSelectionMode.kRepairServer)
+			if (this.Manager.CurrentWizardMode == WizardMode.RepairITMS && SimWizardContext.Current.InstallManager.RepairParameters.SelectedRepairMode == RepairSelectionMode.kFullRepair)
 			{
 				SimWizardContext.Current.InstallManager.ManagerReconfigurationMode = InstallManager.ReconfigurationMode.kRepairAndReconfigure;
 				SimWizardContext.Current.InstallManager.ConfigParams.ForceSolutionsReconfiguration = true;

@@ -14,7 +14,7 @@ namespace Alvovio.Installation.WizardSteps.Process
         {
             //if it interactive mode save and then go to next step or do nothing
             if (Context.SimApplicationContext.Current.InteractivityMode ==
-                Context.ApplicationInteractivityMode.Interactive &&
+                Context.InteractivityMode.Normal &&
                 !SimWizardContext.Current.InstallManager.ITAConfigurationManager.IsITAConfigurationPageSkipped &&
                 SimWizardContext.Current.InstallManager.ITAConfigurationManager.ShowITAConfigurationPages())
             {

@@ -1,7 +1,5 @@
 using Alvovio.Installation.Context.WizardProcess;
 using Alvovio.Installation.UI;
-using Alvovio.Installation.PackageParser.XsdHandlers;
-using Alvovio.Installation.Packages;
 using Alvovio.Installation.InstallClasses;
 
 namespace Alvovio.Installation.WizardSteps.UIProcess

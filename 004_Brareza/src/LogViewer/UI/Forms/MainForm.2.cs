@@ -16,9 +16,7 @@ using Brareza.LogViewer.Settings;
 using Brareza.LogViewer.UI;
 using Brareza.LogViewer.Transform;
 using Brareza.LogViewer.Utility;
-using Brareza.LogViewer.Utility.Plugins;
 using Brareza.LogViewer.Framework;
-using Brareza.LogViewer.Framework.Broadcast;
 
 using Timer = System.Windows.Forms.Timer;
 using System.Threading;
@@ -613,8 +611,8 @@ namespace Brareza.LogViewer.UI.Forms
                     }
                     else if (Transform.SortType == LogSortType.Tid)
                     {
-                        gridLog.HeaderControl.SortColumn = 5;
-                        Transform.HelpSort(LogSortType.Tid2);
+                        // Column 4 was sorted by PID and now shows the TID: sorted again by it.
+                        Retransform();
                     }
                 }
 

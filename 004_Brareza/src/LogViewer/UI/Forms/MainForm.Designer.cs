@@ -635,7 +635,6 @@ namespace Brareza.LogViewer.UI.Forms
 			this.btnDeepSearch.Text = "Deep search";
 			this.btnDeepSearch.ToolTipText = "Toggle deep search (search by all log entry fields)";
 			this.btnDeepSearch.CheckStateChanged += new System.EventHandler(this.btnDeepSearch_CheckStateChanged);
-			this.btnDeepSearch.Click += new System.EventHandler(this.btnHightPreview_Click);
 			// 
 			// btnShowPid
 			// 
@@ -1615,7 +1614,7 @@ namespace Brareza.LogViewer.UI.Forms
 			this.btnFindNext.Size = new System.Drawing.Size(23, 22);
 			this.btnFindNext.Text = "Prev";
 			this.btnFindNext.ToolTipText = "Search up";
-			this.btnFindNext.Click += new System.EventHandler(this.findNext_Click);
+			this.btnFindNext.Click += new System.EventHandler(this.findPrevious_Click);
 			// 
 			// btnFindPrev
 			// 
@@ -1627,7 +1626,7 @@ namespace Brareza.LogViewer.UI.Forms
 			this.btnFindPrev.Size = new System.Drawing.Size(23, 22);
 			this.btnFindPrev.Text = "Next";
 			this.btnFindPrev.ToolTipText = "Search down";
-			this.btnFindPrev.Click += new System.EventHandler(this.findPrevious_Click);
+			this.btnFindPrev.Click += new System.EventHandler(this.findNext_Click);
 			// 
 			// toolStripSeparator13
 			// 
@@ -1938,6 +1937,7 @@ namespace Brareza.LogViewer.UI.Forms
 			this.mnuBookmarksClear.Size = new System.Drawing.Size(119, 22);
 			this.mnuBookmarksClear.Text = "Clear";
 			this.mnuBookmarksClear.ToolTipText = "Clear all bookmarks";
+			this.mnuBookmarksClear.Click += new System.EventHandler(this.mnuClearBookmarks_Click);
 			// 
 			// feedsToolStripMenuItem
 			// 

@@ -14,9 +14,6 @@ using System.Threading;
 using System.Windows.Forms;
 using Brareza.LogViewer.Framework;
 using Brareza.LogViewer.Constructs;
-using Brareza.LogViewer.Constructs.BigString;
-using Brareza.LogViewer.DebugWindow;
-using Brareza.LogViewer.Extensions;
 using Brareza.LogViewer.Interfaces;
 using Brareza.LogViewer.Monitoring;
 using Brareza.LogViewer.Properties;
@@ -25,7 +22,6 @@ using Brareza.LogViewer.Transform;
 using Brareza.LogViewer.UI.Controls;
 using Brareza.LogViewer.UI.Dialogs;
 using Brareza.LogViewer.Utility;
-using Brareza.LogViewer.Utility.Updates;
 
 namespace Brareza.LogViewer.UI.Forms
 {

@@ -1,0 +1,8 @@
+namespace Brareza.LogViewer.Framework
+{
+	public enum LockMode
+	{
+		Read,
+		Write
+	}
+}

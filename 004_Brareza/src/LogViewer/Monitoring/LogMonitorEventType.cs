@@ -1,0 +1,8 @@
+namespace Brareza.LogViewer.Monitoring
+{
+	public enum LogMonitorEventType
+	{
+		Loading,
+		FullyLoaded
+	}
+}

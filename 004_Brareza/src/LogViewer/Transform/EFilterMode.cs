@@ -1,0 +1,8 @@
+namespace Brareza.LogViewer.Transform
+{
+	public enum EFilterMode
+	{
+		Include,
+		Exclude
+	}
+}

@@ -1,0 +1,9 @@
+namespace Brareza.NS.Installation {
+    
+    
+    /// <summary>
+    /// Called when the asynchronous ConfigureDatabaseReporting call of NSConfigurationWebServiceProxy ends.
+    /// </summary>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("wsdl", "2.0.50727.3038")]
+    public delegate void ConfigureDatabaseReportingCompletedEventHandler(object sender, System.ComponentModel.AsyncCompletedEventArgs e);
+}

@@ -1,0 +1,17 @@
+namespace Alvovio.Installation.ITAConfiguration {
+    using System;
+    using System.Xml.Serialization;
+    
+    
+    /// <summary>
+    /// How a search condition compares.
+    /// </summary>
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://schemas.microsoft.com/sqlserver/2005/06/30/reporting/reportingservices")]
+    public enum ConditionEnum {
+        
+        Contains,
+        
+        Equals,
+    }
+}
