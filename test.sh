@@ -1,6 +1,7 @@
 #!/bin/sh
 # Builds every part and runs all tests under Mono; the last line reads "N passed, N failed".
 cd "$(dirname "$0")"
+make -s -C stubs/msi || { echo "0 passed, 1 failed"; exit 1; }
 dotnet build Alvovio.sln -nologo -v q -clp:ErrorsOnly || { echo "0 passed, 1 failed"; exit 1; }
 runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 mono "$runner" tests/bin/Debug/net48/Alvovio.Tests.dll -noshadow | tee /tmp/alvovio-tests.log
