@@ -1,0 +1,12 @@
+// Stands in for Microsoft.Web.Administration.ObjectState, the runtime state of a pool or site.
+namespace Microsoft.Web.Administration
+{
+    public enum ObjectState
+    {
+        Starting = 0,
+        Started = 1,
+        Stopping = 2,
+        Stopped = 3,
+        Unknown = 4
+    }
+}
