@@ -2,7 +2,6 @@ using Brareza.NS.Installation;
 using Alvovio.Installation.Logging;
 using System;
 using System.Threading.Tasks;
-using Task = System.Threading.Tasks.Task;
 
 namespace Alvovio.Installation
 {

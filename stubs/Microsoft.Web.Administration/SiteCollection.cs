@@ -1,11 +1,13 @@
 // Stands in for Microsoft.Web.Administration.SiteCollection: the sites of applicationHost.config.
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 
 namespace Microsoft.Web.Administration
 {
-    public sealed class SiteCollection
+    public sealed class SiteCollection : IEnumerable<Site>
     {
         private readonly ServerManager _manager;
         private readonly XElement _section;
@@ -24,6 +26,16 @@ namespace Microsoft.Web.Administration
                 XElement element = _section.Elements("site").FirstOrDefault(e => string.Equals((string)e.Attribute("name"), name, StringComparison.OrdinalIgnoreCase));
                 return element == null ? null : new Site(element);
             }
+        }
+
+        public IEnumerator<Site> GetEnumerator()
+        {
+            return _section.Elements("site").Select(e => new Site(e)).GetEnumerator();
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
         }
     }
 }

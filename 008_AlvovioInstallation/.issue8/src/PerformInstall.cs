@@ -28,6 +28,7 @@ namespace Alvovio.Installation
     {
         private readonly ProductInstallManager _packageInstallManager = new ProductInstallManager();
         private readonly Stack<Package> _installedThisRun = new Stack<Package>();
+        private readonly List<Package> _upgradedPackages = new List<Package>();
         private readonly string _repositoryPath;
         private int _currentPackageIndex;
         private int _totalPackages;
@@ -281,6 +282,10 @@ namespace Alvovio.Installation
                 }
                 else
                 {
+                    if (OlderVersionInstalled(package))
+                    {
+                        _upgradedPackages.Add(package);
+                    }
                     msi.InstallPackage();
                     _installedThisRun.Push(package);
                 }
@@ -318,7 +323,8 @@ namespace Alvovio.Installation
                     configDir = MsiProps.ReadConfigDir(package.ProductCode);
                     files.Add(!string.IsNullOrEmpty(prodUpgradeConfig) && product.IsUpdate ? prodUpgradeConfig : prodConfig);
                 }
-                ConfigurationType type = product.IsUpdate ? ConfigurationType.Update : ConfigurationType.Install;
+                ConfigurationType type = product.IsUpdate ? ConfigurationType.Update
+                    : _upgradedPackages.Contains(package) ? ConfigurationType.Upgrade : ConfigurationType.Install;
                 var info = files.Where(f => !string.IsNullOrEmpty(f))
                     .Select(f => new ConfigurationInfo(Path.Combine(configDir ?? string.Empty, f), type)).ToList();
                 ConfigureNSRequired |= IsPlatformPackage(product, package);
@@ -344,6 +350,23 @@ namespace Alvovio.Installation
                 _installedThisRun.Clear();
                 InstallRollbackEvent(this, new InstallRollbackEventArgs(packages));
             }
+        }
+
+        /// <summary>
+        /// Whether another product of the package's upgrade code is installed, which this package
+        /// then upgrades.
+        /// </summary>
+        private static bool OlderVersionInstalled(Package package)
+        {
+            string related;
+            for (uint index = 0; MsiProps.EnumRelatedProducts(package.UpgradeCode, index, out related) == 0; index++)
+            {
+                if (new Guid(related) != package.ProductCode)
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         private static bool IsPlatformPackage(Product product, Package package)

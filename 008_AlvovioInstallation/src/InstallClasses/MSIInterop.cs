@@ -608,7 +608,11 @@ namespace Alvovio.Installation.InstallClasses
         kMSIRepair,
         kBackupRecovery,
         kBackupRecovery_Backup,
-        kBackupRecovery_Recovery
+        kBackupRecovery_Recovery,
+        kKMS,
+        kInvalid,
+        kClean = kFullRepair,
+        kBackup = kBackupRecovery_Backup
     }
     #endregion
 }

@@ -128,7 +128,7 @@ namespace Alvovio.Installation.Model
             }
             else
             {
-                message.AppendLine(UIStrings.ApplyLicense_No_Applicable_Licenses.Fmt((_type == LicensingViewModelType.Update ? UIStrings.Installed : UIStrings.Selected)));
+                message.AppendLine(string.Format(UIStrings.ApplyLicense_No_Applicable_Licenses, (_type == LicensingViewModelType.Update ? UIStrings.Installed : UIStrings.Selected)));
                 message.AppendLine();
             }
 

@@ -345,11 +345,11 @@ namespace Alvovio.Installation.UI
             }
             else if (!product.Enabled)
             {
-				return ProductIcon.GetGrayScaleImage(Resources.BrarezaProduct24);
+				return ProductIcon.GetGrayScaleImage(Properties.Resources.BrarezaProduct24);
             }
             else
             {
-                return Resources.BrarezaProduct24;
+                return Properties.Resources.BrarezaProduct24;
             }
         }
         #endregion
@@ -422,7 +422,7 @@ namespace Alvovio.Installation.UI
                     item.WarningText = prod.WarningsSummary;
                     // Error severity or higher gets the warning icon, and anything lower gets the
                     // info icon.
-                    item.WarningIconType = (prod.WarningsSeverity >= Severity.Error) ? WarningIconType.Warning : WarningIconType.Info;
+                    item.WarningIconType = (prod.WarningsSeverity >= ProductWarningKey.WarningReason.Incompatible) ? WarningIconType.Warning : WarningIconType.Info;
                     item.ItemImage = GetProductIconImage(prod);
                     item.ItemEnabled = prod.Enabled;
                     item.CheckBoxVisibleAlways = true;
@@ -526,9 +526,9 @@ namespace Alvovio.Installation.UI
                     {
                         ProductFilter.SetIncompatibleWarning(incompatiblePair, true, prod);
                     }
-                    else if ((incompatiblePair = prod.Dependencies.Select(dep => SimWizardContext.Current.InstallManager.ComponentsToInstall.FirstOrDefault(ci => dep.Product.ContainsSupersede(ci.ProductInstallGuid)
+                    else if ((incompatiblePair = prod.Dependencies.Select(dep => SimWizardContext.Current.InstallManager.ComponentsToInstall.FirstOrDefault(ci => dep.Product.ContainsInSupersedes(ci.ProductInstallGuid)
                                                                                                            || dep.Product.ContainsIncompatible(ci.ProductInstallGuid)
-                                                                                                           || (dep.Product.IsUpdate && dep.Product.Updates.Any(u => u.Product.ContainsSupersede(ci.ProductInstallGuid)))))
+                                                                                                           || (dep.Product.IsUpdate && dep.Product.Updates.Any(u => u.Product.ContainsInSupersedes(ci.ProductInstallGuid)))))
                                                                    .FirstOrDefault(superseded => superseded != null)) != null)
                     {
                         ProductFilter.SetIncompatibleWarning(incompatiblePair, true, prod);

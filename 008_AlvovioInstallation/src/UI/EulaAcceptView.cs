@@ -1,5 +1,4 @@
 using System.Windows.Forms.Integration;
-using PlatformInterface;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
@@ -8,7 +7,6 @@ using Alvovio.Installation.Context.WizardProcess;
 using Xceed.Editors;
 using System.Text;
 using Alvovio.Installation.Xml;
-using Alvovio.Installation.Common.Log;
 
 namespace Alvovio.Installation.UI
 {

@@ -7,13 +7,11 @@ using System.Linq;
 using System.Windows.Forms;
 using Alvovio.Installation.Context;
 using Alvovio.Installation.Helpers;
-using Alvovio.Installation.Diagnostics.Logging;
 using Alvovio.Installation.Context.WizardProcess;
 using Alvovio.Installation.InstallClasses;
-using Alvovio.Installation.InstallClasses.ProductsCollection;
-using Alvovio.Installation.InstallClasses.ProductsTree;
+using static Alvovio.Installation.InstallClasses.ProductsCollection;
+using static Alvovio.Installation.InstallClasses.ProductsTree;
 using Alvovio.Installation.InstallClasses.PL;
-using Alvovio.Installation.InstallClasses.ComputerItems;
 using Alvovio.Installation.UI.Controls;
 using Alvovio.Installation.WPF;
 using Alvovio.Installation.Xml;
@@ -219,7 +217,7 @@ namespace Alvovio.Installation.UI
 
                     eitem.ShowWarning = product.Warnings.Count > 0;
                     eitem.WarningText = product.WarningsSummary;
-                    eitem.WarningIconType = (product.WarningsSeverity < WarningSeverity.Error ? WarningIconType.Warning16 : WarningIconType.Error16);
+                    eitem.WarningIconType = (product.WarningsSeverity < ProductWarningKey.WarningReason.Incompatible ? WarningIconType.Warning16 : WarningIconType.Error16);
 
                     if (SimWizardContext.Current.InstallManager.ComponentsToInstall.Contains(item.ItemKey))
                     {
@@ -305,7 +303,7 @@ namespace Alvovio.Installation.UI
                 // PopulateView.
                 s.ShowWarning = !prod.Enabled;
                 s.WarningText = prod.WarningsSummary;
-                s.WarningIconType = (prod.WarningsSeverity < WarningSeverity.Error ? WarningIconType.Warning16 : WarningIconType.Error16);
+                s.WarningIconType = (prod.WarningsSeverity < ProductWarningKey.WarningReason.Incompatible ? WarningIconType.Warning16 : WarningIconType.Error16);
                 s.ItemImage = this.GetProductIconImage(prod);
                 // Under select-all-latest every item is disabled so the user cannot change the
                 // automatic selection; unchecking the box lets later refreshes enable them again.
@@ -399,7 +397,7 @@ namespace Alvovio.Installation.UI
                             ).FirstOrDefault(s => SimWizardContext.Current.InstallManager.ComponentsToInstall.Contains(s.ProductInstallGuid))) != null)
                             ProductFilter.SetIncompatibleWarning(incompatibility, true, prod);
                         else if ((incompatibility = prod.Dependencies.Select(dep => SimWizardContext.Current.InstallManager.ComponentsToInstall
-                            .FirstOrDefault(ci => dep.Product.ContainsSupersede(ci.ProductInstallGuid) || dep.Product.ContainsIncompatible(ci.ProductInstallGuid) || (dep.Product.IsUpdate && dep.Product.Updates.Any(u => u.Product.ContainsSupersede(ci.ProductInstallGuid))))
+                            .FirstOrDefault(ci => dep.Product.ContainsInSupersedes(ci.ProductInstallGuid) || dep.Product.ContainsIncompatible(ci.ProductInstallGuid) || (dep.Product.IsUpdate && dep.Product.Updates.Any(u => u.Product.ContainsInSupersedes(ci.ProductInstallGuid))))
                         ).FirstOrDefault(superseded => superseded != null)) != null)
                             ProductFilter.SetIncompatibleWarning(incompatibility, true, prod);
                     }

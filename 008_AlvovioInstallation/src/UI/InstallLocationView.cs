@@ -7,11 +7,8 @@ using Alvovio.Installation.UI.Controls;
 using Alvovio.Installation.Context;
 using Alvovio.Installation.Context.WizardProcess;
 using Xceed.Editors;
-using SimRegistry = Alvovio.Installation.UI.Utilities.SimRegistry;
 using ListView = Alvovio.Installation.UI.Controls.ListView;
 using System.IO;
-using Xceed.Editors.UI;
-using Xceed.Editors.Parsers;
 
 namespace Alvovio.Installation.UI
 {

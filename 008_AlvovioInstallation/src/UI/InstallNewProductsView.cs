@@ -8,7 +8,6 @@ using Microsoft.Win32;
 using Alvovio.Installation.Context;
 using Alvovio.Installation.Context.WizardProcess;
 using Alvovio.Installation.Helpers;
-using Alvovio.Installation.Icons;
 using Alvovio.Installation.InstallClasses;
 using Alvovio.Installation.InstallClasses.Utils;
 using Alvovio.Installation.Logging;
@@ -17,7 +16,6 @@ using Alvovio.Installation.Properties;
 using Alvovio.Installation.UI.Controls;
 using Alvovio.Installation.WPF;
 using Alvovio.Installation.Xml;
-using Alvovio.InstallationManager;
 
 namespace Alvovio.Installation.UI
 {
@@ -493,7 +491,7 @@ namespace Alvovio.Installation.UI
             }
             // Products without an icon image use the default product icon, shown grayed when
             // disabled.
-            return product.Enabled ? Resources.BrarezaProduct24 : ProductIcon.GetGrayScaleImage(Resources.BrarezaProduct24);
+            return product.Enabled ? Properties.Resources.BrarezaProduct24 : ProductIcon.GetGrayScaleImage(Properties.Resources.BrarezaProduct24);
         }
 
         private void expandableListViewItem_CheckChanged(object sender, EventArgs e)
@@ -530,7 +528,7 @@ namespace Alvovio.Installation.UI
                 lvItem.WarningText = prod.WarningsSummary;
                 // Severities ordered below Major show the error icon. All others show the warning
                 // icon.
-                lvItem.WarningIconType = prod.WarningsSeverity < WarningSeverity.Major ? WarningIconType.Error : WarningIconType.Warning;
+                lvItem.WarningIconType = prod.WarningsSeverity < ProductWarningKey.WarningReason.Incompatible ? WarningIconType.Error : WarningIconType.Warning;
                 lvItem.ItemImage = GetProductIconImage(prod);
                 lvItem.ItemEnabled = prod.Enabled;
                 lvItem.CheckBoxVisibleAlways = true;
@@ -632,7 +630,7 @@ namespace Alvovio.Installation.UI
                     {
                         ProductFilter.SetIncompatibleWarning(otherProduct, true, prod);
                     }
-                    else if ((otherProduct = prod.Dependencies.Select(dep => SimWizardContext.Current.InstallManager.ComponentsToInstall.FirstOrDefault(ci => dep.Product.ContainsSupersede(ci.ProductInstallGuid) || dep.Product.ContainsIncompatible(ci.ProductInstallGuid) || (dep.Product.IsUpdate && dep.Product.Updates.Any(u => u.Product.ContainsSupersede(ci.ProductInstallGuid))))).FirstOrDefault(superseded => superseded != null)) != null)
+                    else if ((otherProduct = prod.Dependencies.Select(dep => SimWizardContext.Current.InstallManager.ComponentsToInstall.FirstOrDefault(ci => dep.Product.ContainsInSupersedes(ci.ProductInstallGuid) || dep.Product.ContainsIncompatible(ci.ProductInstallGuid) || (dep.Product.IsUpdate && dep.Product.Updates.Any(u => u.Product.ContainsInSupersedes(ci.ProductInstallGuid))))).FirstOrDefault(superseded => superseded != null)) != null)
                     {
                         ProductFilter.SetIncompatibleWarning(otherProduct, true, prod);
                     }

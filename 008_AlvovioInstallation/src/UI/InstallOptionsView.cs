@@ -8,7 +8,6 @@ using Alvovio.Installation.UI;
 using Alvovio.Installation.UI.Controls;
 using Alvovio.Installation.Context.WizardProcess;
 using Alvovio.Installation.Xml;
-using Alvovio.Installation.Tools;
 
 namespace Alvovio.Installation.UI
 {
@@ -188,7 +187,7 @@ namespace Alvovio.Installation.UI
                     optionalInstallsSelector.IsCreatePackageWizard = SimWizardContext.Current.CurrentWizardMode == WizardMode.CreatePackage;
                     OptionalInstallsSelector.AvailabilityStatus status = optionalInstallsSelector.OptionalProductsAvailable( productInPack.ProductType );
                     
-                    listItem.ShowWarning = (status != OptionalInstallsSelector.AvailabilityStatus.Available);
+                    listItem.ShowWarning = (status != OptionalInstallsSelector.AvailabilityStatus.Applicable);
                     listItem.WarningIconType = WarningIconType.Warning;
 
                     listItem.WarningTitleText = UIStrings.Feature_Not_Available;
@@ -225,7 +224,7 @@ namespace Alvovio.Installation.UI
                     {
                         listItem.CheckBoxSelectChecked = false;
                     }
-                    else if (status == OptionalInstallsSelector.AvailabilityStatus.Available)
+                    else if (status == OptionalInstallsSelector.AvailabilityStatus.Applicable)
                     {
                         listItem.CheckBoxSelectChecked = productInPack.Selected;
                     }

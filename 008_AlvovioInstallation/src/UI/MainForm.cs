@@ -297,9 +297,9 @@ namespace Alvovio.Installation.UI
 				if (Convert.ToBoolean(SimRegistry.GetSimSetting(SimConfigurationSetting.PlTimerUpdateNotification)))
 				{
 					plUpdateMessage.AimConfigRegistrySetting = SimConfigurationSetting.PlTimerUpdateNotification;
-					plUpdateMessage.CancelButtonText = UI.UIStrings._No;
-					plUpdateMessage.OkButtonText = UI.UIStrings._Yes;
-					plUpdateMessage.InformationText = String.Format(System.Globalization.CultureInfo.CurrentCulture, UI.UIStrings.Checking_For_New_Pl, SimSkin.Current.AppName);
+					plUpdateMessage.CancelButtonText = UIStrings._No;
+					plUpdateMessage.OkButtonText = UIStrings._Yes;
+					plUpdateMessage.InformationText = String.Format(System.Globalization.CultureInfo.CurrentCulture, UIStrings.Checking_For_New_Pl, SimSkin.Current.AppName);
 					// When notification is enabled, the user may decline. Declining keeps the
 					// stored next-refresh time.
 					plUpdateMessage.DialogResult = SimApplicationContext.Current.PromptUser(plUpdateMessage, DialogResult.OK, null, null);

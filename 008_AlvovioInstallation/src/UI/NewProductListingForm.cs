@@ -5,12 +5,10 @@ using System.Drawing;
 using System.Globalization;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
-using Alvovio.Installation.UI.Constructs;
 using Alvovio.Installation.Context;
 using System.Reflection;
 using Alvovio.Installation.PlatformInterface;
 using System.IO;
-using SimXmlParser;
 using Xceed.Validation;
 using Xceed.Editors;
 
@@ -29,8 +27,8 @@ namespace Alvovio.Installation.UI
         {
             InitializeComponent();
             labelProductListingName.Text = string.Empty;
-            PageTitle = Alvovio.Installation.UI.UIStrings.ProductListing;
-            HelpText = Alvovio.Installation.UI.UIStrings.ProductListing_Help;
+            PageTitle = UIStrings.ProductListing;
+            HelpText = UIStrings.ProductListing_Help;
             validationProvider1.DefaultValidationMessages.RequiredField = UIStrings.FieldIsRequired;
             validationProvider1.DefaultValidationMessages.DataType = UIStrings.InvalidValue;
             validationProvider1.DefaultValidationMessages.RegularExpression = UIStrings.InvalidValue;
@@ -142,7 +140,7 @@ namespace Alvovio.Installation.UI
                 // Path is already trimmed, so a path made only of spaces counts as empty here.
                 if (Path.Length < 1)
                 {
-                    SimApplicationContext.Current.PromptUser(MessageBoxSIM.Create(Alvovio.Installation.UI.UIStrings.Path_Must_Be_Specified, SimSkin.Current.AppName, MessageBoxButtons.OK, MessageBoxIcon.Error));
+                    SimApplicationContext.Current.PromptUser(MessageBoxSIM.Create(UIStrings.Path_Must_Be_Specified, SimSkin.Current.AppName, MessageBoxButtons.OK, MessageBoxIcon.Error));
                     return;
                 }
                 
@@ -155,14 +153,14 @@ namespace Alvovio.Installation.UI
                 }
                 catch (Exception ex)
                 {
-                    SimApplicationContext.Current.PromptUser(MessageBoxSIM.Create(string.Format(CultureInfo.CurrentCulture, Alvovio.Installation.UI.UIStrings.Path_Is_Invalid, ex.Message + Environment.NewLine + Environment.NewLine), SimSkin.Current.AppName, MessageBoxButtons.OK, MessageBoxIcon.Error));
+                    SimApplicationContext.Current.PromptUser(MessageBoxSIM.Create(string.Format(CultureInfo.CurrentCulture, UIStrings.Path_Is_Invalid, ex.Message + Environment.NewLine + Environment.NewLine), SimSkin.Current.AppName, MessageBoxButtons.OK, MessageBoxIcon.Error));
                     return;
                 }
                 
                 // ItemId is passed so the duplicate check skips the entry being edited.
                 if (PlWithNameAlreadyExists(ItemId, out fileName))
                 {
-                    SimApplicationContext.Current.PromptUser(MessageBoxSIM.Create(string.Format(CultureInfo.CurrentCulture, Alvovio.Installation.UI.UIStrings.Pl_Name_Already_Exists, fileName, Environment.NewLine), SimSkin.Current.AppName, MessageBoxButtons.OK, MessageBoxIcon.Error));
+                    SimApplicationContext.Current.PromptUser(MessageBoxSIM.Create(string.Format(CultureInfo.CurrentCulture, UIStrings.Pl_Name_Already_Exists, fileName, Environment.NewLine), SimSkin.Current.AppName, MessageBoxButtons.OK, MessageBoxIcon.Error));
                     return;
                 }
 
@@ -247,7 +245,7 @@ namespace Alvovio.Installation.UI
                 }
                 // Eof Save Repository Credential ==========================
 
-                _wrk = new WorkingDialog(Alvovio.Installation.UI.UIStrings.Verifying_ProductListing);
+                _wrk = new WorkingDialog(UIStrings.Verifying_ProductListing);
                 SimApplicationContext.Current.ProductListingManager.BeginVerifyProductListing(Path, this);
                 _wrk.ShowDialog(this);
             }
@@ -357,7 +355,7 @@ namespace Alvovio.Installation.UI
                     }
                     else
                     {
-                        SimApplicationContext.Current.PromptUser(MessageBoxSIM.Create(Alvovio.Installation.UI.UIStrings.Product_Listing_Invalid, SimSkin.Current.AppName, MessageBoxButtons.OK, MessageBoxIcon.Error));
+                        SimApplicationContext.Current.PromptUser(MessageBoxSIM.Create(UIStrings.Product_Listing_Invalid, SimSkin.Current.AppName, MessageBoxButtons.OK, MessageBoxIcon.Error));
                     }
                 });
 
@@ -670,7 +668,7 @@ namespace Alvovio.Installation.UI
         /// <returns></returns>
         bool PlWithNameAlreadyExists(int itemId, out string fileName)
         {
-            IDictionary packageItems = SimRegistry.SimProductListings.GetAllItems();
+            IList<DictionaryEntry> packageItems = SimRegistry.SimProductListings.GetAllItems();
 
             foreach (DictionaryEntry item in packageItems)
             {
@@ -727,7 +725,7 @@ namespace Alvovio.Installation.UI
             // Either pattern is enough, and case is ignored, so "List.PL.XML" is accepted.
             if (!configMatch.Success && !packageMatch.Success)
             {
-                throw new InvalidProductListingPathException(Alvovio.Installation.UI.UIStrings.Filename_Not_Included);
+                throw new InvalidProductListingPathException(UIStrings.Filename_Not_Included);
             }
         }
         #endregion

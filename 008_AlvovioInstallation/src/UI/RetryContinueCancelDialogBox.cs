@@ -150,10 +150,10 @@ namespace Alvovio.Installation.UI
                 switch (_icon)
                 {
                     case DialogBoxIcon.Warning:
-                        pictureBox1.Image = Resources.warning32;
+                        pictureBox1.Image = Properties.Resources.warning32;
                         break;
                     case DialogBoxIcon.Error:
-                        pictureBox1.Image = Resources.critical32;
+                        pictureBox1.Image = Properties.Resources.critical32;
                         break;
                     case DialogBoxIcon.Question:
                         pictureBox1.Image = SystemIcons.Question.ToBitmap();

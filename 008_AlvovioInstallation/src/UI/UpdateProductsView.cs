@@ -6,17 +6,13 @@ using System.Globalization;
 using System.Linq;
 using System.Windows.Forms;
 using Alvovio.Installation.Automation;
-using Alvovio.Installation.ErrorHandling;
 using Alvovio.Installation.Helpers;
 using Alvovio.Installation.InstallClasses;
 using Alvovio.Installation.InstallClasses.ErrorHandling;
-using Alvovio.Installation.InstallClasses.Licensing;
 using Alvovio.Installation.InstallClasses.Utils;
 using Alvovio.Installation.Logging;
-using Alvovio.Installation.MessageHandling;
 using Alvovio.Installation.Model;
 using static Alvovio.Installation.Model.DBSettingsManager;
-using Alvovio.Installation.Tasks;
 using Alvovio.Installation.UI.Controls;
 using Alvovio.Installation.Xml;
 using Xceed.Editors;
@@ -26,7 +22,6 @@ using System.Threading;
 using Alvovio.Installation.Context.WizardProcess;
 using Alvovio.Installation.Context;
 using Alvovio.Installation.ViewModel;
-using Alvovio.Installation.Model.MiscData;
 using Alvovio.Installation.Managers;
 
 namespace Alvovio.Installation.UI
@@ -396,7 +391,7 @@ namespace Alvovio.Installation.UI
                         expandItem.WarningText = prod.WarningsSummary;
                         // Critical or higher severity shows the blocking icon. Anything lower
                         // shows the non-blocking icon.
-                        expandItem.WarningIconType = prod.WarningsSeverity >= ProductWarningSeverity.Critical ? WarningIconType.Blocking : WarningIconType.NonBlocking;
+                        expandItem.WarningIconType = prod.WarningsSeverity >= ProductWarningKey.WarningReason.Incompatible ? WarningIconType.Blocking : WarningIconType.NonBlocking;
 
                     }
                 }
@@ -636,7 +631,7 @@ namespace Alvovio.Installation.UI
                 var prodEnable = _productfilter.Unfiltered[e.ProductGuid];
                 item.ShowWarning = !prodEnable.Enabled;
                 item.WarningText = prodEnable.WarningsSummary;
-                item.WarningIconType = prodEnable.WarningsSeverity >= ProductWarningSeverity.Critical ? WarningIconType.Blocking : WarningIconType.NonBlocking;
+                item.WarningIconType = prodEnable.WarningsSeverity >= ProductWarningKey.WarningReason.Incompatible ? WarningIconType.Blocking : WarningIconType.NonBlocking;
                 item.ItemImage = GetProductIconImage(prodEnable);
                 item.ItemEnabled = !prodEnable.Enabled;
             }
@@ -647,7 +642,7 @@ namespace Alvovio.Installation.UI
                 item.ShowWarning = !prodEnableincom.Enabled;
                 // formateString is only ever string.Empty, so uninstall items get no warning text.
                 item.WarningText = formateString;
-                item.WarningIconType = prodEnableincom.WarningsSeverity >= ProductWarningSeverity.Critical ? WarningIconType.Blocking : WarningIconType.NonBlocking;
+                item.WarningIconType = prodEnableincom.WarningsSeverity >= ProductWarningKey.WarningReason.Incompatible ? WarningIconType.Blocking : WarningIconType.NonBlocking;
                 item.ItemImage = GetProductIconImage(prodEnableincom);
                 item.ItemEnabled = !prodEnableincom.Enabled;
             }
@@ -930,7 +925,7 @@ namespace Alvovio.Installation.UI
                 {
                     if (latestSelectedInstallVersion > uHS863Version)
                     {
-                        var result = SimApplicationContext.Current.PromptUser(MessageBoxSIM.Create(string.Format(CultureInfo.CurrentCulture, Alvovio.Installation.UI.UIStrings.WarnOfflineHelpNotSupported), SimSkin.Current.AppName, MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question));
+                        var result = SimApplicationContext.Current.PromptUser(MessageBoxSIM.Create(string.Format(CultureInfo.CurrentCulture, UIStrings.WarnOfflineHelpNotSupported), SimSkin.Current.AppName, MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question));
                         if (DialogResult.No == result)
                         {
                             SetUHSForUninstall();
@@ -988,7 +983,7 @@ namespace Alvovio.Installation.UI
 
                 }, null, Alvovio.Installation.WPF.BusyDialogType.WithCancelButton);
             }
-            if (error != DBSettingsManagerErrors.kSuccess)
+            if (error != DBSettingsManagerErrors.kNoErrors)
                 return;
 
             // The drop-down text must be a key of dicPlatformReleaseName. The matching product

@@ -92,19 +92,19 @@ namespace Alvovio.Installation.ViewModel
 
             protected BackupViewBranding(BackupViewBranding other)
             {
-                other.GridLabel = GridLabel;
-                other.LegacyGridLabel = LegacyGridLabel;
-                other.PageTitle = PageTitle;
-                other.HelpText = HelpText;
-                other.InfoMessage = InfoMessage;
-                other.LegacyPageTitle = LegacyPageTitle;
-                other.LegacyHelpText = LegacyHelpText;
-                other.LegacyInfoMessage = LegacyInfoMessage;
-                other.NextTextBackup = NextTextBackup;
-                other.NextTextRestore = NextTextRestore;
-                other.CancelText = CancelText;
-                other.Buttons = Buttons;
-                other.Operations = Operations;
+                GridLabel = other.GridLabel;
+                LegacyGridLabel = other.LegacyGridLabel;
+                PageTitle = other.PageTitle;
+                HelpText = other.HelpText;
+                InfoMessage = other.InfoMessage;
+                LegacyPageTitle = other.LegacyPageTitle;
+                LegacyHelpText = other.LegacyHelpText;
+                LegacyInfoMessage = other.LegacyInfoMessage;
+                NextTextBackup = other.NextTextBackup;
+                NextTextRestore = other.NextTextRestore;
+                CancelText = other.CancelText;
+                Buttons = other.Buttons;
+                Operations = other.Operations;
             }
         }
 

@@ -13,6 +13,8 @@ using Alvovio.Installation.Helpers;
 using Alvovio.Installation.Managers;
 using Alvovio.Installation.Model;
 using Alvovio.Installation.WPF;
+using TaskExtensions = Alvovio.Installation.Helpers.TaskExtensions;
+using LicenseManager = Alvovio.Installation.Model.LicenseManager;
 
 namespace Alvovio.Installation.ViewModel {
     /// <summary>

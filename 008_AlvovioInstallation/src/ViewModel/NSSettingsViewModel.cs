@@ -6,7 +6,7 @@ using System.Security;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading.Tasks;
 using System.Windows;
-using AIM_InstallReadinessCheck.IrcIISManagement;
+using static AIM_InstallReadinessCheck.IrcIISManagement;
 using Alvovio.Installation.Annotations;
 using Alvovio.Installation.Context;
 using Alvovio.Installation.Context.WizardProcess;
@@ -20,13 +20,13 @@ using Alvovio.Installation.WPF.Controls;
 using Alvovio.Installation.WPF.Controls.ValidationProviderControl;
 using Alvovio.Installation.WPF.Dialog.EmailSettings;
 using Alvovio.Installation.WPF.View.NSSettingsView;
-using UserInfoValidation;
-using IPromptDialog = ReflectionProxy.IPromptDialog;
-using MessageBoxSIM = Alvovio.Installation.WPF.Controls.MessageBoxSIM;
+using static Alvovio.Installation.UserInfoValidation;
+using IPromptDialog = Alvovio.Installation.IPromptDialog;
+using MessageBoxSIM = Alvovio.Installation.MessageBoxSIM;
 using MessageBoxIcon = System.Windows.Forms.MessageBoxIcon;
 using MessageBoxButtons = System.Windows.Forms.MessageBoxButtons;
 using MessageBox = System.Windows.MessageBox;
-using SIM_System;
+using TaskExtensions = Alvovio.Installation.Helpers.TaskExtensions;
 
 namespace Alvovio.Installation.ViewModel
 {

@@ -16,6 +16,7 @@ using Alvovio.Installation.Logging;
 using Alvovio.Installation.Model;
 using Alvovio.Installation.WPF;
 using Alvovio.Installation.WPF.Controls.WebBrowserControl;
+using TaskExtensions = Alvovio.Installation.Helpers.TaskExtensions;
 
 namespace Alvovio.Installation.ViewModel
 {
@@ -56,12 +57,12 @@ namespace Alvovio.Installation.ViewModel
         /// </summary>
         private static readonly Dictionary<long, SummaryViewBranding> _summaryViewBranding = new Dictionary<long, SummaryViewBranding>()
         {
-            { ModeKey((int)WizardMode.ReconfigureDatabase, (int)NSSettingsConfigurationMode.kDBReconfigurationOnly),  new SummaryViewBranding(UIStrings.Review_Database_Settings,  UIStrings.Review_Database_Settings_Help,          UIStrings.Database_Summary,  UIStrings.Begin_Configuration)},
-            { ModeKey((int)WizardMode.ReconfigureDatabase, (int)NSSettingsConfigurationMode.kNSReconfigurationOnly), new SummaryViewBranding(UIStrings.Review_NS_Settings,        UIStrings.Review_NS_Settings_Help,               UIStrings.NSSettings_Summary,            UIStrings.Begin_Configuration)},
-            { ModeKey((int)WizardMode.ReconfigureDatabase, (int)NSSettingsConfigurationMode.kReconfigureForReporting), new SummaryViewBranding(UIStrings.Review_NS_Settings,UIStrings.Review_NS_RecoverySettings_Help,               UIStrings.NSSettings_Summary,            UIStrings.Begin_Configuration)},
-            { ModeKey((int)WizardMode.RepairITMS,          (int)RepairSelectionMode.kAddRepairRemoveProduct),  new SummaryViewBranding(UIStrings.Review_Products_To_Reconfigure,  UIStrings.Review_Reconfigure_Help, UIStrings.Reconfigure_Summary, UIStrings.Begin_Configuration)},
+            { ModeKey((int)WizardMode.ReconfigureDatabase, (int)NSSettingsConfigurationMode.kDatabaseConfig),  new SummaryViewBranding(UIStrings.Review_Database_Settings,  UIStrings.Review_Database_Settings_Help,          UIStrings.Database_Summary,  UIStrings.Begin_Configuration)},
+            { ModeKey((int)WizardMode.ReconfigureDatabase, (int)NSSettingsConfigurationMode.kSettingsConfig), new SummaryViewBranding(UIStrings.Review_NS_Settings,        UIStrings.Review_NS_Settings_Help,               UIStrings.NSSettings_Summary,            UIStrings.Begin_Configuration)},
+            { ModeKey((int)WizardMode.ReconfigureDatabase, (int)NSSettingsConfigurationMode.kSettingsRepair), new SummaryViewBranding(UIStrings.Review_NS_Settings,UIStrings.Review_NS_RecoverySettings_Help,               UIStrings.NSSettings_Summary,            UIStrings.Begin_Configuration)},
+            { ModeKey((int)WizardMode.RepairITMS,          (int)RepairSelectionMode.kReconfigure),  new SummaryViewBranding(UIStrings.Review_Products_To_Reconfigure,  UIStrings.Review_Reconfigure_Help, UIStrings.Reconfigure_Summary, UIStrings.Begin_Configuration)},
             { ModeKey((int)WizardMode.RepairITMS,          (int)RepairSelectionMode.kMSIRepair),               new SummaryViewBranding(UIStrings.Review_Products_To_Repair,        UIStrings.Review_Repair_Help, UIStrings.Repair_Summary, UIStrings.Begin_Repair)},
-            { ModeKey((int)WizardMode.RepairITMS,          (int)RepairSelectionMode.kRepairRemoveProduct),     new SummaryViewBranding(UIStrings.Review_Products_To_FullRepair,   UIStrings.Review_Repair_Reconfigure_Help, UIStrings.Repair_Summary, UIStrings.Begin_Repair)},
+            { ModeKey((int)WizardMode.RepairITMS,          (int)RepairSelectionMode.kFullRepair),     new SummaryViewBranding(UIStrings.Review_Products_To_FullRepair,   UIStrings.Review_Repair_Reconfigure_Help, UIStrings.Repair_Summary, UIStrings.Begin_Repair)},
             { ModeKey((int)WizardMode.RepairITMS,          BackupSummaryMode),                                 new SummaryViewBranding(UIStrings.Review_For_Backup,                UIStrings.Review_Backup_Help, UIStrings.Backup_Summary, UIStrings.Begin_Backup)},
             { ModeKey((int)WizardMode.RepairITMS,          RestoreSummaryMode),                                new SummaryViewBranding(UIStrings.Review_For_Restore,               UIStrings.Review_Restore_Help, UIStrings.Restore_Summary, UIStrings.Begin_Restore)},
             { ModeKey((int)WizardMode.CreatePackage,       0),                                                 new SummaryViewBranding(UIStrings.Review_Install_Package,          UIStrings.Review_Install_Package_Help,           UIStrings.Package_Summary, UIStrings.Begin_Build)},
@@ -148,7 +149,7 @@ namespace Alvovio.Installation.ViewModel
             bool repairAndRestore = SimWizardContext.Current.CurrentWizardMode == WizardMode.RepairITMS && SimWizardContext.Current.InstallManager.RepairParameters.SelectedRepairMode == RepairSelectionMode.kBackupRecovery;
 			// The PF list dialog appears only for database-only reconfiguration and for repair
 			// modes other than MSI repair and backup/recovery. Anything but OK stays on this page.
-			if ((SimWizardContext.Current.CurrentWizardMode == WizardMode.ReconfigureDatabase && SimWizardContext.Current.InstallManager.NSReconfigurationParameters.SelectedMode == NSSettingsConfigurationMode.kDBReconfigurationOnly) ||
+			if ((SimWizardContext.Current.CurrentWizardMode == WizardMode.ReconfigureDatabase && SimWizardContext.Current.InstallManager.NSReconfigurationParameters.SelectedMode == NSSettingsConfigurationMode.kDatabaseConfig) ||
                 (SimWizardContext.Current.CurrentWizardMode == WizardMode.RepairITMS && SimWizardContext.Current.InstallManager.RepairParameters.SelectedRepairMode != RepairSelectionMode.kMSIRepair && !repairAndRestore))
             {
                 var installedPF = Utils.GetPFInstalledForCurrentVersion();
@@ -341,7 +342,7 @@ namespace Alvovio.Installation.ViewModel
                     }
                     else
                     {
-                        SummaryContent = SimWizardContext.Current.InstallManager.NSReconfigurationParameters.SelectedMode == NSSettingsConfigurationMode.kDBReconfigurationOnly ?
+                        SummaryContent = SimWizardContext.Current.InstallManager.NSReconfigurationParameters.SelectedMode == NSSettingsConfigurationMode.kDatabaseConfig ?
                             SummaryManager.PrepareContentForDBConfig(ref _summaryItems) : SummaryManager.PrepareContentForNSConfig(ref _summaryItems);
                     }
                     break;
@@ -384,7 +385,7 @@ namespace Alvovio.Installation.ViewModel
 
             OnPropertyChanged("HTMLSummaryContent");
             OnPropertyChanged("SummaryContent");
-            OnPropertyChanged("Html");
+            OnPropertyChanged("HTMLContent");
         }
 
         #endregion

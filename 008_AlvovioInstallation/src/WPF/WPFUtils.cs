@@ -73,7 +73,7 @@ namespace Alvovio.Installation.WPF
             // The parent is cast both ways with "as", so a value that is neither an IWin32Window
             // nor a Window reaches the prompt as two nulls. A missing signature gets a different
             // picture from other signature problems.
-            return ShowSkinnedDialog(view, parent: parentUI as IWin32Window, wpfParent: parentUI as Window,image: problem == XMLSignatureProblem.kNoSignature ? Resources.Task_42e : Resources.Task_42w);
+            return ShowSkinnedDialog(view, parent: parentUI as IWin32Window, wpfParent: parentUI as Window,image: problem == XMLSignatureProblem.kNoSignature ? Properties.Resources.Task_42e : Properties.Resources.Task_42w);
         }
 
 

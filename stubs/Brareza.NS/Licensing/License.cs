@@ -1,17 +1,29 @@
 // Stands in for Brareza.NS.Licensing.License, a licence installed for a product (a license
-// element of Products.xml, see ProductManager).
+// element of Products.xml, see ProductManager), or the grants of one licence GUID taken together
+// (see LicenseInstance for the licence element).
 using System;
 using System.Globalization;
+using System.Linq;
 using System.Xml;
 
 namespace Brareza.NS.Licensing
 {
-	public class License
+	public class License : ILicense
 	{
 		/// <summary>
 		/// The termination date of a licence that never ends.
 		/// </summary>
 		public static readonly DateTime NoTerminationDate = DateTime.MaxValue.Date;
+
+		/// <summary>
+		/// The AUP date of a licence without upgrade protection dates.
+		/// </summary>
+		public static readonly DateTime NoAupDate = DateTime.MaxValue.Date;
+
+		/// <summary>
+		/// The licence the platform grants itself for products that need none; it is never shown.
+		/// </summary>
+		public static readonly Guid unlimitedLicenseGuid = new Guid("0a2b9a1e-6a33-4b1e-9c4f-3f1d2e5c7b80");
 
 		internal License(XmlElement license)
 		{
@@ -23,6 +35,36 @@ namespace Brareza.NS.Licensing
 				: NoTerminationDate;
 			LicenseType = license.HasAttribute("type") ? (LicenseType)Enum.Parse(typeof(LicenseType), license.GetAttribute("type"), true) : LicenseType.Normal;
 			Trial = license.HasAttribute("trial") && XmlConvert.ToBoolean(license.GetAttribute("trial"));
+			AupDate = NoAupDate;
+			LicenseInstances = new ILicenseInstance[0];
+		}
+
+		/// <summary>
+		/// The licence made of the given grants: in force from the first issue date to the last
+		/// termination and AUP dates; its count is that of the grants issued and not ended.
+		/// </summary>
+		public License(Guid guid, LicenseInstance[] instances)
+		{
+			Guid = guid;
+			LicenseInstances = instances;
+			if (instances.Length == 0)
+			{
+				TerminationDate = NoTerminationDate;
+				AupDate = NoAupDate;
+				return;
+			}
+
+			LicenseInstance first = instances[0];
+			ProductName = first.ProductName;
+			LicenseType = first.LicenseType;
+			Status = first.Status;
+			AllowUpgrade = first.AllowUpgrade;
+			NotBefore = instances.Min(i => i.IssueDate);
+			TerminationDate = instances.Max(i => i.TerminationDate);
+			AupDate = instances.Any(i => i.HasAupDate) ? instances.Where(i => i.HasAupDate).Max(i => i.AupDate) : NoAupDate;
+			Count = instances
+				.Where(i => i.IssueDate <= DateTime.Now && (LicenseType == LicenseType.Aup || !LicenseInstance.Expired(i)))
+				.Sum(i => i.Count);
 		}
 
 		public Guid Guid { get; private set; }
@@ -39,5 +81,23 @@ namespace Brareza.NS.Licensing
 		public LicenseType LicenseType { get; private set; }
 
 		public bool Trial { get; private set; }
+
+		public LicenseStatus Status { get; private set; }
+
+		public bool AllowUpgrade { get; private set; }
+
+		public DateTime NotBefore { get; private set; }
+
+		public DateTime AupDate { get; private set; }
+
+		public ILicenseInstance[] LicenseInstances { get; private set; }
+
+		/// <summary>
+		/// True once the licence has ended (its AUP date for an AUP licence).
+		/// </summary>
+		public bool Expired
+		{
+			get { return LicenseInstance.GetDaysLeft(AupDate, TerminationDate, LicenseType) == TimeSpan.MinValue; }
+		}
 	}
 }

@@ -3,6 +3,8 @@ namespace Brareza.NS.Licensing
 {
 	public enum LicenseInstanceType
 	{
-		OnlineLicensingSlicSerialNumber
+		OnlineLicensingSlicSerialNumber,
+		SlicServer,
+		SlicSignedCert
 	}
 }

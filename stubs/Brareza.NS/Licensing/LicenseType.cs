@@ -5,6 +5,11 @@ namespace Brareza.NS.Licensing
 	{
 		Normal,
 		Trial,
-		ModifiableTrial
+		ModifiableTrial,
+		Aup,
+		OEM,
+		UpgradeOEM,
+		Standard,
+		DepPackage
 	}
 }

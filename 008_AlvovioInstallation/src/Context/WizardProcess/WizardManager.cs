@@ -473,7 +473,7 @@ namespace Alvovio.Installation.Context.WizardProcess
                 typeof(ShowProductSelectionView),   
                 typeof(ShowSummaryView), 
                 typeof(ShowBillboardView),        
-                typeof(PerformUninstall), 
+                typeof(WizardSteps.Process.PerformUninstall), 
                 typeof(ShowFinishedView) 
             });
 
@@ -494,7 +494,7 @@ namespace Alvovio.Installation.Context.WizardProcess
                 typeof(BeginDownloadFiles), 
                 typeof(ShowSummaryView),
                 typeof(ShowBillboardView),                                
-                typeof(PerformUninstall),
+                typeof(WizardSteps.Process.PerformUninstall),
                 typeof(PerformInstallAndConfig), 
                 typeof(ShowLicensingView),
                 typeof(ShowFinishedView)
@@ -504,7 +504,7 @@ namespace Alvovio.Installation.Context.WizardProcess
             {
                 typeof(PrepareCriticalUpdate),
                 typeof(ShowBillboardView),                                
-                typeof(PerformUninstall),
+                typeof(WizardSteps.Process.PerformUninstall),
                 typeof(ShowFinishedView)
             });
 
@@ -552,7 +552,7 @@ namespace Alvovio.Installation.Context.WizardProcess
                 typeof(ShowBillboardView),
                 typeof(PerformBuildMigrationPackage),
                 typeof(PerformRemoveLegacyPackageVirtualDirectories),
-                typeof(PerformUninstall),
+                typeof(WizardSteps.Process.PerformUninstall),
                 typeof(PerformInstallAndConfig),
                 typeof(ShowBackupSelectionView),
                 typeof(ShowLicensingView),

@@ -11,6 +11,12 @@ namespace Alvovio.Installation.UI.Controls
         /// Warning is 0 and is the default icon.
         /// </summary>
         Warning, 
-        Information
+        Information,
+        Error,
+        Info = Information,
+        Warning16 = Warning,
+        Error16 = Error,
+        Blocking = Error,
+        NonBlocking = Warning
     }
 }

@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using Alvovio.Installation.Annotations;
 using Alvovio.Installation.Helpers;
 using Alvovio.Installation.WPF;
+using TaskExtensions = Alvovio.Installation.Helpers.TaskExtensions;
 
 namespace Alvovio.Installation.ViewModel.Dialog {
     /// <summary>

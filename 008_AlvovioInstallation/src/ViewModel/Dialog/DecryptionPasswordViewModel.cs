@@ -10,6 +10,7 @@ using Alvovio.Installation.Helpers;
 using Alvovio.Installation.WPF;
 using Alvovio.Installation.WPF.Controls;
 using Alvovio.Installation.WPF.Controls.ValidationProviderControl;
+using TaskExtensions = Alvovio.Installation.Helpers.TaskExtensions;
 
 namespace Alvovio.Installation.ViewModel.Dialog {
     /// <summary>
@@ -31,10 +32,10 @@ namespace Alvovio.Installation.ViewModel.Dialog {
         public Visibility SkipAllVisible {
             // Skip All is offered only for Install. Otherwise the skip button reads Cancel but
             // still returns Ignore.
-            get { return Type == DecryptionPasswordDlgViewModelType.Install ? Visibility.Visible : Visibility.Collapsed; }
+            get { return Type == DecryptionPasswordDlgViewModelType.OkSkipSkipAll ? Visibility.Visible : Visibility.Collapsed; }
         }
         public string SkipText {
-            get { return Type == DecryptionPasswordDlgViewModelType.Install ? Alvovio.Installation.WPF.Dialog.DecryptionPassword.DecryptionPasswordDlgResources.winButtonSkip : Alvovio.Installation.WPF.Dialog.DecryptionPassword.DecryptionPasswordDlgResources.winButtonCancel; }
+            get { return Type == DecryptionPasswordDlgViewModelType.OkSkipSkipAll ? Alvovio.Installation.WPF.Dialog.DecryptionPassword.DecryptionPasswordDlgResources.winButtonSkip : Alvovio.Installation.WPF.Dialog.DecryptionPassword.DecryptionPasswordDlgResources.winButtonCancel; }
         }
         public object PasswordValidationProvider { get { return _passwordValidationProvider; } }
 

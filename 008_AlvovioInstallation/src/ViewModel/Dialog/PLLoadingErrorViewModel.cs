@@ -6,6 +6,7 @@ using Alvovio.Installation.Annotations;
 using Alvovio.Installation.Helpers;
 using Alvovio.Installation.WPF;
 using Alvovio.Installation.WPF.Dialog;
+using TaskExtensions = Alvovio.Installation.Helpers.TaskExtensions;
 
 namespace Alvovio.Installation.ViewModel.Dialog
 {

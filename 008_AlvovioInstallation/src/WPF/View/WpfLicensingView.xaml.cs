@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Alvovio.Installation.ViewModel;
 using Alvovio.Installation.Context;
-using Alvovio.Installation.WPF.View.LicensingView;
 
 namespace Alvovio.Installation.WPF.View
 {

@@ -101,7 +101,7 @@ internal class ShowDBSettingsView : WizardUIStep
                         }, null, BusyDialogType.WithCancelButton);
                     }
 
-                    bool reasonFound = (validationResult != DBSettingsManager.DBSettingsManagerErrors.kSuccess);
+                    bool reasonFound = (validationResult != DBSettingsManager.DBSettingsManagerErrors.kNoErrors);
 
                     // Success sets kSupressed and hides the page from now on; any failure sets
                     // kVisited so the user can correct the settings.

@@ -59,7 +59,7 @@ namespace Alvovio.Installation.WizardSteps.UIProcess
 				{
 					// Backup recovery gets its own finish text when the recovery content is a
 					// backup collection.
-					mode = (SimWizardContext.Current.InstallManager.RecoveryContent.IsBackupCollection ? FinishViewModelType.kBackupRecovery : FinishViewModelType.kRecovery);
+					mode = (SimWizardContext.Current.InstallManager.RecoveryContent.IsBackupCollection ? FinishViewModelType.kBackup : FinishViewModelType.kRestore);
 				}
 				else
 				{

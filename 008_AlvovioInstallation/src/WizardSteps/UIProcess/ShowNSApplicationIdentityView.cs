@@ -34,11 +34,11 @@ namespace Alvovio.Installation.WizardSteps.UIProcess
 
 		private NSSettingsViewModelType DetectPageMode()
 		{
-			// During database reconfiguration the page is skipped only for metabase-only mode;
+			// During database reconfiguration the page is skipped only for database-only mode;
 			// every other wizard mode shows it for install.
 			if (this.Manager.CurrentWizardMode == WizardMode.ReconfigureDatabase)
 			{
-				if (SimWizardContext.Current.InstallManager.NSReconfigurationParameters.SelectedMode != NSSettingsConfigurationMode.kMetabaseONLY)
+				if (SimWizardContext.Current.InstallManager.NSReconfigurationParameters.SelectedMode != NSSettingsConfigurationMode.kDatabaseConfig)
 				{
 					return NSSettingsViewModelType.Reconfigure;
 				}

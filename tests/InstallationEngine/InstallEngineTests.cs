@@ -1,0 +1,156 @@
+using System;
+using System.CodeDom.Compiler;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using Microsoft.CSharp;
+using Xunit;
+
+namespace Alvovio.Tests.InstallationEngine
+{
+    /// <summary>
+    /// The install engine against the Windows Installer stand-in (stubs/msi/bin/libmsi.so, built by
+    /// `make -C stubs/msi`), driven by a small program built against LorneNia.dll and run in a
+    /// sandbox of its own (Mono's file registry in MONO_REGISTRY_PATH).
+    /// </summary>
+    public class InstallEngineTests
+    {
+        private const string UninstallKey = @"Software\Microsoft\Windows\CurrentVersion\Uninstall\";
+        private const string PlatformCode = "{B1D626C9-13C6-4422-A16F-B0AE6F37D012}";
+
+        private static string SampleListing => Path.Combine(ProcessRun.RepoDir, "005_AlvovioInstallationXml", "SampleListing");
+
+        private static string InstallerBin =>
+            File.Exists(Path.Combine(ProcessRun.BinDir, "LorneNia.dll"))
+                ? ProcessRun.BinDir
+                : Path.Combine(ProcessRun.RepoDir, "008_AlvovioInstallation", "bin", "Debug", "net48");
+
+        /// <summary>Builds <paramref name="body"/> into Main of a program beside the installer's assemblies and the stand-in, and runs it.</summary>
+        private static ProcessRun RunProgram(string body, Action<ProcessRun> prepare = null)
+        {
+            var run = new ProcessRun();
+            foreach (var dll in Directory.GetFiles(InstallerBin, "*.dll"))
+                File.Copy(dll, Path.Combine(run.Dir, Path.GetFileName(dll)));
+            File.Copy(Path.Combine(ProcessRun.RepoDir, "stubs", "msi", "bin", "libmsi.so"), Path.Combine(run.Dir, "libmsi.so"));
+            prepare?.Invoke(run);
+            var source = @"
+using System; using System.IO; using System.Reflection; using Microsoft.Win32;
+using Alvovio.Installation; using Alvovio.Installation.InstallClasses;
+class Program
+{
+    static void Main()
+    {
+        string dir = Directory.GetCurrentDirectory();
+" + body + @"
+    }
+}";
+            var options = new CompilerParameters { GenerateExecutable = true, OutputAssembly = Path.Combine(run.Dir, "Probe.exe") };
+            options.ReferencedAssemblies.AddRange(new[] { "System.dll", "System.Core.dll", Path.Combine(run.Dir, "LorneNia.dll") });
+            var results = new CSharpCodeProvider().CompileAssemblyFromSource(options, source);
+            Assert.False(results.Errors.HasErrors, string.Join("\n", results.Errors.Cast<CompilerError>()));
+            run.Run(Path.Combine(run.Dir, "Probe.exe"), "");
+            Assert.True(run.ExitCode == 0, run.Output);
+            return run;
+        }
+
+        [Fact]
+        public void PackageIsInstalledRegisteredReadBackAndRemoved()
+        {
+            var package = Path.Combine(SampleListing, "AlvovioPlatform_8_1_0.msi");
+            var run = RunProgram(@"
+        new SimRegistry().InitializeSettings();
+        SimRegistry.SetSimSetting(SimSetting.PlatformInstallDir, dir + ""/platform/"");
+        var msi = new Msi { Package = @""" + package + @""", ProductCode = ""b1d626c9-13c6-4422-a16f-b0ae6f37d012"",
+            Arguments = ""RUNBYAIM=1 BRAREZA=\"""" + dir + ""/platform/\"""", MsiLogFilePath = dir + ""/install.log"" };
+        double percent = 0;
+        msi.MsiProgressEvent += (s, e) => percent = e.PercentComplete;
+        Console.WriteLine(""install="" + msi.InstallPackage() + ""|"" + percent);
+        var product = new Guid(""" + PlatformCode + @""");
+        Console.WriteLine(""config="" + MsiProps.ReadProperty(product, ""ProductConfigFile"") + ""|"" + MsiProps.ReadConfigDir(product)
+            + ""|"" + string.Join("","", MsiProps.ReadConfigurationTable(msi.Package, ""ConfigFile"")) + ""|"" + MsiProps.ReadProperty(msi.Package, ""PackageCode""));
+        string related;
+        MsiProps.EnumRelatedProducts(new Guid(""ff86fb5d-3b82-441a-9594-bd8cee00cdc3""), 0, out related);
+        Console.WriteLine(""related="" + related + ""|"" + File.Exists(dir + ""/platform/Notification Server/bin/Alvovio.Platform.dll""));
+        Console.WriteLine(""uninstall="" + msi.UninstallPackage() + ""|"" + msi.UninstallPackage() + ""|"" + Directory.Exists(dir + ""/platform""));");
+
+            Assert.Contains("install=True|100", run.Output);
+            Assert.Contains("config=ConfigurationTable|" + run.Dir + @"/platform/Notification Server\Config\|AlvovioPlatform.config|{0A91419D-F815-4B99-9C0C-A5F655467B4B}", run.Output);
+            Assert.Contains("related=" + PlatformCode + "|True", run.Output);
+            Assert.Contains("uninstall=True|False|False", run.Output);
+            Assert.Contains("Installation completed with status success", File.ReadAllText(Path.Combine(run.Dir, "install.log")));
+            Assert.False(run.RegistryKeyExists(UninstallKey + PlatformCode));
+        }
+
+        [Fact]
+        public void MissingPackageFailsWithTheInstallersError()
+        {
+            var run = RunProgram(@"
+        try { new Msi { Package = dir + ""/missing.msi"" }.InstallPackage(); }
+        catch (MsiErrorException e) { Console.WriteLine(""error="" + e.ErrorCode + ""|"" + e.Error); }");
+
+            Assert.Contains("error=1619|InstallPackageOpenFailed", run.Output);
+        }
+
+        [Fact]
+        public void DownloadedPackagesAreValidatedByTheirListedHash()
+        {
+            var listed = XDocument.Load(Path.Combine(SampleListing, "alvovio_sample.pl.xml")).Root.Elements("package")
+                .First(p => (string)p.Attribute("fileName") == "AlvovioPlatform_8_1_0.msi");
+            var run = RunProgram(@"
+        new SimRegistry().InitializeSettings();
+        Func<string, string, DownloadFileInfo> copy = (name, hash) =>
+        {
+            File.Copy(@""" + Path.Combine(SampleListing, "AlvovioPlatform_8_1_0.msi") + @""", Path.Combine(dir, name));
+            return new DownloadFileInfo { Destination = new Uri(Path.Combine(dir, name)), FileSize = 1, Hash = hash };
+        };
+        var files = new[] { copy(""listed.msi"", """ + (string)listed.Attribute("fileHash") + @"""), copy(""other.msi"", ""0000""), copy(""nohash.msi"", """") };
+        var type = typeof(Msi).Assembly.GetType(""Alvovio.Installation.InstallClasses.FileValidator"");
+        var validator = Activator.CreateInstance(type);
+        type.GetProperty(""Files"").SetValue(validator, files);
+        Console.WriteLine(""first="" + type.GetMethod(""ValidateFiles"").Invoke(validator, null) + ""|"" + files[0].Validated + files[1].Validated + files[2].Validated);
+        // an empty listed hash passes only where the registry says so
+        Registry.LocalMachine.CreateSubKey(@""SOFTWARE\Brareza\AIM"").SetValue(""SkipValidationOnEmptyHash"", 1);
+        Console.WriteLine(""second="" + type.GetMethod(""ValidateFiles"").Invoke(validator, null) + ""|"" + files[1].Validated + files[2].Validated + ""|"" + files[1].ValidationFailureCount);");
+
+            Assert.Contains("first=False|TrueFalseFalse", run.Output);
+            Assert.Contains("second=False|FalseTrue|2", run.Output);
+        }
+
+        [Fact]
+        public void RemoversDeleteTheirTrashAndKeysAndLeaveWhatTheirFlagsExclude()
+        {
+            var run = RunProgram(@"
+        Environment.SetEnvironmentVariable(""PROGRAMDATA"", dir + ""/data"");
+        Registry.LocalMachine.CreateSubKey(@""SOFTWARE\Brareza\eXpress\Notification Server"").SetValue(""InstallPath"", dir + ""/ns"");
+        Registry.LocalMachine.CreateSubKey(@""SOFTWARE\Brareza\Deployment"").SetValue(""InstallPath"", dir + ""/ds"");
+        foreach (var key in new[] { ""NS Agent Site"", ""Group Communications"", ""BDC"", ""Keep"" })
+            Registry.LocalMachine.CreateSubKey(@""SOFTWARE\Brareza\"" + key).SetValue(""x"", ""1"");
+        foreach (var file in new[] { ""ns/bin/drivers.manifest.txt"", ""ns/bin/keep.dll"", ""ns/web/AIM_Temp_Web.config"",
+                                     ""data/Alvovio/SMP/KMS/a.kms"", ""data/Alvovio/SMP/KMS/a.txt"", ""data/Alvovio/SMP/dal/brareza1/brareza.dll"",
+                                     ""data/Alvovio/SMP/dal/other/brareza.dll"", ""ds/Agent/Bin/agent.dll"" })
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(dir, file)));
+            File.WriteAllText(Path.Combine(dir, file), ""x"");
+        }
+        foreach (var name in new[] { ""CoreProductRemover"", ""DSProductRemover"" })
+        {
+            var type = typeof(Msi).Assembly.GetType(""Alvovio.Installation.InstallClasses.ErrorHandling."" + name);
+            var remover = Activator.CreateInstance(type);
+            type.GetMethod(""InitializeRemoveOperation"").Invoke(remover, null);
+            type.GetMethod(""FinalizeRemoveOperation"").Invoke(remover, null);
+        }");
+
+            string[] left = Directory.GetFiles(run.Dir, "*", SearchOption.AllDirectories).Select(f => f.Substring(run.Dir.Length + 1)).ToArray();
+            Assert.Contains("ns/bin/keep.dll", left);
+            Assert.Contains("data/Alvovio/SMP/KMS/a.txt", left);
+            Assert.Contains("data/Alvovio/SMP/dal/other/brareza.dll", left);
+            Assert.DoesNotContain(left, f => f.EndsWith(".kms") || f.Contains("brareza1") || f.Contains("drivers.manifest") || f.StartsWith("ds/"));
+            // the core remover cleans empty folders, the deployment remover does not
+            Assert.False(Directory.Exists(Path.Combine(run.Dir, "ns", "web")));
+            Assert.True(Directory.Exists(Path.Combine(run.Dir, "ds", "Agent", "Bin")));
+            foreach (var key in new[] { "NS Agent Site", "Group Communications", "BDC" })
+                Assert.False(run.RegistryKeyExists(@"SOFTWARE\Brareza\" + key), key);
+            Assert.True(run.RegistryKeyExists(@"SOFTWARE\Brareza\Keep"));
+        }
+    }
+}
