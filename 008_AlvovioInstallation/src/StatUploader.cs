@@ -14,6 +14,7 @@ using System.Net.Security;
 using Alvovio.Installation.Win32Registry;
 using Alvovio.Installation.Helpers;
 using Alvovio.Telemetry.Interfaces;
+using Alvovio.Telemetry.Helpers;
 
 namespace Alvovio.Installation
 {

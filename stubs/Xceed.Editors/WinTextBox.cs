@@ -6,7 +6,7 @@ using System.Windows.Forms;
 
 namespace Xceed.Editors
 {
-	public class WinTextBox : UserControl
+	public class WinTextBox : UserControl, ISupportInitialize
 	{
 		private readonly TextBoxArea _area;
 		private WinButton _button;
@@ -69,6 +69,14 @@ namespace Xceed.Editors
 		{
 			get { return _area.Text; }
 			set { _area.Text = value; }
+		}
+
+		public void BeginInit()
+		{
+		}
+
+		public void EndInit()
+		{
 		}
 
 		private void DropDownButton_Click(object sender, EventArgs e)

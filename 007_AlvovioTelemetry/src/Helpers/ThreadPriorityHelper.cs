@@ -8,7 +8,7 @@ namespace Alvovio.Telemetry.Helpers
 	/// priority on Dispose. Dispose must run on the same thread, since it sets
 	/// Thread.CurrentThread.
 	/// </summary>
-	class ThreadPriorityHelper : IDisposable
+	public class ThreadPriorityHelper : IDisposable
 	{
 		private ThreadPriority _InitialPriority;
 		

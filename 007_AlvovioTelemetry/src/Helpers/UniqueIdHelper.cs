@@ -6,7 +6,7 @@ namespace Alvovio.Telemetry.Helpers
     /// <summary>
     /// Provides access to product-specific indentificators
     /// </summary>
-    static class UniqueIdHelper
+    public static class UniqueIdHelper
     {
         internal const string REGISTRY_PATH = @"SOFTWARE\Brareza\Telemetry\IDs";
 

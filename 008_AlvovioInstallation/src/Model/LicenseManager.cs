@@ -26,6 +26,7 @@ namespace Alvovio.Installation.Model
   using Alvovio.Installation.NSConfiguration;
   using Alvovio.Installation.WPF;
   using Alvovio.Installation.Xml;
+  using Alvovio.Telemetry.Helpers;
 
   public sealed class LicenseManager
   {
