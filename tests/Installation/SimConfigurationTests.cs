@@ -1,6 +1,3 @@
-// Issue 6 tests that wait for SimApplicationContext (issue 7): SimConfiguration.cs does not compile
-// before it. Goes to tests/Installation/SimConfigurationTests.cs once src/Automation/SimConfiguration.cs
-// and SimConfigurationValidator.cs are in 008's build and tests/Tests.csproj references 008's project.
 using System.IO;
 using System.Security;
 using Alvovio.Installation.Automation;
