@@ -26,7 +26,7 @@ namespace Alvovio.Installation.Model
   using Alvovio.Installation.NSConfiguration;
   using Alvovio.Installation.WPF;
   using Alvovio.Installation.Xml;
-  using Alvovio.Telemetry.Helpers;
+  using UniqueIdHelper = Alvovio.Telemetry.Helpers.UniqueIdHelper;
 
   public sealed class LicenseManager
   {

@@ -95,15 +95,11 @@ namespace Alvovio.Installation.UI
 		public void InitializeView()
 		{
 			ProductListingManager plm = SimApplicationContext.Current.ProductListingManager;
-			List<IListViewItem> items = new List<IListViewItem>();
-			foreach (Product product in plm.GetProducts(false).Where(p => Listed(plm, p)))
-			{
-				items.Add(CreateItem(product));
-			}
+			List<Product> products = plm.GetProducts(false).Where(p => Listed(plm, p)).ToList();
 			_productsListView.ClearItems();
-			_productsListView.ItemsAddRange(items);
+			_productsListView.ItemsAddRange(products.Select(p => (IListViewItem)CreateItem(p)).ToList());
 			_productsListView.Refresh();
-			LogActivity.ReportVerbose(string.Format("Installed products view lists {0} products", items.Count));
+			LogActivity.ReportInfo(string.Format("Installed products view lists: {0}", string.Join(", ", products.Select(p => p.NameAndVersion))));
 		}
 
 		public void ToggleDisplayPartialInstalls()
@@ -135,6 +131,7 @@ namespace Alvovio.Installation.UI
 		{
 			ExpandableListViewItem item = new ExpandableListViewItem();
 			item.ResizeForNoImage = true;
+			item.ResizeForNoCheckBox = true;
 			item.ShowCheckBox = false;
 			item.ItemColumn1Width = 300;
 			item.ItemColumn2Width = 100;

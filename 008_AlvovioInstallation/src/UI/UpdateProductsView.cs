@@ -199,7 +199,7 @@ namespace Alvovio.Installation.UI
                 // The delete-offline-docs checkbox is hidden when no release is selected, when the
                 // selected release's platform is below 8.5.4400, or when no installed product in
                 // Install state is a UnifiedHelpSystem.
-                if (selectedGUID == Guid.Empty || SimApplicationContext.Current.ProductListingManager.GetPlatfromVersion(SimApplicationContext.Current.ProductListingManager.GetProductsforUpgrade(selectedGUID)) < new Version(8, 5, 4400)
+                if (selectedGUID == Guid.Empty || Utils.GetPlatfromVersion(SimApplicationContext.Current.ProductListingManager.GetProductsforUpgrade(selectedGUID)) < new Version(8, 5, 4400)
                     || SimApplicationContext.Current.ProductListingManager.GetInstalledProducts().Where(p => p.Value.InstallState == InstallState.Install).All(product => !product.Value.ProductType.Equals(Constants.ProductType.UnifiedHelpSystem))) // Delete offline doc is supported from 8.5.4400
                 {
                     winCheckBoxDeleteOfflineDocs.Visible = false;
@@ -920,7 +920,7 @@ namespace Alvovio.Installation.UI
             // and checked uninstalls.
             if (winCheckBoxDeleteOfflineDocs.Visible)
             {
-                var latestSelectedInstallVersion = SimApplicationContext.Current.ProductListingManager.GetPlatfromVersion(SimWizardContext.Current.InstallManager.ComponentsToInstall, false);
+                var latestSelectedInstallVersion = Utils.GetPlatfromVersion(SimWizardContext.Current.InstallManager.ComponentsToInstall, false);
                 if (!winCheckBoxDeleteOfflineDocs.Checked)
                 {
                     if (latestSelectedInstallVersion > uHS863Version)

@@ -197,7 +197,7 @@ namespace Alvovio.Installation.Context.WizardProcess
 			}
 			catch (Exception ex)
 			{
-				UtilsOps.CreateCrashDump();  
+				InstallClasses.Utils.UtilsOps.CreateCrashDump();  
 				Output.ReportError("Exception during creation of WizardContext:" + ex);
 				// The exception is rethrown after the dump. In that case _current may already
 				// point at a partly initialised instance that was never added to ChildContexts.
@@ -684,7 +684,7 @@ namespace Alvovio.Installation.Context.WizardProcess
             
 				// Product selection from the file is applied in any non-Normal interactivity mode.
 				// In Normal mode it applies only to the first wizard launched in this process.
-				if (SimApplicationContext.Current.InteractivityMode != ContextInteractivityMode.Normal ||
+				if (SimApplicationContext.Current.InteractivityMode != InteractivityMode.Normal ||
 					 ((int)SimApplicationContext.Current.Properties["wizard_launch_count"]) <= 1)
 				{
                			

@@ -25,6 +25,7 @@ namespace Alvovio.Installation.UI.Controls
 		{
 			_panel = new Panel { Dock = DockStyle.Fill, AutoScroll = true, BackColor = SystemColors.Window };
 			_header = new TableLayoutPanel { Dock = DockStyle.Top, Height = 22, RowCount = 1, ColumnCount = 0 };
+			_panel.ClientSizeChanged += (s, e) => LayoutItems();
 			Controls.Add(_panel);
 			Controls.Add(_header);
 			CurrentSortBy = string.Empty;
@@ -84,6 +85,7 @@ namespace Alvovio.Installation.UI.Controls
 			}
 			Sort();
 			PanelResumeLayout(true);
+			LayoutItems();
 		}
 
 		public void ClearItems()
@@ -160,6 +162,22 @@ namespace Alvovio.Installation.UI.Controls
 				Control control = item as Control;
 				if (control != null && control.Parent == _panel)
 					_panel.ScrollControlIntoView(control);
+			}
+		}
+
+		/// <summary>
+		/// Lays the expandable items out for the list's width: the selected one expanded, the others
+		/// collapsed to their name row.
+		/// </summary>
+		private void LayoutItems()
+		{
+			foreach (ExpandableListViewItem item in _items.OfType<ExpandableListViewItem>())
+			{
+				item.LayoutControls();
+				if (item == _selected)
+					item.Activate();
+				else
+					item.Deactivate();
 			}
 		}
 

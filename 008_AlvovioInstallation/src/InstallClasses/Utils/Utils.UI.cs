@@ -1,11 +1,8 @@
 using System;
-using System.Data.SqlClient;
 using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
 using Microsoft.Win32;
-using Alvovio.Installation.Context;
-using Alvovio.Installation.Context.WizardProcess;
 using Alvovio.Installation.Logging;
 using Alvovio.Installation.Xml;
 
@@ -13,12 +10,12 @@ namespace Alvovio.Installation.InstallClasses.Utils
 {
     /// <summary>
     /// The members of Utils that the main window and the wizard's WinForms pages use: OS and user
-    /// checks, help links, and the checks of the SQL Server the platform's database is on.
+    /// checks, help links, product and port checks (the SQL Server checks are in Utils.SqlChecks.cs).
     /// </summary>
     public static partial class Utils
     {
-        private const string AimKey = @"SOFTWARE\Brareza\Aim";
-        private const string NsKey = @"SOFTWARE\Brareza\eXpress\Notification Server";
+        private const string UIAimKey = @"SOFTWARE\Brareza\Aim";
+        private const string UINsKey = @"SOFTWARE\Brareza\eXpress\Notification Server";
         private const string SimHelpUrl = "https://help.example/docs/SIM";
 
         /// <summary>
@@ -35,7 +32,7 @@ namespace Alvovio.Installation.InstallClasses.Utils
         public static bool AllowInstallOnUnsupportedOS()
         {
             int allow;
-            return GetRegistryValue(RegistryHive.LocalMachine, AimKey, "AllowInstallOnUnsupportedOS", RegistryValueKind.DWord, out allow) && allow != 0;
+            return GetRegistryValue(RegistryHive.LocalMachine, UIAimKey, "AllowInstallOnUnsupportedOS", RegistryValueKind.DWord, out allow) && allow != 0;
         }
 
         /// <summary>
@@ -45,7 +42,7 @@ namespace Alvovio.Installation.InstallClasses.Utils
         public static bool IsSMPIdentityUser()
         {
             string identity;
-            if (!GetRegistryValue(RegistryHive.LocalMachine, NsKey, "AppIdentity", RegistryValueKind.String, out identity) || string.IsNullOrEmpty(identity))
+            if (!GetRegistryValue(RegistryHive.LocalMachine, UINsKey, "AppIdentity", RegistryValueKind.String, out identity) || string.IsNullOrEmpty(identity))
                 return true;
             string domain = string.Empty, user = identity;
             ParseUserName(identity, ref domain, ref user);
@@ -110,59 +107,6 @@ namespace Alvovio.Installation.InstallClasses.Utils
             catch (SocketException)
             {
                 return false;
-            }
-        }
-
-        /// <summary>
-        /// The platform's SQL Server is no Express edition (EngineEdition 4); true while the platform
-        /// has no database yet.
-        /// </summary>
-        public static bool IsSQLVersionValid()
-        {
-            object edition = QueryPlatformDatabase("SELECT SERVERPROPERTY('EngineEdition')");
-            return edition == null || Convert.ToInt32(edition) != 4;
-        }
-
-        /// <summary>
-        /// The platform's SQL Server is 2012 (11) or later; true while the platform has no database yet.
-        /// </summary>
-        public static bool CheckSuportedSQLForUpgrade()
-        {
-            object version = QueryPlatformDatabase("SELECT CAST(SERVERPROPERTY('ProductVersion') AS nvarchar(128))");
-            return version == null || new Version(Convert.ToString(version)).Major >= 11;
-        }
-
-        /// <summary>
-        /// The platform's database has compatibility level 110 (SQL Server 2012) or later; true while the
-        /// platform has no database yet.
-        /// </summary>
-        public static bool CheckSQLCompatibilityLevel()
-        {
-            object level = QueryPlatformDatabase("SELECT compatibility_level FROM sys.databases WHERE name = DB_NAME()");
-            return level == null || Convert.ToInt32(level) >= 110;
-        }
-
-        /// <summary>
-        /// Runs the query on the platform's database (configuration parameters of the wizard); null when
-        /// the platform is not installed or its database is not named.
-        /// </summary>
-        private static object QueryPlatformDatabase(string query)
-        {
-            SimWizardContext wizard = SimWizardContext.Current;
-            if (!SimApplicationContext.Current.ProductListingManager.PlatformInstalled || wizard == null
-                || string.IsNullOrEmpty(wizard.InstallManager.ConfigParams.SqlServerName))
-                return null;
-            SqlConnectionStringBuilder builder = new SqlConnectionStringBuilder
-            {
-                DataSource = wizard.InstallManager.ConfigParams.SqlServerName,
-                InitialCatalog = wizard.InstallManager.ConfigParams.DatabaseName,
-                IntegratedSecurity = true
-            };
-            using (SqlConnection connection = new SqlConnection(builder.ConnectionString))
-            using (SqlCommand command = new SqlCommand(query, connection))
-            {
-                connection.Open();
-                return command.ExecuteScalar();
             }
         }
     }
