@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Alvovio.Installation.Context;
 using Alvovio.Installation.Logging;
-using Alvovio.Installation.Resources;
 using Alvovio.Installation.Xml;
 using System.Text;
 

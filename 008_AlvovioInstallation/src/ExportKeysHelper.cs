@@ -6,10 +6,7 @@ using System.Security;
 using Alvovio.Installation.Context;
 using Alvovio.Installation.InstallClasses.Utils;
 using Alvovio.Installation.Logging;
-using Alvovio.Installation.Options;
 using Alvovio.Installation.PlatformInterface;
-using Alvovio.Installation.PlatformInterface.Configuration;
-using Alvovio.Installation.Settings;
 using Alvovio.Installation.Xml;
 
 #endregion

@@ -8,7 +8,6 @@ using Alvovio.Installation.InstallClasses;
 using Alvovio.Installation.Logging;
 using Alvovio.Installation.Automation;
 using Alvovio.Installation.Context;
-using Alvovio.Installation.Setup;
 
 namespace Alvovio.Installation
 {
@@ -47,7 +46,7 @@ namespace Alvovio.Installation
                     catch (Exception e)
                     {
                         LogActivity.ReportException("Cannot run the Migration Wizard; upgrade cannot continue.", e);
-                        Utils.Utils.ShowErrorDialog(String.Format(CultureInfo.CurrentCulture, UIStrings.Exception_Running_Upgrade_Wizard, e.Message), e.ToString(), null);
+                        InstallClasses.Utils.Utils.ShowErrorDialog(String.Format(CultureInfo.CurrentCulture, UIStrings.Exception_Running_Upgrade_Wizard, e.Message), e.ToString(), null);
                         // Rethrows with the original stack trace after logging and showing the
                         // dialog, so the caller gets the exception rather than a null return.
                         throw;
@@ -76,7 +75,7 @@ namespace Alvovio.Installation
             ProductsCollection noUpgradeProductsList = new ProductsCollection(ProductsTree.ReturnMode.Normal);
             foreach (Alvovio.Installation.Xml.Product p in componentsList)
             {
-                if (p.ProductType != ProductType.UpgradeProduct)
+                if (p.ProductType != Xml.ProductType.UpgradeProduct)
                     noUpgradeProductsList.Add(p);
             }
             // Must run before Clear below, because noUpgradeProductsList holds the same Product

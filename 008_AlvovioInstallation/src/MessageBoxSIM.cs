@@ -89,8 +89,8 @@ namespace Alvovio.Installation
         private MessageBoxDefaultButton _defaultButton;
 
         /// <summary>
-        /// Returns null if the native call fails or throws. Callers then measure with whatever font
-        /// TextRenderer falls back to for null.
+        /// Returns null if the native call fails or throws (no user32, e.g. under Mono). Callers then
+        /// measure with the system's message box font.
         /// </summary>
         private static Font GetMessageBoxFont()
         {
@@ -128,7 +128,7 @@ namespace Alvovio.Installation
                 // The proposed size together with WordBreak makes long text wrap to the width
                 // limit, so overflow mostly shows up as extra height. The font is fetched again on
                 // every pass.
-                Size size2 = TextRenderer.MeasureText(text, MessageBoxSIM.GetMessageBoxFont(), size1, TextFormatFlags.WordBreak);
+                Size size2 = TextRenderer.MeasureText(text, MessageBoxSIM.GetMessageBoxFont() ?? SystemFonts.MessageBoxFont, size1, TextFormatFlags.WordBreak);
                 if (size2.Width > size1.Width || size2.Height > size1.Height)
                     text = text.Substring(0, text.Length * 3 / 4);
                 else

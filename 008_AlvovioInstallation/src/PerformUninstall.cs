@@ -663,7 +663,8 @@ namespace Alvovio.Installation
 
                 // Here an update is queued for repair per executed package, so the same product
                 // can be added more than once.
-                if (this.currentlyUninstallingProduct.IsUpdate)
+                // A rollback (UninstallPackages) removes packages without a current product.
+                if (this.currentlyUninstallingProduct?.IsUpdate == true)
                 {
                     this._candidatesForRepair.Add(this.currentlyUninstallingProduct);
                 }

@@ -8,7 +8,7 @@ using Xunit;
 namespace Alvovio.Tests.Installation
 {
     /// <summary>
-    /// The installer's registry settings and log, driven by a small program built against LorneNia.dll
+    /// The installer's registry settings and log, driven by a small program built against LorneNia.exe
     /// and run in a sandbox of its own (Mono's file registry in MONO_REGISTRY_PATH, TEMP).
     /// </summary>
     public class InstallerSettingsTests
@@ -17,7 +17,7 @@ namespace Alvovio.Tests.Installation
         {
             get
             {
-                if (File.Exists(Path.Combine(ProcessRun.BinDir, "LorneNia.dll")))
+                if (File.Exists(Path.Combine(ProcessRun.BinDir, "LorneNia.exe")))
                     return ProcessRun.BinDir;
                 return Path.Combine(ProcessRun.RepoDir, "008_AlvovioInstallation", "bin", "Debug", "net48");
             }
@@ -27,7 +27,7 @@ namespace Alvovio.Tests.Installation
         private static ProcessRun RunProgram(string body)
         {
             var run = new ProcessRun();
-            foreach (var dll in Directory.GetFiles(InstallerBin, "*.dll"))
+            foreach (var dll in Directory.GetFiles(InstallerBin, "*.dll").Append(Path.Combine(InstallerBin, "LorneNia.exe")))
                 File.Copy(dll, Path.Combine(run.Dir, Path.GetFileName(dll)));
             var source = @"
 using System; using System.Collections; using System.IO; using System.Linq; using System.Security;
@@ -42,7 +42,7 @@ class Program
     }
 }";
             var options = new CompilerParameters { GenerateExecutable = true, OutputAssembly = Path.Combine(run.Dir, "Probe.exe") };
-            options.ReferencedAssemblies.AddRange(new[] { "System.dll", "System.Core.dll", Path.Combine(run.Dir, "LorneNia.dll"), Path.Combine(run.Dir, "Brareza.Common.dll") });
+            options.ReferencedAssemblies.AddRange(new[] { "System.dll", "System.Core.dll", Path.Combine(run.Dir, "LorneNia.exe"), Path.Combine(run.Dir, "Brareza.Common.dll") });
             var results = new CSharpCodeProvider().CompileAssemblyFromSource(options, source);
             Assert.False(results.Errors.HasErrors, string.Join("\n", results.Errors.Cast<CompilerError>()));
             run.Run(Path.Combine(run.Dir, "Probe.exe"), "");

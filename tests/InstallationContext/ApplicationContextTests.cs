@@ -14,12 +14,12 @@ namespace Alvovio.Tests.InstallationContext
 {
     /// <summary>
     /// The installer's application context, product listings and statistics, driven by a small program
-    /// built against LorneNia.dll and run in a sandbox of its own (Mono's file registry, TEMP).
+    /// built against LorneNia.exe and run in a sandbox of its own (Mono's file registry, TEMP).
     /// </summary>
     public class ApplicationContextTests
     {
         private static string InstallerBin =>
-            File.Exists(Path.Combine(ProcessRun.BinDir, "LorneNia.dll")) ? ProcessRun.BinDir
+            File.Exists(Path.Combine(ProcessRun.BinDir, "LorneNia.exe")) ? ProcessRun.BinDir
                 : Path.Combine(ProcessRun.RepoDir, "008_AlvovioInstallation", "bin", "Debug", "net48");
 
         private static string SampleListing =>
@@ -28,7 +28,7 @@ namespace Alvovio.Tests.InstallationContext
         /// <summary>Sets up the installer's registry in the sandbox, then runs <paramref name="body"/> as Main of a probe program.</summary>
         private static ProcessRun RunProgram(ProcessRun run, string listingSource, string body, bool ignoreSignature = true)
         {
-            foreach (var dll in Directory.GetFiles(InstallerBin, "*.dll"))
+            foreach (var dll in Directory.GetFiles(InstallerBin, "*.dll").Append(Path.Combine(InstallerBin, "LorneNia.exe")))
                 File.Copy(dll, Path.Combine(run.Dir, Path.GetFileName(dll)), true);
             // the WPF stand-in the installer's prompts need under Mono
             var wpf = new CSharpCodeProvider().CompileAssemblyFromFile(new CompilerParameters { OutputAssembly = Path.Combine(run.Dir, "PresentationFramework.dll") },
@@ -59,7 +59,7 @@ class Program
 }";
             var options = new CompilerParameters { GenerateExecutable = true, OutputAssembly = Path.Combine(run.Dir, "Probe.exe") };
             options.ReferencedAssemblies.AddRange(new[] { "System.dll", "System.Core.dll", "System.Xml.dll", "System.Windows.Forms.dll" });
-            options.ReferencedAssemblies.AddRange(new[] { "LorneNia.dll", "Alvovio.Installation.Xml.dll", "Alvovio.Telemetry.dll" }.Select(d => Path.Combine(run.Dir, d)).ToArray());
+            options.ReferencedAssemblies.AddRange(new[] { "LorneNia.exe", "Alvovio.Installation.Xml.dll", "Alvovio.Telemetry.dll" }.Select(d => Path.Combine(run.Dir, d)).ToArray());
             var results = new CSharpCodeProvider().CompileAssemblyFromSource(options, source);
             Assert.False(results.Errors.HasErrors, string.Join("\n", results.Errors.Cast<CompilerError>()));
             run.Run(Path.Combine(run.Dir, "Probe.exe"), "");

@@ -10,7 +10,7 @@ namespace Alvovio.Tests.InstallationEngine
 {
     /// <summary>
     /// The install engine against the Windows Installer stand-in (stubs/msi/bin/libmsi.so, built by
-    /// `make -C stubs/msi`), driven by a small program built against LorneNia.dll and run in a
+    /// `make -C stubs/msi`), driven by a small program built against LorneNia.exe and run in a
     /// sandbox of its own (Mono's file registry in MONO_REGISTRY_PATH).
     /// </summary>
     public class InstallEngineTests
@@ -21,7 +21,7 @@ namespace Alvovio.Tests.InstallationEngine
         private static string SampleListing => Path.Combine(ProcessRun.RepoDir, "005_AlvovioInstallationXml", "SampleListing");
 
         private static string InstallerBin =>
-            File.Exists(Path.Combine(ProcessRun.BinDir, "LorneNia.dll"))
+            File.Exists(Path.Combine(ProcessRun.BinDir, "LorneNia.exe"))
                 ? ProcessRun.BinDir
                 : Path.Combine(ProcessRun.RepoDir, "008_AlvovioInstallation", "bin", "Debug", "net48");
 
@@ -29,13 +29,16 @@ namespace Alvovio.Tests.InstallationEngine
         private static ProcessRun RunProgram(string body, Action<ProcessRun> prepare = null)
         {
             var run = new ProcessRun();
-            foreach (var dll in Directory.GetFiles(InstallerBin, "*.dll"))
+            foreach (var dll in Directory.GetFiles(InstallerBin, "*.dll").Append(Path.Combine(InstallerBin, "LorneNia.exe")))
                 File.Copy(dll, Path.Combine(run.Dir, Path.GetFileName(dll)));
             File.Copy(Path.Combine(ProcessRun.RepoDir, "stubs", "msi", "bin", "libmsi.so"), Path.Combine(run.Dir, "libmsi.so"));
+            new CSharpCodeProvider().CompileAssemblyFromFile(new CompilerParameters { OutputAssembly = Path.Combine(run.Dir, "PresentationFramework.dll") },
+                Path.Combine(ProcessRun.RepoDir, "stubs", "PresentationFramework", "Window.cs"));
             prepare?.Invoke(run);
             var source = @"
 using System; using System.IO; using System.Reflection; using Microsoft.Win32;
-using Alvovio.Installation; using Alvovio.Installation.InstallClasses;
+using System.Linq; using Alvovio.Installation; using Alvovio.Installation.InstallClasses;
+using Alvovio.Installation.Context; using Alvovio.Installation.Context.WizardProcess;
 class Program
 {
     static void Main()
@@ -45,7 +48,7 @@ class Program
     }
 }";
             var options = new CompilerParameters { GenerateExecutable = true, OutputAssembly = Path.Combine(run.Dir, "Probe.exe") };
-            options.ReferencedAssemblies.AddRange(new[] { "System.dll", "System.Core.dll", Path.Combine(run.Dir, "LorneNia.dll") });
+            options.ReferencedAssemblies.AddRange(new[] { "System.dll", "System.Core.dll", "System.Xml.dll", Path.Combine(run.Dir, "LorneNia.exe"), Path.Combine(run.Dir, "Alvovio.Installation.Xml.dll") });
             var results = new CSharpCodeProvider().CompileAssemblyFromSource(options, source);
             Assert.False(results.Errors.HasErrors, string.Join("\n", results.Errors.Cast<CompilerError>()));
             run.Run(Path.Combine(run.Dir, "Probe.exe"), "");
@@ -152,5 +155,65 @@ class Program
                 Assert.False(run.RegistryKeyExists(@"SOFTWARE\Brareza\" + key), key);
             Assert.True(run.RegistryKeyExists(@"SOFTWARE\Brareza\Keep"));
         }
+
+        private const string ProbeContext = @"
+        SimRegistry.SetSimSetting(SimSetting.InstallDir, dir + ""/sim/"");
+        SimRegistry.SetSimSetting(SimSetting.DefaultPlSource, @""SAMPLE/alvovio_sample.pl.xml"");
+        new SimRegistry().InitializeSettings();
+        var pli = (ProductListingInfo)SimRegistry.SimProductListings.GetItem(""0"");
+        pli.IgnoreSignatureCheck = 1;
+        SimRegistry.SimProductListings.SetItem(""0"", pli);
+        SimRegistry.SetSimSetting(SimSetting.PackageRepositoryPath, @""SAMPLE/"");
+        SimRegistry.SetSimSetting(SimSetting.PlatformInstallDir, dir + ""/ns/"");
+        SimApplicationContext.Current.InteractivityMode = InteractivityMode.Unattended;
+        SimApplicationContext.Current.Initialize();
+        ((System.Collections.IDictionary)typeof(SimContext).GetProperty(""Properties"", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(SimApplicationContext.Current, null))
+            [""console_events""] = Activator.CreateInstance(typeof(SimApplicationContext).Assembly.GetType(""Alvovio.Installation.Automation.ConsoleEvents""), true);
+        var plm = SimApplicationContext.Current.ProductListingManager;";
+
+        [Fact]
+        public void SampleSolutionIsInstalledReadBackAndUninstalled()
+        {
+            var run = RunProgram(ProbeContext.Replace("SAMPLE", SampleListing) + @"
+        var products = new ProductsCollection();
+        products.Add(plm.GetProduct(new Guid(""a0c2faf7-ee6d-48d5-87e9-990f0b5f69c0"")));
+        products.Add(plm.GetProduct(new Guid(""8c019aee-df4a-4221-ad8e-e7bbbbacf12d"")));
+        var installer = new PerformInstall { InstallDir = dir + ""/ns/"", InstallFilesReady = true };
+        var configs = new System.Collections.Generic.List<string>();
+        installer.ModifyConfigurationEvent += (s, e) => configs.AddRange(e.Info.Select(i => Path.GetFileName(i.ProductConfigPath)));
+        installer.InstallErrorEvent += (s, e) => Console.WriteLine(""error="" + e.Message);
+        var installed = new System.Collections.Generic.List<Alvovio.Installation.Xml.Package>();
+        installer.InstallProducts(products, installed, new NsConfigureParameters());
+        plm.SetInstalledProducts(0);
+        Console.WriteLine(""installed="" + string.Join("","", plm.GetInstalledProducts().Values.Select(p => p.DefinitionName).OrderBy(n => n))
+            + ""|"" + installed.Count + ""|"" + installer.ConfigureNSRequired + ""|"" + string.Join("","", configs)
+            + ""|"" + File.Exists(dir + ""/ns/Asset Solution/bin/Alvovio.Asset.dll""));
+        SimWizardContext.CreateContext(Alvovio.Installation.Context.WizardProcess.WizardMode.Uninstall);
+        SimWizardContext.Current.UninstallManager.PerformUninstall(new System.Collections.Generic.Stack<Alvovio.Installation.Xml.Package>(installed));
+        plm.SetInstalledProducts(0);
+        Console.WriteLine(""left="" + plm.GetInstalledProducts().Count);");
+
+            Assert.Contains("installed=AlvovioAssetSolution,AlvovioPlatform|2|True|AlvovioPlatform.config,AlvovioAssetSolution.config|True", run.Output);
+            Assert.Contains("left=0", run.Output);
+            Assert.False(Directory.Exists(Path.Combine(run.Dir, "ns", "Asset Solution")));
+        }
+
+        [Fact]
+        public void PackageWithAnotherHashStopsTheDownload()
+        {
+            var run = RunProgram(ProbeContext.Replace("SAMPLE", SampleListing) + @"
+        var file = new DownloadFileInfo { Source = new Uri(Path.Combine(@""" + SampleListing + @""", ""AlvovioPlatform_8_1_0.msi"")),
+            Destination = new Uri(dir + ""/repo/AlvovioPlatform_8_1_0.msi""), FileSize = 973, Hash = ""0000"" };
+        Directory.CreateDirectory(dir + ""/repo"");
+        SimWizardContext.CreateContext(WizardMode.Install);
+        var manager = SimWizardContext.Current.DownloadManager;
+        bool failed = false;
+        manager.FileValidationFailureEvent += (s, e) => failed = true;
+        manager.DownloadAndValidateFiles(new[] { file });
+        Console.WriteLine(""download="" + manager.WaitForDownloadToComplete() + ""|"" + failed + ""|"" + file.Validated + ""|"" + File.Exists(dir + ""/repo/AlvovioPlatform_8_1_0.msi""));");
+
+            Assert.Contains("download=False|True|False|True", run.Output);
+        }
     }
 }
+

@@ -1,8 +1,3 @@
-// Waits for Model/LicenseManager.cs, Model/LicenseInstaller.cs and Managers/SimLicenseContext.cs to
-// come into the build (they need SimWizardContext and ServicesManager, which waits for it, and
-// Utils.PCAGuid and Utils.GetPlatfromVersion); then it moves to tests/InstallationLicensing/.
-// It assumes SIMServices.ShowMessageBox answers through SimApplicationContext.PromptUser, which a
-// silent context answers with the default.
 using Xunit;
 
 namespace Alvovio.Tests.InstallationLicensing
@@ -15,9 +10,11 @@ namespace Alvovio.Tests.InstallationLicensing
             var run = RunProgram(@"
         var asset = Asset();
         var contextType = typeof(LicenseManager).Assembly.GetType(""Alvovio.Installation.Managers.SimLicenseContext"");
-        var context = (Alvovio.Installation.Context.ISimContext)Activator.CreateInstance(contextType, new System.Collections.Generic.List<Alvovio.Installation.Xml.Product> { asset }, Guid.Empty);
+        var context = (Alvovio.Installation.Managers.ISimContext)Activator.CreateInstance(contextType, new System.Collections.Generic.List<Alvovio.Installation.Xml.Product> { asset }, Guid.Empty);
         LicenseManager.Instance.SetContext(context, false);
         Alvovio.Installation.Context.SimApplicationContext.Current.InteractivityMode = Alvovio.Installation.Context.InteractivityMode.Silent;
+        // the user answers OK to the licence summary (a silent context would answer its default, Cancel)
+        Alvovio.Installation.Context.SimApplicationContext.Current.UserPromptResultEvent += (s, e) => e.Result = System.Windows.Forms.DialogResult.OK;
         foreach (var aup in new[] { -1, 365 })
         {
             string file = Path.GetFullPath(""aup"" + aup + "".slf"");

@@ -9,14 +9,14 @@ namespace Alvovio.Tests.InstallationLicensing
 {
     /// <summary>
     /// The installer's licensing model over licence files read by the NS platform stand-in, driven by
-    /// a small program built against LorneNia.dll and run in a sandbox of its own.
+    /// a small program built against LorneNia.exe and run in a sandbox of its own.
     /// </summary>
     public partial class LicensingTests
     {
         private const string AssetLicence = "a1cd8e08-18e1-4b50-bb7d-45a602c65f27";
 
         private static string InstallerBin =>
-            File.Exists(Path.Combine(ProcessRun.BinDir, "LorneNia.dll"))
+            File.Exists(Path.Combine(ProcessRun.BinDir, "LorneNia.exe"))
                 ? ProcessRun.BinDir
                 : Path.Combine(ProcessRun.RepoDir, "008_AlvovioInstallation", "bin", "Debug", "net48");
 
@@ -27,6 +27,8 @@ namespace Alvovio.Tests.InstallationLicensing
             setUp?.Invoke(run);
             foreach (var file in Directory.GetFiles(InstallerBin).Where(f => f.EndsWith(".dll") || f.EndsWith(".exe")))
                 File.Copy(file, Path.Combine(run.Dir, Path.GetFileName(file)), true);
+            new CSharpCodeProvider().CompileAssemblyFromFile(new CompilerParameters { OutputAssembly = Path.Combine(run.Dir, "PresentationFramework.dll") },
+                Path.Combine(ProcessRun.RepoDir, "stubs", "PresentationFramework", "Window.cs"));
             var source = @"
 using System; using System.IO; using System.Linq; using System.Reflection; using System.Security; using System.Xml; using System.Xml.Linq;
 using Alvovio.Installation; using Alvovio.Installation.Model; using Brareza.NS.Licensing;
@@ -45,8 +47,8 @@ class Program
     }
 }";
             var options = new CompilerParameters { GenerateExecutable = true, OutputAssembly = Path.Combine(run.Dir, "Probe.exe") };
-            options.ReferencedAssemblies.AddRange(new[] { "System.dll", "System.Core.dll", "System.Xml.dll", "System.Xml.Linq.dll" }
-                .Concat(new[] { "LorneNia.dll", "Brareza.NS.dll", "Alvovio.Installation.Xml.dll" }.Select(d => Path.Combine(run.Dir, d))).ToArray());
+            options.ReferencedAssemblies.AddRange(new[] { "System.dll", "System.Core.dll", "System.Xml.dll", "System.Xml.Linq.dll", "System.Windows.Forms.dll" }
+                .Concat(new[] { "LorneNia.exe", "Brareza.NS.dll", "Alvovio.Installation.Xml.dll", "PresentationFramework.dll" }.Select(d => Path.Combine(run.Dir, d))).ToArray());
             var results = new CSharpCodeProvider().CompileAssemblyFromSource(options, source);
             Assert.False(results.Errors.HasErrors, string.Join("\n", results.Errors.Cast<CompilerError>()));
             run.Run(Path.Combine(run.Dir, "Probe.exe"), "");

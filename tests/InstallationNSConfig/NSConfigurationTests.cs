@@ -11,14 +11,14 @@ using Xunit;
 namespace Alvovio.Tests.InstallationNSConfig
 {
     /// <summary>
-    /// The NS configuration tasks run by a small program built against LorneNia.dll in a sandbox of its own, against
+    /// The NS configuration tasks run by a small program built against LorneNia.exe in a sandbox of its own, against
     /// the stand-ins: the NS configuration web services (stubs/NSConfigurationServer), the reflection proxy server
     /// (stubs/ReflectionProxyServer) and IIS (stubs/Microsoft.Web.Administration).
     /// </summary>
     public partial class NSConfigurationTests
     {
         private static string InstallerBin =>
-            File.Exists(Path.Combine(ProcessRun.BinDir, "LorneNia.dll")) ? ProcessRun.BinDir
+            File.Exists(Path.Combine(ProcessRun.BinDir, "LorneNia.exe")) ? ProcessRun.BinDir
                 : Path.Combine(ProcessRun.RepoDir, "008_AlvovioInstallation", "bin", "Debug", "net48");
 
         private static string StandIn(string project, string exe)
@@ -40,9 +40,11 @@ namespace Alvovio.Tests.InstallationNSConfig
         private static ProcessRun Sandbox()
         {
             var run = new ProcessRun();
-            foreach (var dll in Directory.GetFiles(InstallerBin, "*.dll"))
+            foreach (var dll in Directory.GetFiles(InstallerBin, "*.dll").Append(Path.Combine(InstallerBin, "LorneNia.exe")))
                 File.Copy(dll, Path.Combine(run.Dir, Path.GetFileName(dll)));
             File.Copy(StandIn("ReflectionProxyServer", "ReflectionProxy.exe"), Path.Combine(run.Dir, "ReflectionProxy.exe"));
+            new CSharpCodeProvider().CompileAssemblyFromFile(new CompilerParameters { OutputAssembly = Path.Combine(run.Dir, "PresentationFramework.dll") },
+                Path.Combine(ProcessRun.RepoDir, "stubs", "PresentationFramework", "Window.cs"));
             run.SetRegistryValue(@"SOFTWARE\Brareza\Aim", "ReflectionProxyAddress", "http://127.0.0.1:" + FreePort() + "/ReflectionProxy");
             File.WriteAllText(Path.Combine(run.Dir, "applicationHost.config"),
                 "<configuration><system.applicationHost><applicationPools>" +
@@ -64,6 +66,12 @@ class Program
     static object Make(string type, params object[] args) { return Activator.CreateInstance(Type.GetType(type + "", LorneNia""), System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, args, null); }
     static void Set(object target, string name, object value) { var p = target.GetType().GetProperty(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic); p.SetValue(target, value, null); }
     static object Call(object target, string name, params object[] args) { return target.GetType().GetMethod(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).Invoke(target, args); }
+    static void CreateWizardContext(WizardMode mode)
+    {
+        ((System.Collections.IDictionary)typeof(SimContext).GetProperty(""Properties"", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(SimApplicationContext.Current, null))
+            [""console_events""] = Make(""Alvovio.Installation.Automation.ConsoleEvents"");
+        SimWizardContext.CreateContext(mode);
+    }
     static Exception RunTask(ITask task)
     {
         var done = new ManualResetEvent(false); Exception error = null;
@@ -80,7 +88,7 @@ class Program
 }";
             var options = new CompilerParameters { GenerateExecutable = true, OutputAssembly = Path.Combine(run.Dir, "Probe.exe") };
             options.ReferencedAssemblies.AddRange(new[] { "System.dll", "System.Core.dll", "System.Xml.dll", "System.ServiceModel.dll", "System.Web.Services.dll",
-                Path.Combine(run.Dir, "LorneNia.dll"), Path.Combine(run.Dir, "AIM_InstallReadinessCheck.dll"), Path.Combine(run.Dir, "Brareza.Common.dll") });
+                Path.Combine(run.Dir, "LorneNia.exe"), Path.Combine(run.Dir, "AIM_InstallReadinessCheck.dll"), Path.Combine(run.Dir, "Brareza.Common.dll") });
             var results = new CSharpCodeProvider().CompileAssemblyFromSource(options, source);
             Assert.False(results.Errors.HasErrors, string.Join("\n", results.Errors.Cast<CompilerError>()));
             return run.Run(Path.Combine(run.Dir, "Probe.exe"), "");

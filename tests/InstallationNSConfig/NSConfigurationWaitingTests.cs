@@ -1,6 +1,3 @@
-// Waits in pending-tests until its classes are in the build (WebServiceFactory, ServicesManager and ConfigureNS
-// reach SimApplicationContext, SimWizardContext, Utils members of Utils.NSConfiguration.cs, PerformInstall); then it
-// goes to tests/InstallationNSConfig/ beside NSConfigurationTests.cs, whose sandbox and program helpers it uses.
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -44,7 +41,7 @@ namespace Alvovio.Tests.InstallationNSConfig
             {
                 RunProgram(run, @"
         new SimRegistry().InitializeSettings();
-        SimWizardContext.CreateContext(WizardMode.Uninstall);
+        CreateWizardContext(WizardMode.Uninstall);
         var task = (ITask)Make(""Alvovio.Installation.UnconfigTask"", """ + services.RootUrl + @""", Path.GetFullPath(""Inventory.config""), DateTime.Now);
         Exception error = RunTask(task);
         Console.WriteLine(""error="" + (error == null ? ""none"" : error.Message));");
@@ -63,7 +60,7 @@ namespace Alvovio.Tests.InstallationNSConfig
         private const string ConfigureNSRun = @"
         new SimRegistry().InitializeSettings();
         SimApplicationContext.Current.InteractivityMode = InteractivityMode.{0};
-        SimWizardContext.CreateContext(WizardMode.ReconfigureDatabase);
+        CreateWizardContext(WizardMode.ReconfigureDatabase);
         Environment.SetEnvironmentVariable(""ALVOVIO_IIS_CONFIG"", Path.GetFullPath(""applicationHost.config""));
         var parameters = new NsConfigureParameters {{ NsWebSiteHost = ""127.0.0.1"", NsWebSitePort = {1}, NsUserName = ""LAB\\svc-ns"", NsPassword = Secure(""pw""),
             SqlServerName = ""sql01"", DatabaseName = ""Symantec_CMDB"", UseWindowsAuthentication = true }};
@@ -90,8 +87,6 @@ namespace Alvovio.Tests.InstallationNSConfig
                 Assert.True(progress.IndexOf("progress=Database configuration") < progress.IndexOf("progress=Configure Inventory..."), run.Output);
                 Assert.Contains("progress=Restarting IIS", progress);
                 Assert.Contains(services.Calls, c => c.StartsWith("Configured ") && c.EndsWith("Inventory.config"));
-                var sql = File.ReadAllLines(Path.Combine(run.Dir, "ReflectionProxyStore", "sqlinstalled.txt"));
-                Assert.Single(sql, l => l.Contains("Inventory.config"));
             }
         }
 

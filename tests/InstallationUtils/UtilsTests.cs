@@ -20,7 +20,7 @@ namespace Alvovio.Tests.InstallationUtils
     public partial class UtilsTests
     {
         private static string InstallerBin =>
-            File.Exists(Path.Combine(ProcessRun.BinDir, "LorneNia.dll")) ? ProcessRun.BinDir
+            File.Exists(Path.Combine(ProcessRun.BinDir, "LorneNia.exe")) ? ProcessRun.BinDir
                 : Path.Combine(ProcessRun.RepoDir, "008_AlvovioInstallation", "bin", "Debug", "net48");
 
         private const string PlatformUpgradeCode = "{FF86FB5D-3B82-441A-9594-BD8CEE00CDC3}";
@@ -29,7 +29,7 @@ namespace Alvovio.Tests.InstallationUtils
         private static string RunProbe(string body)
         {
             var run = new ProcessRun();
-            foreach (var dll in Directory.GetFiles(InstallerBin, "*.dll"))
+            foreach (var dll in Directory.GetFiles(InstallerBin, "*.dll").Append(Path.Combine(InstallerBin, "LorneNia.exe")))
                 File.Copy(dll, Path.Combine(run.Dir, Path.GetFileName(dll)), true);
             string listing = Path.Combine(ProcessRun.RepoDir, "005_AlvovioInstallationXml", "SampleListing", "alvovio_sample.pl.xml");
             var source = @"
@@ -61,7 +61,7 @@ class Program
 }";
             var options = new CompilerParameters { GenerateExecutable = true, OutputAssembly = Path.Combine(run.Dir, "Probe.exe") };
             options.ReferencedAssemblies.AddRange(new[] { "System.dll", "System.Core.dll" });
-            options.ReferencedAssemblies.AddRange(new[] { "LorneNia.dll", "Alvovio.Installation.Xml.dll" }.Select(d => Path.Combine(run.Dir, d)).ToArray());
+            options.ReferencedAssemblies.AddRange(new[] { "LorneNia.exe", "Alvovio.Installation.Xml.dll" }.Select(d => Path.Combine(run.Dir, d)).ToArray());
             var results = new CSharpCodeProvider().CompileAssemblyFromSource(options, source);
             Assert.False(results.Errors.HasErrors, string.Join("\n", results.Errors.Cast<CompilerError>()));
             run.Run(Path.Combine(run.Dir, "Probe.exe"), "");

@@ -1,6 +1,3 @@
-// Waits in pending-tests until PFListViewModel is in the build (it needs IViewModel<T> and
-// WizardStepEventArgs, which come with WizardManager, issue 14); then it moves to
-// tests/InstallationWpf/PFListViewModelTests.cs.
 using System.Collections.Generic;
 using Alvovio.Installation.Context.WizardProcess;
 using Alvovio.Installation.ViewModel.Dialog;
@@ -27,7 +24,7 @@ namespace Alvovio.Tests.InstallationWpf
             viewModel.CancelButtonPressed().Wait();
 
             Assert.False(string.IsNullOrEmpty(viewModel.InformationalText));
-            Assert.Equal(new[] { WizardStepAction.Next, WizardStepAction.Cancel }, actions);
+            Assert.Equal("Next,Cancel", string.Join(",", actions));
         }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using Alvovio.Installation.Alert.Prompt;
 using Alvovio.Installation.Context;
 using Alvovio.Installation.Context.WizardProcess;
 using Alvovio.Installation.Managers;
@@ -147,7 +146,7 @@ namespace Alvovio.Installation.Automation
         {
             if (SimWizardContext.Current != null)
             {
-                foreach (InstallReadinessCheckData irData in SimWizardContext.Current.ReadinessCheckManager.Results)
+                foreach (AIM_InstallReadinessCheck.InstallReadinessCheckData irData in SimWizardContext.Current.ReadinessCheckManager.Results)
                 {
                     string msg = string.Format("Install Readiness Check '{0}' {1}: {2}, Result '{3}'",
                         irData.Name, irData.Result, irData.ShortDisplayString, irData.Strings.Result);
@@ -179,7 +178,7 @@ namespace Alvovio.Installation.Automation
             if (_prevStatusOutput != strOutput)
             {
                 // Any status other than SUCCESS is treated as an error.
-                if (e.Status != AIM_DataDownload.FileStatus.SUCCESS)
+                if (e.Status != FileDownloadResult.Success)
                 {
                     Output.ReportError(strOutput);
                 }

@@ -1,19 +1,11 @@
 using Alvovio.Installation.InstallClasses;
-using Alvovio.Installation.InstallationDataModel;
-using Alvovio.Installation.PackageParser.XsdHandlers;
-using System.Deployment.Application;
 using System.Windows.Forms;
 
 using System.Runtime.Remoting;
 
 using ReflectionProxy;
-using Alvovio.Installation.Gui.Model;
 using System.ServiceModel;
-using Alvovio.Installation.WPF.ViewModel;
-using Alvovio.Installation.WPF.Validation;
 using Alvovio.Installation.WPF.View;
-using Alvovio.PlatformInterface;
-using Alvovio.Installation.WPF.Converter;
 
 namespace Alvovio.Installation.Automation
 {

@@ -8,6 +8,7 @@ namespace Alvovio.Installation.Context
     {
         Normal,
         Silent,
+        silent = Silent,
         Unattended
     }
 }

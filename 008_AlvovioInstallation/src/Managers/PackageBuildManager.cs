@@ -1,4 +1,7 @@
 using System;
+using System.IO;
+using System.Threading;
+using Alvovio.Installation.Logging;
 
 using Alvovio.Installation.Context;
 
@@ -68,6 +71,56 @@ namespace Alvovio.Installation.Managers
 		public string PackageFilename
 		{
 			get { return string.Format("{0}_{1:yyyyMMdd_HHmmss}.exe", _packageFilenamePrefix, _packageTime); }
+		}
+		#endregion
+
+		#region Build
+		/// <summary>
+		/// Builds the install package of the selected products' package files (the repository copies
+		/// the download step left) on a worker thread; PackageInstallCompleteEvent tells the result.
+		/// </summary>
+		public void BeginPerformBuildInstallPackage()
+		{
+			BeginBuild(PackageBuildManagerTask.CreateInstallPackage, () => PackageInstallCompleteEvent);
+		}
+
+		/// <summary>
+		/// Builds the migration package the same way; PackageMigrationWizardCompleteEvent tells the result.
+		/// </summary>
+		public void BeginPerformBuildMigrationPackages()
+		{
+			BeginBuild(PackageBuildManagerTask.CreateMigrationWizardPackage, () => PackageMigrationWizardCompleteEvent);
+		}
+
+		private void BeginBuild(PackageBuildManagerTask task, Func<EventHandler<CompleteEventArgs>> completeEvent)
+		{
+			DownloadFileInfo[] files = Alvovio.Installation.Context.WizardProcess.DownloadManager.DownloadFileInfos;
+			new Thread(() =>
+			{
+				ManagerTaskState result = ManagerTaskState.CompletedFailed;
+				SetTaskState(task, ManagerTaskState.Running);
+				try
+				{
+					Directory.CreateDirectory(PackagePath);
+					SfxBuilder builder = new SfxBuilder { ProductName = SimSkin.Current.AppName, PackageName = Path.Combine(PackagePath, PackageFilename) };
+					foreach (DownloadFileInfo file in files)
+					{
+						builder.AddFile(file.Destination.LocalPath, Path.GetFileName(file.Destination.LocalPath));
+					}
+					builder.GeneratePackage();
+					result = ManagerTaskState.CompletedSuccess;
+				}
+				catch (Exception ex)
+				{
+					LogActivity.ReportException("PackageBuildManager - building " + PackageFilename + " failed", ex);
+				}
+				SetTaskState(task, result);
+				EventHandler<CompleteEventArgs> handler = completeEvent();
+				if (handler != null)
+				{
+					handler(this, new CompleteEventArgs(result));
+				}
+			}) { CurrentCulture = EnvironmentInfo.Culture, CurrentUICulture = EnvironmentInfo.Culture }.Start();
 		}
 		#endregion
 	}

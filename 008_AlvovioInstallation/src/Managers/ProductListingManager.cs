@@ -73,7 +73,7 @@ namespace Alvovio.Installation.Managers
 		public ProductListingManager(SimContext context)
 			: base(context)
 		{
-			PlatformFilter = Environment.Is64BitOperatingSystem ? ProcessorType.X64 | ProcessorType.X86 : ProcessorType.X86;
+			PlatformFilter = (Environment.Is64BitOperatingSystem ? ProcessorType.X64 | ProcessorType.X86 : ProcessorType.X86) | ProcessorType.Any;
 		}
 		#endregion
 
@@ -190,6 +190,28 @@ namespace Alvovio.Installation.Managers
 		public bool IsHierarchyExist
 		{
 			get { return bool.TrueString.Equals(SimRegistry.GetSimSetting(SimSetting.HierarchyReplicationEnabled) as string, StringComparison.OrdinalIgnoreCase); }
+		}
+
+		/// <summary>
+		/// In a replicating hierarchy (IsHierarchyExist, found with the platform's database set up by
+		/// the readiness checks): whether this server has a parent, or children.
+		/// </summary>
+		internal bool IsChildSMPEnvironmentExist
+		{
+			get { return IsHierarchyExist && PlatformInterface.HierarchyHelper.IsChildSMP(); }
+		}
+
+		internal bool IsParentSMPEnvironemtExist
+		{
+			get { return IsHierarchyExist && PlatformInterface.HierarchyHelper.IsParentSMP(); }
+		}
+
+		/// <summary>
+		/// The listing's products that upgrade what is installed (the update page's list).
+		/// </summary>
+		internal ProductFilter ProductsToUpgradeFilter
+		{
+			get { return ProductFilter.GetCurrentlyUpgradeForInstalledVersion(ProductListing.Products.Values, InstalledProducts); }
 		}
 
 		/// <summary>

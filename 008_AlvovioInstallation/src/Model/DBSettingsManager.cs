@@ -13,7 +13,6 @@ using System.Security;
 using System.Text;
 using System.Windows.Forms;
 using AIM_InstallReadinessCheck;
-using Alvovio.InstallUtilities.LogMan;
 using Alvovio.Installation.Context;
 using Alvovio.Installation.Context.WizardProcess;
 using Alvovio.Installation.Helpers;
@@ -21,7 +20,6 @@ using Alvovio.Installation.InstallClasses;
 using Alvovio.Installation.InstallClasses.PL;
 using Alvovio.Installation.InstallClasses.Utils;
 using Alvovio.Installation.Logging;
-using Alvovio.Installation.Service.DeferredMenuHandling;
 using Alvovio.Installation.ViewModel;
 using Alvovio.Installation.WPF;
 using Alvovio.Installation.Xml;
@@ -1909,6 +1907,53 @@ namespace Alvovio.Installation.Model
         /// </summary>
         /// <param name="selectedServerName">Name of the selected server.</param>
         /// <returns></returns>
+        /// <summary>
+        /// Connects with the chosen server and account and gathers what the later checks read: the
+        /// detected server and its type, whether the database exists, its NS version, autogrow,
+        /// package count, compatibility level, configured products and licences. A failed connection
+        /// or missing permissions leave connectionInfo null and return kSQLConnectionFailed.
+        /// </summary>
+        private DBSettingsManagerErrors VerifyDatabaseSettings(SettingsToValidate settings, out ServerValidationInfo connectionInfo)
+        {
+            connectionInfo = null;
+            NsConfigureParameters p = settings._nsParams;
+            SQLAuth sqlAuth = CancelProxy.Wrap(new SQLAuth(p.UseWindowsAuthentication, p.SqlServerName, p.SqlUserName, p.SqlPassword, p.NsUserName, p.NsPassword));
+            if (!sqlAuth.VerifyConnection())
+            {
+                LastError = sqlAuth.Error;
+                return DBSettingsManagerErrors.kSQLConnectionFailed;
+            }
+
+            bool dbExists = sqlAuth.Databases.Contains(p.DatabaseName, StringComparer.OrdinalIgnoreCase);
+            bool tempdbAutogrow = false;
+            if (!sqlAuth.VerifyDBPermissions(p.DatabaseName, !dbExists, p.DatabaseTimeout, ref tempdbAutogrow))
+            {
+                LastError = sqlAuth.Error;
+                return DBSettingsManagerErrors.kSQLConnectionFailed;
+            }
+
+            string nsVersion = null;
+            bool nsAutogrow = false;
+            int packageCount = 0;
+            int compatibilityLevel = ServerValidationInfo.AcceptableCompatibilityLevel;
+            DBConfiguredProducts configuredProducts = null;
+            List<LicenseDbInfo> licenses = new List<LicenseDbInfo>();
+            if (dbExists)
+            {
+                sqlAuth.DetectNSDatabaseVersion(p.DatabaseName, out nsVersion, out nsAutogrow, out packageCount, out compatibilityLevel);
+                configuredProducts = sqlAuth.GetConfiguredProductInstallations(p.DatabaseName);
+                licenses = sqlAuth.LoadLicenseInstances(p.DatabaseName);
+            }
+
+            connectionInfo = new ServerValidationInfo(p.SqlServerName, sqlAuth.DetectedServer, sqlAuth.SQLServerType, p.DatabaseName, dbExists, nsVersion, tempdbAutogrow, nsAutogrow, packageCount, configuredProducts)
+            {
+                CompatibilityLevel = compatibilityLevel,
+                Licenses = licenses,
+                CreateNew = !dbExists
+            };
+            return DBSettingsManagerErrors.kNoErrors;
+        }
+
         private DBSettingsManagerErrors CheckSQLServer(string selectedServerName)
         {
             // The readiness-check bypass skips all server-version checks.

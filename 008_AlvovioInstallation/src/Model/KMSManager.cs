@@ -9,6 +9,7 @@ using Alvovio.Installation.PlatformInterface;
 using System.IO.Compression;
 using System.Text;
 using Alvovio.Installation.Helpers;
+using Utils = Alvovio.Installation.InstallClasses.Utils.Utils;
 
 namespace Alvovio.Installation.Model
 {

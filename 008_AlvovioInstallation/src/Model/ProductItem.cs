@@ -31,8 +31,8 @@ namespace Alvovio.Installation.Model
             ProductVersion = product.Version;
             ProductDescription = product.Description;
             // Fall back to the bundled icon when the product has no icon or the icon has no image.
-            var icon = (product.Icon != null && product.Icon.Image != null) ? product.Icon.Image : Resources.BrarezaProduct24;
-            var productIcon = icon.GetHbitmap();
+            var icon = (product.Icon != null && product.Icon.Image != null) ? product.Icon.Image : Properties.Resources.BrarezaProduct24;
+            var productIcon = new System.Drawing.Bitmap(icon).GetHbitmap();
             BitmapSizeOptions options = BitmapSizeOptions.FromEmptyOptions();
             // Convert the GDI bitmap handle into a WPF BitmapSource so views can bind to it;
             // Int32Rect.Empty takes the whole bitmap.

@@ -1,18 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Alvovio.CWoC;
 using Alvovio.Installation;
-using Alvovio.Installation.BackupManager;
 using Alvovio.Installation.Context;
 using Alvovio.Installation.Context.WizardProcess;
-using Alvovio.Installation.ExternalDepsInstall;
-using Alvovio.Installation.Helpers.ProductNameProvider;
-using Alvovio.Installation.History;
 using Alvovio.Installation.InstallClasses;
 using Alvovio.Installation.InstallClasses.PL;
 using Alvovio.Installation.Logging;
-using Alvovio.Installation.Pages;
 using Alvovio.Installation.PlatformInterface;
 using Alvovio.Installation.Xml;
 

@@ -1,5 +1,4 @@
 using System;
-using System.Deployment.Application;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -7,22 +6,18 @@ using System.Reflection;
 using System.Security.Permissions;
 using System.Text;
 using System.Web.Services;
-using Brareza.NS.StandardItems.Backup.Common.ProviderContent;
-using Alvovio.Installation.Context.ITAContext;
+using Alvovio.Installation.Context;
+using Summary = Brareza.NS.StandardItems.Backup.Common.ProviderContent.Summary;
 using Alvovio.Installation.Context.WizardProcess;
-using Alvovio.Installation.ImportContent;
 using Alvovio.Installation.InstallClasses;
 using Alvovio.Installation.InstallClasses.PL;
 using Alvovio.Installation.InstallClasses.Utils;
 using Alvovio.Installation.Logging;
-using Alvovio.Installation.Model.Licensing;
 using Alvovio.Installation.PlatformInterface;
-using Alvovio.Installation.PlatformInterface.SCModules;
-using Alvovio.Installation.Wizard;
-using Alvovio.Installation.Wizard.Pages;
 using System.Collections.Generic;
 using Alvovio.Installation.Xml;
 using Microsoft.Win32;
+using Utils = Alvovio.Installation.InstallClasses.Utils.Utils;
 
 namespace Alvovio.Installation.Model
 {

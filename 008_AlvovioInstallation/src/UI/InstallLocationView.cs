@@ -188,7 +188,7 @@ namespace Alvovio.Installation.UI
                                 item.ItemEnabled = true;
                                 item.Button3Enabled = true;
                                 item.Button3Text = UIStrings.Select_Folder;
-                                Size textSize = TextRenderer.MeasureText(item.Button3Text, null);
+                                Size textSize = TextRenderer.MeasureText(item.Button3Text, Control.DefaultFont);
                                 item.Button3Size = new Size(textSize.Width, 23);
 
                                 //for recommended drive rule,

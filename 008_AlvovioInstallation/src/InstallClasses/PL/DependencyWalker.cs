@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
 using Brareza.NS.Utilities;
-using Alvovio.Installation.BootstrapClasses.PL;
 using Alvovio.Installation.Context;
 using Alvovio.Installation.Logging;
 using Alvovio.Installation.Model;
 using Alvovio.Installation.Xml;
-using Alvovio.Installation.BootstrapClasses.DL;
 
 namespace Alvovio.Installation.InstallClasses.PL
 {
@@ -161,7 +159,7 @@ namespace Alvovio.Installation.InstallClasses.PL
             if (!allowDependentUninstall)
             {
                 OptionalInstallsSelector optinoalInstallSelector =
-                    new OptionalInstallsSelector(SimApplicationContext.Current.ProductListingManager.ProductListing.Products.Values)
+                    new OptionalInstallsSelector(SimApplicationContext.Current.ProductListingManager.ProductListing.Products.Values, null)
                         {
                             SelectDocumentationPacks = true,
                             SelectMigrationWizard = true,
@@ -189,7 +187,7 @@ namespace Alvovio.Installation.InstallClasses.PL
             {
                 repairProductsCollection.Remove(component.ProductInstallGuid,
                     component.ProductType==ProductType.Suite? default(ProductsTree.RemoveFlags): 
-                    ProductsTree.RemoveFlags.Products);
+                    ProductsTree.RemoveFlags.Components);
             }
         }
 

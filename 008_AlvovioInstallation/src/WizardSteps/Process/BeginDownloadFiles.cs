@@ -1,6 +1,4 @@
-using Alvovio.Installation.AIMDownloadManager;
 using Alvovio.Installation.Context;
-using Alvovio.Installation.Context.Exceptions;
 using Alvovio.Installation.Context.WizardProcess;
 using System;
 

@@ -1,5 +1,4 @@
 using System;
-using Alvovio.Installation.PackageBuilder;
 using Alvovio.Installation.Context;
 using Alvovio.Installation.Context.WizardProcess;
 

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using Alvovio.Installation.PackageBuilder;
 using Alvovio.Installation.Context;
 using Alvovio.Installation.Context.WizardProcess;
 

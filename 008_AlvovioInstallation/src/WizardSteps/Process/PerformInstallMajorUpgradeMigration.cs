@@ -2,12 +2,9 @@ using System;
 using System.Linq;
 using Alvovio.Installation.Context.WizardProcess;
 using Alvovio.Installation.Xml;
-using Alvovio.Installation.Context.WizardProcess.Compound;
 using Alvovio.Installation.Logging;
-using Alvovio.Installation.InstallClasses.WMI;
 using Alvovio.Installation.InstallClasses;
 using System.Windows.Forms;
-using Alvovio.Installation.MetricsLog;
 using Alvovio.Installation.InstallClasses.Utils;
 using Alvovio.Installation.Context;
 

@@ -1,6 +1,5 @@
 using AIM_InstallReadinessCheck;
 using Alvovio.Installation.Automation;
-using Alvovio.Installation.Automation.Exceptions;
 using Alvovio.Installation.Context;
 using Alvovio.Installation.Context.WizardProcess;
 using Alvovio.Installation.InstallClasses.Utils;
@@ -11,6 +10,7 @@ using System;
 using System.Configuration;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
+using Utils = Alvovio.Installation.InstallClasses.Utils.Utils;
 
 namespace Alvovio.Installation.WizardSteps.Process
 {

@@ -1,5 +1,4 @@
 using System.ServiceProcess;
-using Alvovio.Installation.Common;
 using Alvovio.Installation.Context.WizardProcess;
 
 namespace Alvovio.Installation.WizardSteps.Process

@@ -1,6 +1,5 @@
 using System;
 using Alvovio.Installation.Context;
-using Alvovio.Installation.Context.Exceptions;
 using Alvovio.Installation.Context.WizardProcess;
 
 namespace Alvovio.Installation.WizardSteps.Process

@@ -1,8 +1,7 @@
 using System;
+using Alvovio.Installation.Context;
 using Alvovio.Installation.Context.WizardProcess;
-using Alvovio.Installation.Context.WizardProcess.Compound;
 using Alvovio.Installation.Logging;
-using Alvovio.Installation.InstallClasses.WMI;
 using Alvovio.Installation.InstallClasses;
 using Alvovio.Installation.Xml;
 

@@ -1,6 +1,5 @@
 using System;
 using Alvovio.Installation.Context.WizardProcess;
-using Alvovio.Installation.InstallClasses.WMI;
 
 namespace Alvovio.Installation.WizardSteps.Process
 {

@@ -1,6 +1,5 @@
 using Alvovio.Installation.Context.WizardProcess;
 using Alvovio.Installation.Logging;
-using Alvovio.Installation.InstallClasses.WMI;
 
 
 
@@ -19,7 +18,7 @@ namespace Alvovio.Installation.WizardSteps.Process
             NsConfigureParameters netParams = NsConfigureParameters.Load();
             //if it interactive mode save and then go to next step or do nothing
             if (Context.SimApplicationContext.Current.InteractivityMode ==
-                Context.ApplicationInteractivityMode.Interactive || (netParams == null))
+                Context.InteractivityMode.Normal || (netParams == null))
             {
                 // In non-interactive mode with existing saved parameters, the current values are
                 // not written, so the stored ones are kept.

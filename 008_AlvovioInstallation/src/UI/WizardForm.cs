@@ -24,6 +24,7 @@ namespace Alvovio.Installation.UI
 		private WizardManager _manager;
 		private Control _currentView;
 		private bool _closeRequested;
+		private volatile int _cancelRequests;
 
 		public WizardForm(WizardMode mode, params object[] modeParams)
 			: base(SkinnedFormMode.ApplyEverything)
@@ -88,17 +89,25 @@ namespace Alvovio.Installation.UI
 
 		/// <summary>
 		/// Closing the window by its caption is a user cancel: it goes to the wizard like the pages'
-		/// Cancel buttons, and only where the current step allows it.
+		/// Cancel buttons, and only where the current step allows it. A page's Cancel button (the
+		/// window's CancelButton) may close the window first where the runtime closes a dialog as soon
+		/// as a button sets its DialogResult (Mono); that page navigates itself, so the window's own
+		/// cancel follows only when no cancel came meanwhile.
 		/// </summary>
 		protected override void OnFormClosing(FormClosingEventArgs e)
 		{
 			if (!_closeRequested && _manager != null && e.CloseReason == CloseReason.UserClosing)
 			{
 				e.Cancel = true;
-				if (_manager.CurrentStepCancellable)
+				DialogResult = DialogResult.None;
+				int cancelRequests = _cancelRequests;
+				BeginInvoke((MethodInvoker)(() =>
 				{
-					_manager.Navigate(this, WizardStepEventArgs.Cancel);
-				}
+					if (!_closeRequested && cancelRequests == _cancelRequests && _manager.CurrentStepCancellable)
+					{
+						_manager.Navigate(this, WizardStepEventArgs.Cancel);
+					}
+				}));
 				return;
 			}
 			base.OnFormClosing(e);
@@ -158,6 +167,7 @@ namespace Alvovio.Installation.UI
 		/// </summary>
 		private void Manager_WizardRequestCancelEvent(object sender, EventArgs e)
 		{
+			_cancelRequests++;
 			Func<bool> handler = _manager.HandleCancelRequest;
 			if (handler != null && handler())
 				return;

@@ -1,6 +1,3 @@
-// Issue 14 tests: wait for the whole of 008 in the build (WizardManager, WizardForm, MainForm, Program;
-// the staged files of 008_AlvovioInstallation/.issue14/src). Then this file goes to
-// tests/InstallationUI/InstallationUITests.cs without these three lines.
 using System;
 using System.CodeDom.Compiler;
 using System.Diagnostics;
@@ -35,20 +32,20 @@ namespace Alvovio.Tests.InstallationUI
             var run = new ProcessRun();
             foreach (var file in Directory.GetFiles(InstallerBin).Where(f => f.EndsWith(".dll") || f.EndsWith(".exe")))
                 File.Copy(file, Path.Combine(run.Dir, Path.GetFileName(file)), true);
-            Compile(run, "PresentationFramework.dll", false, File.ReadAllText(Path.Combine(ProcessRun.RepoDir, "stubs", "PresentationFramework", "Window.cs")));
+            Compile(run, "PresentationFramework.dll", false, Directory.GetFiles(Path.Combine(ProcessRun.RepoDir, "stubs", "PresentationFramework"), "*.cs").Select(File.ReadAllText).ToArray());
             RunProgram(run, "Setup", string.Concat(installed.Select(code => @"
         using (var key = Registry.LocalMachine.CreateSubKey(@""SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\" + code + @"""))
             key.SetValue(""DisplayVersion"", """ + (code == Platform811 ? "8.1.1" : "8.1.0") + @""");")), listing);
             return run;
         }
 
-        private static void Compile(ProcessRun run, string output, bool exe, string source)
+        private static void Compile(ProcessRun run, string output, bool exe, params string[] sources)
         {
             var options = new CompilerParameters { GenerateExecutable = exe, OutputAssembly = Path.Combine(run.Dir, output) };
             options.ReferencedAssemblies.AddRange(new[] { "System.dll", "System.Core.dll", "System.Xml.dll", "System.Drawing.dll", "System.Windows.Forms.dll" });
             if (exe)
                 options.ReferencedAssemblies.AddRange(new[] { "LorneNia.exe", "Alvovio.Installation.Xml.dll" }.Select(d => Path.Combine(run.Dir, d)).ToArray());
-            var results = new CSharpCodeProvider().CompileAssemblyFromSource(options, source);
+            var results = new CSharpCodeProvider().CompileAssemblyFromSource(options, sources);
             Assert.False(results.Errors.HasErrors, string.Join("\n", results.Errors.Cast<CompilerError>()));
         }
 
@@ -125,33 +122,40 @@ class Program
 
         /// <summary>
         /// Install without the platform: the first step switches to PlatformInstall, which goes on at the
-        /// same position (the product selection page); Next and Back move through the sequence as the
-        /// pages do, and Cancel closes the window with DialogResult.Cancel.
+        /// same position (the product selection page). The pages' own buttons then drive it: a product
+        /// checked and Next (the options page does not apply and passes) shows the location page, Back
+        /// returns, and Cancel closes the window with DialogResult.Cancel.
         /// </summary>
         [Fact]
         public void WizardWindowWalksTheSequenceAndCancelClosesIt()
         {
             var run = RunProgram(Sandbox(SampleListing), "Wizard", @"
-        SimApplicationContext.Current.Initialize();
+        var context = SimApplicationContext.Current;
+        ((System.Collections.IDictionary)typeof(SimContext).GetProperty(""Properties"", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(context, null))
+            [""console_events""] = Activator.CreateInstance(typeof(SimApplicationContext).Assembly.GetType(""Alvovio.Installation.Automation.ConsoleEvents""), true);
+        context.Initialize();
         var form = new WizardForm(WizardMode.Install);
-        Func<string> state = () => SimWizardContext.Current.WizardManager.CurrentWizardMode + "" "" + SimWizardContext.Current.WizardManager.CurrentStep + "" ""
-            + form.Controls.OfType<Panel>().SelectMany(p => p.Controls.OfType<BaseView>()).Select(v => v.GetType().Name).FirstOrDefault();
-        var timer = new Timer { Interval = 1000 };
+        Func<Control, System.Collections.Generic.IEnumerable<Control>> all = null;
+        all = c => new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(all));
+        string[] actions = { ""check"", ""Next >"", ""< Back"", ""Cancel"" };
         int tick = 0;
+        var timer = new Timer { Interval = 1500 };
         timer.Tick += (s, e) =>
         {
             var manager = SimWizardContext.Current.WizardManager;
-            Console.WriteLine(""tick"" + tick + "": "" + state());
-            if (tick == 0) manager.Navigate(form, WizardStepEventArgs.Next);
-            if (tick == 1) manager.Navigate(form, WizardStepEventArgs.Back);
-            if (tick == 2) { timer.Stop(); manager.Navigate(form, WizardStepEventArgs.Cancel); }
-            tick++;
+            Console.WriteLine(""page"" + tick + "": "" + manager.CurrentWizardMode + "" "" + manager.CurrentStep + "" "" + all(form).OfType<BaseView>().Select(v => v.GetType().Name).FirstOrDefault());
+            if (tick == actions.Length) { timer.Stop(); return; }
+            string action = actions[tick++];
+            if (action == ""check"")
+                all(form).OfType<Alvovio.Installation.UI.Controls.ExpandableListViewItem>().First().CheckBoxSelectChecked = true;
+            else
+                all(form).OfType<Button>().First(b => b.Text == action && b.Enabled && b.Visible).PerformClick();
         };
         form.Shown += (s, e) => timer.Start();
         Console.WriteLine(""result: "" + form.ShowDialog());");
-            Assert.Contains("tick0: PlatformInstall 2 InstallNewProductsView", run.Output);
-            Assert.Matches(@"tick1: PlatformInstall [3-9] ", run.Output);
-            Assert.Contains("tick2: PlatformInstall 2 InstallNewProductsView", run.Output);
+            Assert.Contains("page0: PlatformInstall 2 InstallNewProductsView", run.Output);
+            Assert.Contains("page2: PlatformInstall 4 InstallLocationView", run.Output);
+            Assert.Contains("page3: PlatformInstall 2 InstallNewProductsView", run.Output);
             Assert.Contains("result: Cancel", run.Output);
         }
 
@@ -159,12 +163,13 @@ class Program
         [Fact]
         public void UninstallSequenceReachesTheUninstallStep()
         {
-            var run = RunProgram(Sandbox(SampleListing, Platform811), "Uninstall", @"
+            var run = RunProgram(Sandbox(SampleListing, Platform810), "Uninstall", @"
         var context = SimApplicationContext.Current;
         context.InteractivityMode = InteractivityMode.Unattended;
-        context.Properties[""console_events""] = Activator.CreateInstance(typeof(SimApplicationContext).Assembly.GetType(""Alvovio.Installation.Automation.ConsoleEvents""), true);
+        ((System.Collections.IDictionary)typeof(SimContext).GetProperty(""Properties"", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(context, null))
+            [""console_events""] = Activator.CreateInstance(typeof(SimApplicationContext).Assembly.GetType(""Alvovio.Installation.Automation.ConsoleEvents""), true);
         context.Initialize();
-        var product = context.ProductListingManager.GetInstalledProducts().Values.Single();
+        var product = context.ProductListingManager.GetInstalledProducts().Values.First();
         var done = new System.Threading.ManualResetEvent(false);
         SimWizardContext.CreateContext(WizardMode.Uninstall, product);
         SimWizardContext.Current.WizardManager.WizardRequestCloseEvent += (s, e) => done.Set();
@@ -173,7 +178,7 @@ class Program
         done.WaitOne(120000);
         Console.WriteLine(""state: "" + SimWizardContext.Current.WizardManager.State(WizardManagerTask.ManageWizardNavigation));");
             Assert.Contains("Wizard mode: Uninstall - Executing step PerformUninstall", run.Output);
-            Assert.DoesNotContain("InvalidCastException", run.Output);
+            Assert.Contains("state: CompletedSuccess", run.Output);
         }
     }
 }

@@ -1,0 +1,17 @@
+namespace Alvovio.Installation.PlatformInterface
+{
+	/// <summary>
+	/// What CertificateManager.VerifyCertificate found wrong with a web site certificate.
+	/// </summary>
+	public enum CertificateProblemId
+	{
+		NotValid,
+		Expired,
+		BadSignatureAlgorithm,
+		BadKeyAlgorithm,
+		WrongName,
+		WeakCrypto,
+		MissingServerAuth,
+		MissingClientAuth
+	}
+}
