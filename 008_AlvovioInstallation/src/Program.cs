@@ -61,7 +61,7 @@ namespace Alvovio.Installation
 			return exitCode;
 		}
 
-		private static List<CommandOption> ParseOptions(string[] args)
+		internal static List<CommandOption> ParseOptions(string[] args)
 		{
 			List<CommandOption> options = new List<CommandOption>();
 			foreach (string arg in args)
@@ -79,7 +79,7 @@ namespace Alvovio.Installation
 			return options;
 		}
 
-		private static void ApplyOptions(SimApplicationContext context, IEnumerable<CommandOption> options)
+		internal static void ApplyOptions(SimApplicationContext context, IEnumerable<CommandOption> options)
 		{
 			foreach (CommandOption option in options)
 			{

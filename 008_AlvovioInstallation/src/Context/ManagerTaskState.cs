@@ -6,7 +6,7 @@ namespace Alvovio.Installation.Context
     public enum ManagerTaskState
     {
         NotStarted,
-        NeedsToRun,
+        NeedsToRun = NotStarted,
         Running,
         CompletedSuccess,
         CompletedFailed

@@ -289,12 +289,12 @@ namespace Alvovio.Installation.Context.WizardProcess
             try
             {
                 SetTaskState(InstallManagerTask.ExecuteInstallSessions, ManagerTaskState.Running);
-                // With NoNS the queue is advanced, but execution still falls through into the
-                // checks below. Nothing here returns early.
+                // With NoNS the queue is advanced and NS configuration is skipped.
                 if (SimApplicationContext.Current.NoNS)
                 {
                     SimApplicationContext.Current.ProductListingManager.SetInstalledProducts(4);
                     SessionQueue.ExecuteNextTask();
+                    return;
                 }
                 //
                 //  Skip NS Configuration if there is only one component and its  SCE.

@@ -1,0 +1,105 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using Xunit;
+
+namespace Alvovio.Tests.InstallationConsole
+{
+    /// <summary>
+    /// The automation console (SimConsole.exe) launched by the console wrapper (002) in a sandbox: the
+    /// console's output folder copied, Mono's registry pointing the installer at the sample listing.
+    /// </summary>
+    public partial class SimConsoleTests : IDisposable
+    {
+        private const string Wrapper = "AlvovioInstallationAutomationCon.exe";
+        private const string UninstallKey = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\";
+        private const string PlatformCode = "{B1D626C9-13C6-4422-A16F-B0AE6F37D012}";
+        private const string SolutionCode = "{4D8CD7D8-2941-44DF-82E4-30A6AB0FA53E}";
+
+        private readonly int _telemetryPort = FreePort();
+        private readonly Process _telemetry;
+
+        /// <summary>The telemetry stand-in the installer uploads its statistics to.</summary>
+        public SimConsoleTests()
+        {
+            _telemetry = new ProcessRun().Start(Path.Combine(ProcessRun.BinDir, "TelemetryServer.exe"), "--port " + _telemetryPort + " --dir received");
+        }
+
+        public void Dispose() => _telemetry.Kill();
+
+        private static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        private static string ConsoleBin => Path.Combine(ProcessRun.RepoDir, "008_AlvovioInstallation", "SimConsole", "bin", "Debug", "net48");
+
+        /// <summary>A copy of the console beside the wrapper, the sample listing in <c>listing/</c>, and the installer's registry.</summary>
+        private ProcessRun Sandbox()
+        {
+            var run = new ProcessRun();
+            Directory.CreateDirectory(Path.Combine(run.Dir, "repo"));
+            foreach (var file in Directory.GetFiles(ConsoleBin))
+                File.Copy(file, Path.Combine(run.Dir, Path.GetFileName(file)));
+            var listing = Directory.CreateDirectory(Path.Combine(run.Dir, "listing")).FullName;
+            foreach (var file in Directory.GetFiles(Path.Combine(ProcessRun.RepoDir, "005_AlvovioInstallationXml", "SampleListing")))
+                File.Copy(file, Path.Combine(listing, Path.GetFileName(file)));
+            SetValues(run, @"SOFTWARE\Brareza\AIM", "string", ("InstallDir", run.Dir + "/sim/"), ("DefaultPlSource", listing + "/alvovio_sample.pl.xml"),
+                ("PlatformInstallDir", run.Dir + "/ns/"), ("PackageRepositoryPath", run.Dir + "/repo/"));
+            SetValues(run, @"SOFTWARE\Brareza\AIM\Configuration", "string", ("TelemetryServerUrl", "http://127.0.0.1:" + _telemetryPort + "/mdmtel"));
+            SetValues(run, @"SOFTWARE\Brareza\AIM\Configuration\ProductListings\0", "int", ("IgnoreSignatureCheck", "1"));
+            SetValues(run, @"SOFTWARE\Brareza\AIM\InstallReadinessCheck", "int", ("AllowTextChecks", "1"));
+            return run;
+        }
+
+        private static void SetValues(ProcessRun run, string hklmKey, string type, params (string name, string value)[] values)
+        {
+            var dir = Directory.CreateDirectory(Path.Combine(run.Registry, "LocalMachine", hklmKey.Replace('\\', '/').ToLowerInvariant())).FullName;
+            File.WriteAllText(Path.Combine(dir, "values.xml"), "<values>" + string.Concat(values.Select(v =>
+                $"<value name=\"{v.name}\" type=\"{type}\">{v.value}</value>")) + "</values>");
+        }
+
+        /// <summary>Writes a configuration file naming the operation and products, and runs the wrapper with it.</summary>
+        private static ProcessRun RunConfig(ProcessRun run, string operation, string products, string extra = "", string options = "/nons")
+        {
+            var config = Path.Combine(run.Dir, operation + ".xml");
+            File.WriteAllText(config, "<simConfig><operation>" + operation + "</operation><products>" + products + "</products>"
+                + "<downloadConfig><productListing><path>" + run.Dir + "/listing/alvovio_sample.pl.xml</path></productListing></downloadConfig>"
+                + extra + "</simConfig>");
+            return run.Run(Path.Combine(run.Dir, Wrapper), "/config:" + config + " " + options, run.Dir);
+        }
+
+        [Fact]
+        public void InstallOfAPackageWithAnotherHashFails()
+        {
+            var run = Sandbox();
+            File.AppendAllText(Path.Combine(run.Dir, "listing", "AlvovioAssetSolution_8_1_0.msi"), "changed");
+
+            RunConfig(run, "Install", "<productInstallGuid name=\"AlvovioAssetSolution\"/>");
+
+            Assert.Equal(1, run.ExitCode);
+            Assert.Contains("File validation failure: \n, file://" + run.Dir + "/listing/AlvovioAssetSolution_8_1_0.msi", run.Output);
+            Assert.Matches(@"1: \d\d:\d\d:\d\d: Fail install", run.Output);
+            Assert.False(run.RegistryKeyExists(UninstallKey + SolutionCode));
+        }
+
+        [Fact]
+        public void ConfigurationWithAnUnknownOperationIsRefused()
+        {
+            var run = Sandbox();
+
+            RunConfig(run, "Repair", "");
+
+            Assert.Equal(1, run.ExitCode);
+            Assert.Contains("Failed to load SimConfiguration", run.Output);
+            Assert.DoesNotContain("Creating SimWizardContext", run.Output);
+        }
+    }
+}
