@@ -48,7 +48,7 @@ namespace Alvovio.Installation.Xml
         ManagementSolution = 0x200000,
         ManagementSolutionPlugin = 0x400000,
         Package = 0x800000,
-        SIM = 0x1000000,
+        SIM = ManagementPlatformSoftwareAgent,
         NS278SolutionFrameworkModule = 0x2000000,
         NS28Pack = 0x4000000
     }

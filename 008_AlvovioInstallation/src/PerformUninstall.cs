@@ -884,11 +884,14 @@ namespace Alvovio.Installation
 
                 // We have to ensure core server running fine - it is possible
                 // that user uninstaller adndeleted IIS.
-                ConfigureNS.StartIIS();
+                bool iisInstalled = ConfigureNS.VerifyIISInstalled();
+                if (iisInstalled)
+                {
+                    ConfigureNS.StartIIS();
+                }
                 PerformInstall.StartCoreServerServices("restart core services (and AexNSClient)");
 
-                bool iisInstalled = ConfigureNS.VerifyIISInstalled();
-                bool iisRunning = ConfigureNS.EnsureIISServiceIsRunning();
+                bool iisRunning = iisInstalled && ConfigureNS.EnsureIISServiceIsRunning();
                 if (iisInstalled == false ||
                     iisRunning == false)
                 {

@@ -77,6 +77,26 @@ namespace Alvovio.Tests.InstallationConsole
         }
 
         [Fact]
+        public void InstallsTheSampleSolutionWithItsPlatformThenRefusesItsUninstallWithoutIIS()
+        {
+            var run = Sandbox();
+            var solutionFile = Path.Combine(run.Dir, "ns", "Asset Solution", "bin", "Alvovio.Asset.dll");
+
+            RunConfig(run, "Install", "<productInstallGuid name=\"AlvovioAssetSolution\"/>", options: "/nons /saveresults:" + run.Dir + "/results.xml");
+            Assert.True(run.ExitCode == 0, run.Output);
+            Assert.Contains("Wizard mode: Install - Executing step PerformInstallAndConfig", run.Output);
+            Assert.True(run.RegistryKeyExists(UninstallKey + PlatformCode) && run.RegistryKeyExists(UninstallKey + SolutionCode), run.Output);
+            Assert.True(File.Exists(solutionFile));
+            Assert.Contains("state=\"InstalledAndConfigured\" type=\"Install\" comment=\"Alvovio Asset Solution 8.1.0\"", File.ReadAllText(Path.Combine(run.Dir, "results.xml")));
+
+            // No IIS here (no InetStp key): the uninstall stops before removing anything, with the code's message.
+            RunConfig(run, "Uninstall", "<productInstallGuid name=\"AlvovioAssetSolution\"/>");
+            Assert.True(run.ExitCode == 1, run.Output);
+            Assert.Contains("Uninstall failed: Install failed no IIS", run.Output);
+            Assert.True(run.RegistryKeyExists(UninstallKey + SolutionCode) && File.Exists(solutionFile), run.Output);
+        }
+
+        [Fact]
         public void InstallOfAPackageWithAnotherHashFails()
         {
             var run = Sandbox();

@@ -2,35 +2,13 @@ using System.IO;
 using System.Linq;
 using Xunit;
 
-// Waits for: the uninstall under Mono (PerformUninstall.DoUnconfigureProducts -> ConfigureNS.StartIIS asks
-// System.ServiceProcess.ServiceController, which Mono does not implement); for CreatePackage, a SIM product that
-// CheckForIncludedSIM finds ((int)ProductType == 1048576, 005's ManagementPlatformSoftwareAgent, while ContainsSIM
-// looks for SimApplicationContext.SIMUpgradeCode; the sample listing has none, so the step cancels) and
-// PerformBuildInstallPackage waiting for the download BeginDownloadFiles started (it builds at once and misses files).
+// Waits for: a SIM product in the sample listing. CheckForIncludedSIM adds the listing's product of type SIM
+// (ManagementPlatformSoftwareAgent, 1048576) when ContainsSIM finds no package with SimApplicationContext.SIMUpgradeCode
+// in the selection; the sample listing has none, so the step cancels (exit 2).
 namespace Alvovio.Tests.InstallationConsole
 {
     public partial class SimConsoleTests
     {
-        [Fact]
-        public void InstallsTheSampleSolutionWithItsPlatformThenUninstallsIt()
-        {
-            var run = Sandbox();
-            var solutionFile = Path.Combine(run.Dir, "ns", "Asset Solution", "bin", "Alvovio.Asset.dll");
-
-            RunConfig(run, "Install", "<productInstallGuid name=\"AlvovioAssetSolution\"/>", options: "/nons /saveresults:" + run.Dir + "/results.xml");
-            Assert.True(run.ExitCode == 0, run.Output);
-            Assert.Contains("Wizard mode: Install - Executing step PerformInstallAndConfig", run.Output);
-            Assert.True(run.RegistryKeyExists(UninstallKey + PlatformCode) && run.RegistryKeyExists(UninstallKey + SolutionCode), run.Output);
-            Assert.True(File.Exists(solutionFile));
-            Assert.Contains("state=\"InstalledAndConfigured\" type=\"Install\" comment=\"Alvovio Asset Solution 8.1.0\"", File.ReadAllText(Path.Combine(run.Dir, "results.xml")));
-
-            RunConfig(run, "Uninstall", "<productInstallGuid name=\"AlvovioAssetSolution\"/>");
-            Assert.True(run.ExitCode == 0, run.Output);
-            Assert.False(run.RegistryKeyExists(UninstallKey + SolutionCode), run.Output);
-            Assert.True(run.RegistryKeyExists(UninstallKey + PlatformCode));
-            Assert.False(File.Exists(solutionFile));
-        }
-
         [Fact]
         public void CreatePackageWritesThePackageOfTheSelectedProducts()
         {

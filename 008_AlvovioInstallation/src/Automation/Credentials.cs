@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.InteropServices;
 using System.Security;
 using System.Security.Cryptography;
 using System.Text;
@@ -49,7 +48,7 @@ namespace Alvovio.Installation.Automation
             Credentials credentials = new Credentials();
             credentials.UserName = userName;
             credentials.EncryptedPassword = true;
-            byte[] data = ProtectedData.Protect(Encoding.UTF8.GetBytes(PlainText(password)), null, DataProtectionScope.LocalMachine);
+            byte[] data = ProtectedData.Protect(Encoding.UTF8.GetBytes(InstallClasses.Utils.Utils.GetPassword(password)), null, DataProtectionScope.LocalMachine);
             credentials.StoredPassword = Convert.ToBase64String(data);
             return credentials;
         }
@@ -69,21 +68,6 @@ namespace Alvovio.Installation.Automation
                 clear.StoredPassword = Encoding.UTF8.GetString(data);
             }
             return clear;
-        }
-
-        private static string PlainText(SecureString secure)
-        {
-            if (secure == null)
-                return string.Empty;
-            IntPtr bstr = Marshal.SecureStringToBSTR(secure);
-            try
-            {
-                return Marshal.PtrToStringBSTR(bstr);
-            }
-            finally
-            {
-                Marshal.ZeroFreeBSTR(bstr);
-            }
         }
 
         private static SecureString ToSecureString(string text)

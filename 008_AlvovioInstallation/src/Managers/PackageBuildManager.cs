@@ -101,6 +101,10 @@ namespace Alvovio.Installation.Managers
 				SetTaskState(task, ManagerTaskState.Running);
 				try
 				{
+					if (!Alvovio.Installation.Context.WizardProcess.SimWizardContext.Current.DownloadManager.WaitForDownloadToComplete())
+					{
+						throw new InvalidOperationException("The files of the package were not downloaded.");
+					}
 					Directory.CreateDirectory(PackagePath);
 					SfxBuilder builder = new SfxBuilder { ProductName = SimSkin.Current.AppName, PackageName = Path.Combine(PackagePath, PackageFilename) };
 					foreach (DownloadFileInfo file in files)

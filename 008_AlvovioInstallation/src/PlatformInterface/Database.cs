@@ -21,10 +21,6 @@ namespace Alvovio.Installation.PlatformInterface
 				builder.UserID = userName ?? string.Empty;
 				builder.Password = password ?? string.Empty;
 			}
-			if (timeout > 0)
-			{
-				builder.ConnectTimeout = timeout;
-			}
 			_connectionString = builder.ConnectionString;
 		}
 

@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Reflection;
-using System.Runtime.InteropServices;
 using System.Security;
 using System.Security.Cryptography;
 using System.Text;
@@ -359,17 +358,7 @@ namespace Alvovio.Installation.Win32Registry
         private static string PlainText(object value)
         {
             SecureString secure = value as SecureString;
-            if (secure == null)
-                return Convert.ToString(value, CultureInfo.InvariantCulture);
-            IntPtr bstr = Marshal.SecureStringToBSTR(secure);
-            try
-            {
-                return Marshal.PtrToStringBSTR(bstr);
-            }
-            finally
-            {
-                Marshal.ZeroFreeBSTR(bstr);
-            }
+            return secure == null ? Convert.ToString(value, CultureInfo.InvariantCulture) : InstallClasses.Utils.Utils.GetPassword(secure);
         }
 
         private static SecureString ToSecureString(string text)
