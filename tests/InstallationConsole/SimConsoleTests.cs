@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -12,7 +13,7 @@ namespace Alvovio.Tests.InstallationConsole
     /// The automation console (SimConsole.exe) launched by the console wrapper (002) in a sandbox: the
     /// console's output folder copied, Mono's registry pointing the installer at the sample listing.
     /// </summary>
-    public partial class SimConsoleTests : IDisposable
+    public class SimConsoleTests : IDisposable
     {
         private const string Wrapper = "AlvovioInstallationAutomationCon.exe";
         private const string UninstallKey = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\";
@@ -108,6 +109,21 @@ namespace Alvovio.Tests.InstallationConsole
             Assert.Contains("File validation failure: \n, file://" + run.Dir + "/listing/AlvovioAssetSolution_8_1_0.msi", run.Output);
             Assert.Matches(@"1: \d\d:\d\d:\d\d: Fail install", run.Output);
             Assert.False(run.RegistryKeyExists(UninstallKey + SolutionCode));
+        }
+
+        [Fact]
+        public void CreatePackageWritesThePackageOfTheSelectedProductsWithTheInstaller()
+        {
+            var run = Sandbox();
+            File.Copy(Path.Combine(run.Dir, "SMAPackager.exe"), Path.Combine(Directory.CreateDirectory(Path.Combine(run.Dir, "sim", "Data")).FullName, "SMAPackager.exe"));
+
+            RunConfig(run, "CreatePackage", "<productInstallGuid name=\"AlvovioAssetSolution\"/>", "<packageDestinationPath>" + run.Dir + "/package</packageDestinationPath>");
+
+            Assert.True(run.ExitCode == 0, run.Output);
+            var package = Directory.GetFiles(Path.Combine(run.Dir, "package"), "*.exe").Single();
+            using (var archive = ZipFile.OpenRead(package))
+                Assert.Equal(new[] { "AlvovioAssetSolution_8_1_0.msi", "AlvovioInstallationManager_8_1_0.msi", "AlvovioPlatform_8_1_0.msi" },
+                    archive.Entries.Select(entry => entry.FullName).OrderBy(name => name));
         }
 
         [Fact]

@@ -16,6 +16,7 @@ namespace Alvovio.Tests.InstallationXml
         private static readonly Guid Platform = new Guid("a0c2faf7-ee6d-48d5-87e9-990f0b5f69c0");
         private static readonly Guid Solution = new Guid("8c019aee-df4a-4221-ad8e-e7bbbbacf12d");
         private static readonly Guid PlatformUpdate = new Guid("479c23ce-f7ab-4336-b01f-fb099d479078");
+        private static readonly Guid InstallationManager = new Guid("e6b40d2f-91c8-4a7e-b3f5-08d2c7a169e4");
 
         private static PartialProductListing LoadXml(string xml)
         {
@@ -30,7 +31,7 @@ namespace Alvovio.Tests.InstallationXml
         {
             var pl = ProductListing.Load(Sample);
 
-            Assert.Equal(new[] { Platform, Solution, PlatformUpdate }, pl.Products.Keys.ToArray());
+            Assert.Equal(new[] { Platform, Solution, PlatformUpdate, InstallationManager }, pl.Products.Keys.ToArray());
             var solution = pl.Products[Solution];
             Assert.Equal("Alvovio Asset Solution 8.1.0", solution.NameAndVersion);
 
@@ -67,7 +68,7 @@ namespace Alvovio.Tests.InstallationXml
         {
             var pl = ProductListing.Load(Sample + ".zip");
 
-            Assert.Equal(new[] { Platform, Solution, PlatformUpdate }, pl.Products.Keys.ToArray());
+            Assert.Equal(new[] { Platform, Solution, PlatformUpdate, InstallationManager }, pl.Products.Keys.ToArray());
             Assert.Equal("Alvovio Platform 8.1 Update 1", pl.Products[PlatformUpdate].Name);
             Assert.Equal(SampleDir, pl.Products[Platform].ProductComponents.OfType<ProductComponentPackage>().Single().GetEntity().Repository);
         }
