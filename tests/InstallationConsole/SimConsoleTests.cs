@@ -78,7 +78,7 @@ namespace Alvovio.Tests.InstallationConsole
         }
 
         [Fact]
-        public void InstallsTheSampleSolutionWithItsPlatformThenRefusesItsUninstallWithoutIIS()
+        public void InstallsTheSampleSolutionWithItsPlatformAndUninstallsItWhereIISIs()
         {
             var run = Sandbox();
             var solutionFile = Path.Combine(run.Dir, "ns", "Asset Solution", "bin", "Alvovio.Asset.dll");
@@ -90,11 +90,20 @@ namespace Alvovio.Tests.InstallationConsole
             Assert.True(File.Exists(solutionFile));
             Assert.Contains("state=\"InstalledAndConfigured\" type=\"Install\" comment=\"Alvovio Asset Solution 8.1.0\"", File.ReadAllText(Path.Combine(run.Dir, "results.xml")));
 
-            // No IIS here (no InetStp key): the uninstall stops before removing anything, with the code's message.
+            // No IIS (no InetStp key): the uninstall stops before removing anything, with the code's message.
             RunConfig(run, "Uninstall", "<productInstallGuid name=\"AlvovioAssetSolution\"/>");
             Assert.True(run.ExitCode == 1, run.Output);
             Assert.Contains("Uninstall failed: Install failed no IIS", run.Output);
             Assert.True(run.RegistryKeyExists(UninstallKey + SolutionCode) && File.Exists(solutionFile), run.Output);
+
+            // IIS installed (its version in the registry, W3SVC in the service manager): the solution goes, the platform stays.
+            SetValues(run, @"SOFTWARE\Microsoft\InetStp", "int", ("MajorVersion", "10"), ("MinorVersion", "0"));
+            File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(run.Dir, "services")).FullName, "w3svc"), "Stopped");
+            RunConfig(run, "Uninstall", "<productInstallGuid name=\"AlvovioAssetSolution\"/>");
+            Assert.True(run.ExitCode == 0, run.Output);
+            Assert.False(run.RegistryKeyExists(UninstallKey + SolutionCode) || File.Exists(solutionFile), run.Output);
+            Assert.True(run.RegistryKeyExists(UninstallKey + PlatformCode));
+            Assert.Equal("Running", File.ReadAllText(Path.Combine(run.Dir, "services", "w3svc")));
         }
 
         [Fact]

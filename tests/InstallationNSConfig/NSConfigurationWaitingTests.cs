@@ -107,19 +107,21 @@ namespace Alvovio.Tests.InstallationNSConfig
         }
 
         [Fact]
-        public void ServicesManagerSkipsTheServicesThatCannotBeReached()
+        public void ServicesManagerStopsAndStartsTheInstalledServicesAndSkipsTheOthers()
         {
             var run = Sandbox();
+            File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(run.Dir, "services")).FullName, "aexsvc"), "Running");
             RunProgram(run, @"
         var watch = System.Diagnostics.Stopwatch.StartNew();
         ServicesManager.StopITMSServices();
+        Console.WriteLine(""stopped="" + ServicesManager.IsServiceRunning(ServicesManager.Service.AeXSvc));
         ServicesManager.StartITMSServices();
-        Console.WriteLine(""running="" + ServicesManager.IsServiceRunning(ServicesManager.Service.W3SVC) + ""|"" + ServicesManager.ServiceExists(ServicesManager.Service.AeXSvc));
+        Console.WriteLine(""running="" + ServicesManager.IsServiceRunning(ServicesManager.Service.AeXSvc) + ""|"" + ServicesManager.ServiceExists(ServicesManager.Service.W3SVC));
         Console.WriteLine(""quick="" + (watch.Elapsed.TotalSeconds < 20));");
             Assert.True(run.ExitCode == 0, run.Output);
-            Assert.Contains("running=False|False", run.Output);
+            Assert.Contains("stopped=False", run.Output);
+            Assert.Contains("running=True|False", run.Output);
             Assert.Contains("quick=True", run.Output);
-            Assert.Contains("Failed check IsServiceExist", Log(run));
         }
     }
 }
