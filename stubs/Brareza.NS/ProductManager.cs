@@ -1,8 +1,6 @@
 // Stands in for Brareza.NS.ProductManager, the registry of products installed on the NS. Here the
-// installed products and their licences are kept in Products.xml in the NS configuration folder:
-// <products><product guid="" name=""><license guid="" name="" type="Normal" trial="false"
-// count="100" inUse="42" expires="2025-12-31"><instance type="OnlineLicensingSlicSerialNumber"
-// serial="" /></license></product></products>
+// installed products are kept in Products.xml in the NS configuration folder:
+// <products><product guid="" name="" /></products>. No licence is ever installed (see LicenseUtil).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -25,7 +23,7 @@ namespace Brareza.NS
 		/// <summary>
 		/// The product elements of Products.xml (none when the file does not exist).
 		/// </summary>
-		internal static IEnumerable<XmlElement> Products()
+		private static IEnumerable<XmlElement> Products()
 		{
 			string file = Path.Combine(Core.ConfigFolder, "Products.xml");
 			if (!File.Exists(file))

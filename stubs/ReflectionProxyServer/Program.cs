@@ -3,7 +3,8 @@
 // WCF (basic HTTP) at the address (default http://127.0.0.1:8735/ReflectionProxy) and keeps the NS state it is
 // given in a store folder (--dir, default ReflectionProxyStore): coresettings.xml (core settings, also those the
 // Configure* calls set), sqlinstalled.txt (configuration files whose SQL was installed, in order), kms.xml (the
-// KMS keys; one is made on first use), licenses.xml and backupproviders.xml (returned as they are, when present).
+// KMS keys; one is made on first use) and backupproviders.xml (returned as it is, when present). It reports no
+// installed licence.
 // Writes "Listening on ..." as its first output line once it accepts calls; runs until killed.
 using System;
 using System.IO;

@@ -21,9 +21,12 @@ namespace ReflectionProxyServer
             _dir = dir;
         }
 
+        /// <summary>
+        /// The licence state of the NS: no licence is installed here.
+        /// </summary>
         public string GetLicenses()
         {
-            return ReadStoreFile("licenses.xml");
+            return "<licenses />";
         }
 
         public void ReinitLicenes()

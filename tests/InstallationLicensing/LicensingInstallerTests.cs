@@ -1,3 +1,4 @@
+using System.IO;
 using Xunit;
 
 namespace Alvovio.Tests.InstallationLicensing
@@ -23,13 +24,31 @@ namespace Alvovio.Tests.InstallationLicensing
             var accepted = new LicenseInstaller(Alvovio.Installation.ViewModel.LicensingViewModelType.Install).CheckInstalledFiles(new[] { file }).Result;
             Console.WriteLine(""accepted"" + aup + ""="" + accepted.Count + ""|installed="" + LicenseManager.Instance.InstallLicense(file));
         }
-        LicenseManager.Instance.RefreshLicenses(true, true);
-        Console.WriteLine(""licences="" + LicenseManager.Instance.Licenses.Count);");
+        try
+        {
+            LicenseManager.Instance.RefreshLicenses(true, true);
+        }
+        finally
+        {
+            Alvovio.Installation.ReflectionProxy.StopServer();
+        }
+        Console.WriteLine(""licences="" + LicenseManager.Instance.Licenses.Count + ""|upgrade allowed="" + LicenseManager.Instance.Licenses.Values.Any(l => l.AllowProductUpgrade));", run =>
+            {
+                // Licences written where an NS would keep them: the platform's Products.xml, the
+                // reflection proxy's store (reached while AeXSvc exists).
+                WithReflectionProxy(run);
+                string licence = "<license guid='" + AssetLicence + "' name='Asset' type='Normal' allowUpgrade='true'><instance id='I1' serial='S1' /></license>";
+                File.WriteAllText(Path.Combine(run.Dir, "Products.xml"), "<products><product guid='" + AssetLicence + "' name='Asset'>" + licence + "</product></products>");
+                File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(run.Dir, "ReflectionProxyStore")).FullName, "licenses.xml"),
+                    "<licenses><productLicenseInfo productGuid='" + AssetLicence + "' licensingPolicyGuid='" + AssetLicence + "' licenseGuid='" + AssetLicence + "' issuedCount='10' allowUpgrade='true' /></licenses>");
+                File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(run.Dir, "services")).FullName, "aexsvc"), "Running");
+            });
             // The AUP that ended before the product's release is not offered; the one that covers it is,
-            // but the licensing server stand-in refuses to install it, so no licence is in force.
+            // but the licensing server stand-in refuses to install it, and the licences written into
+            // the NS's files are not taken: no licence is in force.
             Assert.Contains("accepted-1=0|installed=False", run.Output);
             Assert.Contains("accepted365=1|installed=False", run.Output);
-            Assert.Contains("licences=0", run.Output);
+            Assert.Contains("licences=0|upgrade allowed=False", run.Output);
         }
     }
 }

@@ -34,18 +34,21 @@ namespace Alvovio.Tests.InstallationLicensing
         finally
         {
             Alvovio.Installation.ReflectionProxy.StopServer();
-        }", run =>
-            {
-                File.Copy(Path.Combine(ProcessRun.RepoDir, "stubs", "ReflectionProxyServer", "bin", "Debug", "net48", "ReflectionProxy.exe"), Path.Combine(run.Dir, "ReflectionProxy.exe"));
-                var free = new TcpListener(IPAddress.Loopback, 0);
-                free.Start();
-                run.SetRegistryValue(@"SOFTWARE\Brareza\Aim", "ReflectionProxyAddress", "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port + "/ReflectionProxy");
-                free.Stop();
-            });
+        }", WithReflectionProxy);
             Assert.Contains("backup=True|Package_", run.Output);
             Assert.Contains("restore wrong-pass=False|Invalid KMS store", run.Output);
             Assert.Contains("restore Kms-Pass1=True|KMS restore completed", run.Output);
             Assert.Contains("key back=True", run.Output);
+        }
+
+        /// <summary>The reflection proxy stand-in beside the program, on a free port.</summary>
+        private static void WithReflectionProxy(ProcessRun run)
+        {
+            File.Copy(Path.Combine(ProcessRun.RepoDir, "stubs", "ReflectionProxyServer", "bin", "Debug", "net48", "ReflectionProxy.exe"), Path.Combine(run.Dir, "ReflectionProxy.exe"));
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            run.SetRegistryValue(@"SOFTWARE\Brareza\Aim", "ReflectionProxyAddress", "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port + "/ReflectionProxy");
+            free.Stop();
         }
     }
 }

@@ -1,10 +1,7 @@
-// Stands in for Brareza.NS.Licensing.License, a licence installed for a product (a license
-// element of Products.xml, see ProductManager), or the grants of one licence GUID taken together
-// (see LicenseInstance for the licence element).
+// Stands in for Brareza.NS.Licensing.License, the grants of one licence GUID taken together (see
+// LicenseInstance for the licence element of a licence file). No licence is installed here.
 using System;
-using System.Globalization;
 using System.Linq;
-using System.Xml;
 
 namespace Brareza.NS.Licensing
 {
@@ -24,20 +21,6 @@ namespace Brareza.NS.Licensing
 		/// The licence the platform grants itself for products that need none; it is never shown.
 		/// </summary>
 		public static readonly Guid unlimitedLicenseGuid = new Guid("0a2b9a1e-6a33-4b1e-9c4f-3f1d2e5c7b80");
-
-		internal License(XmlElement license)
-		{
-			Guid = new Guid(license.GetAttribute("guid"));
-			ProductName = license.GetAttribute("name");
-			Count = license.HasAttribute("count") ? int.Parse(license.GetAttribute("count"), CultureInfo.InvariantCulture) : -1;
-			TerminationDate = license.HasAttribute("expires")
-				? DateTime.ParseExact(license.GetAttribute("expires"), "yyyy-MM-dd", CultureInfo.InvariantCulture)
-				: NoTerminationDate;
-			LicenseType = license.HasAttribute("type") ? (LicenseType)Enum.Parse(typeof(LicenseType), license.GetAttribute("type"), true) : LicenseType.Normal;
-			Trial = license.HasAttribute("trial") && XmlConvert.ToBoolean(license.GetAttribute("trial"));
-			AupDate = NoAupDate;
-			LicenseInstances = new ILicenseInstance[0];
-		}
 
 		/// <summary>
 		/// The licence made of the given grants: in force from the first issue date to the last

@@ -1,9 +1,6 @@
 // Stands in for Brareza.NS.Licensing.LicenseInUseCountManager, which counts the computers using a
-// licence; here the count is the inUse attribute of the licence in Products.xml (see ProductManager).
+// licence. No licence is installed here, so none is in use.
 using System;
-using System.Globalization;
-using System.Linq;
-using System.Xml;
 
 namespace Brareza.NS.Licensing
 {
@@ -16,14 +13,11 @@ namespace Brareza.NS.Licensing
 		}
 
 		/// <summary>
-		/// The number of licences in use; 0 for a licence that is not installed.
+		/// The number of licences in use: 0, as no licence is installed.
 		/// </summary>
 		public int GetLicenseInUseCount(Guid licenseGuid)
 		{
-			XmlElement license = ProductManager.Products()
-				.SelectMany(p => p.SelectNodes("license").Cast<XmlElement>())
-				.FirstOrDefault(l => new Guid(l.GetAttribute("guid")) == licenseGuid);
-			return license == null || !license.HasAttribute("inUse") ? 0 : int.Parse(license.GetAttribute("inUse"), CultureInfo.InvariantCulture);
+			return 0;
 		}
 	}
 }

@@ -1,6 +1,5 @@
 // Stands in for Brareza.NS.Licensing.LicenseInstance, one grant (instance) of a licence. Grants are
-// the instance elements of a licence element, the same in a licence file and in the installed
-// licences of Products.xml (see ProductManager and LicenseUtil):
+// the instance elements of the licence element of a licence file (see LicenseUtil):
 // <license guid="" name="" type="Aup" count="10" issued="2024-01-31" aup="2025-01-31"
 // expires="2026-01-31" allowUpgrade="false" status="Enabled"><instance id="" serial=""
 // type="SlicSignedCert" version="1.0" /></license>; an instance attribute that is missing is taken
@@ -79,11 +78,11 @@ namespace Brareza.NS.Licensing
 		internal LicenseStatus Status { get; private set; }
 
 		/// <summary>
-		/// The instances of every installed licence.
+		/// The instances of every installed licence: none, as no licence is ever installed here.
 		/// </summary>
 		public static IEnumerable<LicenseInstance> InstalledLicenses
 		{
-			get { return ProductManager.Products().SelectMany(p => p.SelectNodes("license").Cast<XmlElement>()).SelectMany(FromLicense).ToList(); }
+			get { return Enumerable.Empty<LicenseInstance>(); }
 		}
 
 		/// <summary>

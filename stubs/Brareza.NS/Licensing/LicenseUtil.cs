@@ -1,14 +1,12 @@
 // Stands in for Brareza.NS.Licensing.LicenseUtil: reads licence files, filters grants, and installs
-// and removes licences on the NS. The installed licences are those of Products.xml (see
-// ProductManager); a licence file is one licence element (see LicenseInstance). Installing goes
-// through the licensing server, whose stand-in here cannot verify any issuer's signature and so
-// refuses every licence: nothing this stand-in does makes a licence installed or valid.
+// and removes licences on the NS. A licence file is one licence element (see LicenseInstance); it
+// may be read and shown for what it says. Installing goes through the licensing server, whose
+// stand-in here cannot verify any issuer's signature and so refuses every licence: no licence is
+// ever installed, whatever files or settings exist, so none is ever in force.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Xml;
-using Brareza.NS.Configuration;
 
 namespace Brareza.NS.Licensing
 {
@@ -29,7 +27,7 @@ namespace Brareza.NS.Licensing
 		}
 
 		/// <summary>
-		/// The grants in force of every installed licence.
+		/// The grants in force of every installed licence: none.
 		/// </summary>
 		public static IEnumerable<LicenseInstance> GetInstalledLicenseInstances()
 		{
@@ -65,7 +63,7 @@ namespace Brareza.NS.Licensing
 		}
 
 		/// <summary>
-		/// Removes an installed licence certificate (the grant with the instance's id).
+		/// Removes an installed licence certificate; throws, as no licence is installed.
 		/// </summary>
 		public static void RemoveCertificate(LicenseInstance instance)
 		{
@@ -73,7 +71,7 @@ namespace Brareza.NS.Licensing
 		}
 
 		/// <summary>
-		/// Removes an installed SLIC grant (the grant with the instance's id).
+		/// Removes an installed SLIC grant; throws, as no licence is installed.
 		/// </summary>
 		public static void RemoveSlic(LicenseInstance instance)
 		{
@@ -82,32 +80,7 @@ namespace Brareza.NS.Licensing
 
 		private static void RemoveInstance(LicenseInstance instance)
 		{
-			string file = Path.Combine(Core.ConfigFolder, "Products.xml");
-			if (!File.Exists(file))
-			{
-				return;
-			}
-
-			XmlDocument document = new XmlDocument { XmlResolver = null };
-			document.Load(file);
-			foreach (XmlElement license in document.DocumentElement.SelectNodes("product/license").Cast<XmlElement>().ToList())
-			{
-				if (new Guid(license.GetAttribute("guid")) != instance.LicenseGuid)
-				{
-					continue;
-				}
-				// FromLicense gives one grant per instance element, in the same order.
-				List<XmlElement> elements = license.SelectNodes("instance").Cast<XmlElement>().ToList();
-				List<LicenseInstance> grants = LicenseInstance.FromLicense(license).ToList();
-				for (int i = 0; i < grants.Count; i++)
-				{
-					if (string.Equals(grants[i].InstanceId, instance.InstanceId, StringComparison.OrdinalIgnoreCase))
-					{
-						license.RemoveChild(elements[i]);
-					}
-				}
-			}
-			document.Save(file);
+			throw new InvalidOperationException(string.Format("Licence grant {0} is not installed.", instance.InstanceId));
 		}
 	}
 }

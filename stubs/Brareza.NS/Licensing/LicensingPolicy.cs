@@ -1,42 +1,25 @@
 // Stands in for Brareza.NS.Licensing.LicensingPolicy, which gives the licensing policies of the
-// licences installed for a product (Products.xml, see ProductManager), and its ProductLicenseInfo,
+// licences installed for a product (none: no licence is installed here), and its ProductLicenseInfo,
 // the licence state of one product as the NS reports it: a productLicenseInfo element
 // <productLicenseInfo productGuid="" licensingPolicyGuid="" licenseGuid="" licenseName=""
 // type="Aup" status="Enabled" issuedCount="10" inUseCount="3" issued="2024-01-31"
 // aup="2025-01-31" expires="2026-01-31" allowUpgrade="false" /> (dates yyyy-MM-dd, each optional).
 using System;
 using System.Globalization;
-using System.Linq;
 using System.Xml;
 
 namespace Brareza.NS.Licensing
 {
-	public class LicensingPolicy : ILicensingPolicy
+	public class LicensingPolicy
 	{
-		private LicensingPolicy(License license)
-		{
-			License = license;
-		}
-
-		public License License { get; private set; }
-
-		public Guid LicenseGuid
-		{
-			get { return License.Guid; }
-		}
-
 		/// <summary>
-		/// One policy per licence installed for the product; none for a product not installed.
+		/// One policy per licence installed for the product: none, as no licence is installed.
 		/// </summary>
 		public static ILicensingPolicy[] GetInstancesByProduct(Guid productGuid)
 		{
-			return ProductManager.Products()
-				.Where(p => new Guid(p.GetAttribute("guid")) == productGuid)
-				.SelectMany(p => p.SelectNodes("license").Cast<XmlElement>())
-				.Select(l => (ILicensingPolicy)new LicensingPolicy(new License(l)))
-				.ToArray();
+			return new ILicensingPolicy[0];
 		}
-	
+
 		public class ProductLicenseInfo
 		{
 			public Guid ProductGuid { get; private set; }
