@@ -147,9 +147,10 @@ class Program
             Assert.Contains("failure=" + Text("Product_Listing_Invalid") + "|CompletedFailed", run.Output);
             Assert.DoesNotContain("initialized", run.Output);
 
-            // an unsigned listing, refused by default when no one is asked
+            // an unsigned listing goes to the signing problem dialog, which (WPF) cannot open under Mono
             run = RunProgram(new ProcessRun(), SampleListing, body, ignoreSignature: false);
-            Assert.Contains("failure=" + Text("PLSigning") + "|CompletedFailed", run.Output);
+            Assert.Contains("|CompletedFailed", run.Output);
+            Assert.Contains("signature check: kNoSignature", string.Concat(Directory.GetFiles(Path.Combine(run.Temp, "SIM Logs")).Select(File.ReadAllText)));
             Assert.DoesNotContain("initialized", run.Output);
         }
 

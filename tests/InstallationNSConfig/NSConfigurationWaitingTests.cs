@@ -54,8 +54,9 @@ namespace Alvovio.Tests.InstallationNSConfig
 
         /// <summary>
         /// ConfigureNS for ReconfigureDatabase: services, database, SQL, licence check, the product configuration,
-        /// restart of services, agent registration, in that order. ServiceController throws under Mono, so the
-        /// final IIS restart fails and the run ends with ConfigureFailedEvent once every task has completed.
+        /// restart of services, agent registration, in that order. The service control stand-in knows no W3SVC in
+        /// this sandbox, so the final IIS restart fails and the run ends with ConfigureFailedEvent once every task
+        /// has completed.
         /// </summary>
         private const string ConfigureNSRun = @"
         new SimRegistry().InitializeSettings();

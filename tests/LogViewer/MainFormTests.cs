@@ -92,6 +92,7 @@ namespace Alvovio.Tests.LogViewer
         public void OpeningTheSampleLogShowsItsEntriesNewestFirst()
         {
             Assert.Equal("Deadlock detected in spItemInsUpd; retry 1 of 3.", _viewer.Row(0));
+            LogStoreTests.WaitFor(() => _viewer.Do(f => _viewer.Get<ToolStripItem>("btnExport").Enabled));
             Assert.Equal("Task Server service started.", _viewer.Row(7));
             Assert.Contains("access denied", _viewer.Do(f => LogGridViewPaint.GetCell(_viewer.Grid.View.Retrieve(4), 1)));
             Assert.Equal("8 / 8", _viewer.Do(f => _viewer.Get<ToolStripItem>("countPanel").Text));

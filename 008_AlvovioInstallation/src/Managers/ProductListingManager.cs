@@ -16,6 +16,7 @@ using Alvovio.Installation.Helpers;
 using Alvovio.Installation.InstallClasses;
 using Alvovio.Installation.Logging;
 using Alvovio.Installation.Model;
+using Alvovio.Installation.WPF;
 using Alvovio.Installation.Xml;
 
 namespace Alvovio.Installation.Managers
@@ -413,21 +414,11 @@ namespace Alvovio.Installation.Managers
 				return true;
 
 			LogActivity.ReportWarning(string.Format("Product listing '{0}' signature check: {1}", info.Source, problem));
-			if (PromptUserForUnsignedListing(info.Source))
+			if (WPFUtils.ShowPLSignatureErrorDlg(problem, certificate, info.Source) == DialogResult.OK)
 				return true;
 
 			message = UIStrings.PLSigning;
 			return false;
-		}
-
-		/// <summary>
-		/// Asks whether to use a listing that is not validly signed; an unattended context
-		/// answers No.
-		/// </summary>
-		private bool PromptUserForUnsignedListing(string source)
-		{
-			return DialogResult.Yes == SimApplicationContext.Current.PromptUser(MessageBoxSIM.Create(DialogResult.No,
-				string.Format("{0}: {1}", UIStrings.PLSigning, source), UIStrings.App_Name, MessageBoxButtons.YesNo, MessageBoxIcon.Warning));
 		}
 
 		/// <summary>

@@ -1903,11 +1903,6 @@ namespace Alvovio.Installation.Model
         }
 
         /// <summary>
-        /// Checks the SQL server.
-        /// </summary>
-        /// <param name="selectedServerName">Name of the selected server.</param>
-        /// <returns></returns>
-        /// <summary>
         /// Connects with the chosen server and account and gathers what the later checks read: the
         /// detected server and its type, whether the database exists, its NS version, autogrow,
         /// package count, compatibility level, configured products and licences. A failed connection
@@ -1954,6 +1949,11 @@ namespace Alvovio.Installation.Model
             return DBSettingsManagerErrors.kNoErrors;
         }
 
+        /// <summary>
+        /// Checks the SQL server.
+        /// </summary>
+        /// <param name="selectedServerName">Name of the selected server.</param>
+        /// <returns></returns>
         private DBSettingsManagerErrors CheckSQLServer(string selectedServerName)
         {
             // The readiness-check bypass skips all server-version checks.

@@ -526,8 +526,8 @@ namespace Alvovio.Installation.UI
             {
                 lvItem.ShowWarning = !prod.Enabled;
                 lvItem.WarningText = prod.WarningsSummary;
-                // Severities ordered below Major show the error icon. All others show the warning
-                // icon.
+                // Severities ordered below Incompatible show the error icon. All others show the
+                // warning icon.
                 lvItem.WarningIconType = prod.WarningsSeverity < ProductWarningKey.WarningReason.Incompatible ? WarningIconType.Error : WarningIconType.Warning;
                 lvItem.ItemImage = GetProductIconImage(prod);
                 lvItem.ItemEnabled = prod.Enabled;

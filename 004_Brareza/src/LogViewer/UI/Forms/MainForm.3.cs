@@ -141,6 +141,7 @@ namespace Brareza.LogViewer.UI.Forms
 				{
 					_lastVersion = version;
 					LogChanged = true;
+					UpdateButtons();
 				}
 				if (LogChanged || force)
 				{
