@@ -15,6 +15,9 @@ namespace AIM_InstallReadinessCheck
 
         public string HelpContent { get; set; }
 
+        /// <summary>The runner that produced this result; its fix is offered for the result.</summary>
+        public InstallReadinessCheckRunner Runner { get; set; }
+
         public InstallReadinessCheckResult Result { get; private set; }
 
         public InstallReadinessCheckStrings Strings { get; private set; }

@@ -85,7 +85,7 @@ namespace AIM_InstallReadinessCheck
                 RecommendedNotMet = ExtractStringFromResources("RecommendedNotMet", null),
                 Result = ExtractStringFromResources("Result", null)
             };
-            return new InstallReadinessCheckData(_lastResult, strings);
+            return new InstallReadinessCheckData(_lastResult, strings) { Runner = this };
         }
 
         private void Run(List<Guid> productGuids)

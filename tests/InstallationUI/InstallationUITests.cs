@@ -89,6 +89,47 @@ class Program
             return log;
         }
 
+        /// <summary>
+        /// Opens the wizard window of <paramref name="mode"/> and every 1.5 s prints its page (step, view, whether Next
+        /// is enabled and each readiness item's shown texts), then runs the next action, a C# statement over form, all
+        /// (a control and its descendants), Click(text) and Check(product); an action that throws
+        /// InvalidOperationException (its control not there yet) is tried again. Ends when the actions run out.
+        /// </summary>
+        private static string WalkWizard(ProcessRun run, string mode, params string[] actions)
+        {
+            return RunProgram(run, "Walk", @"
+        var context = SimApplicationContext.Current;
+        ((System.Collections.IDictionary)typeof(SimContext).GetProperty(""Properties"", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(context, null))
+            [""console_events""] = Activator.CreateInstance(typeof(SimApplicationContext).Assembly.GetType(""Alvovio.Installation.Automation.ConsoleEvents""), true);
+        context.Initialize();
+        var form = new WizardForm(WizardMode." + mode + @");
+        Func<Control, System.Collections.Generic.IEnumerable<Control>> all = null;
+        all = c => new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(all));
+        Action<string> Click = text =>
+        {
+            var c = all(form).First(b => b.Text == text && b.Enabled && b.Visible);
+            if (c is LinkLabel) typeof(LinkLabel).GetMethod(""OnLinkClicked"", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(c, new object[] { new LinkLabelLinkClickedEventArgs(((LinkLabel)c).Links[0]) });
+            else if (c is CheckBox) ((CheckBox)c).Checked = true;
+            else ((Button)c).PerformClick();
+        };
+        Action<string> Check = name => all(form).OfType<Alvovio.Installation.UI.Controls.ExpandableListViewItem>().First(i => i.ToString().StartsWith(name)).CheckBoxSelectChecked = true;
+        var actions = new Action[] {" + string.Concat(actions.Select(a => " () => { " + a + " },")) + @" };
+        int tick = 0, tries = 0;
+        var timer = new Timer { Interval = 1500 };
+        timer.Tick += (s, e) =>
+        {
+            Console.WriteLine(""page: "" + SimWizardContext.Current.WizardManager.CurrentStep + "" "" + all(form).OfType<BaseView>().Select(v => v.GetType().Name).FirstOrDefault()
+                + "" Next="" + all(form).OfType<Button>().Any(b => b.Text == ""Next >"" && b.Enabled && b.Visible) + "" ""
+                + string.Concat(all(form).OfType<Alvovio.Installation.UI.Controls.ListItem>().Select(i => ""["" + string.Join(""|"", all(i).Where(c => c != i && c.Visible && c.Text != """").Select(c => c.Text)) + ""]"")));
+            if (tick == actions.Length || tries++ == 40) Environment.Exit(0);
+            try { actions[tick](); tick++; } catch (InvalidOperationException) { }
+        };
+        form.Shown += (s, e) => timer.Start();
+        Console.WriteLine(""result: "" + form.ShowDialog());
+        var ita = SimWizardContext.Current.InstallManager.ITAConfigParams;
+        Console.WriteLine(""report server: "" + ita.ITAReportServerName + "" "" + ita.ITARSBrowserRole);").Output;
+        }
+
         [Fact]
         public void MainWindowListsTheInstalledProductsOfTheSampleListing()
         {
@@ -157,6 +198,62 @@ class Program
             Assert.Contains("page2: PlatformInstall 4 InstallLocationView", run.Output);
             Assert.Contains("page3: PlatformInstall 2 InstallNewProductsView", run.Output);
             Assert.Contains("result: Cancel", run.Output);
+        }
+
+        /// <summary>
+        /// The readiness page of an Install (the platform installed, the asset solution chosen): one item per check
+        /// result with its texts, and Next enabled. The listing's fixable check looks for a folder the installer does
+        /// not make, so it warns; its fix link creates the folder and the page then shows the check Okay.
+        /// </summary>
+        [Fact]
+        public void ReadinessPageShowsTheResultsAndItsFixLinkFixesAWarning()
+        {
+            string listing = Path.Combine(new ProcessRun().Dir, "fix.pl.xml");
+            File.WriteAllText(listing, File.ReadAllText(SampleListing).Replace("\"SIM Logs\"", "\"IRC Fix\"")
+                .Replace("path=\".\"", "path=\"" + Path.GetDirectoryName(SampleListing) + "\""));
+            var run = Sandbox(listing, Platform810);
+            string output = WalkWizard(run, "Install",
+                @"Microsoft.Win32.Registry.SetValue(@""HKEY_LOCAL_MACHINE\SOFTWARE\Brareza\Aim\InstallReadinessCheck"", ""AllowTextChecks"", 1); Check(""Alvovio Asset Solution"");",
+                @"Click(""Next >"");", @"Click(""I accept the terms in the license agreements"");", @"Click(""Next >"");",
+                @"Click(""Resolve this problem now automatically"");",
+                @"all(form).OfType<Alvovio.Installation.UI.Controls.ListItem>().Single(i => i.Condition == Alvovio.Installation.UI.Controls.ReadinessCondition.Okay);");
+            Assert.Contains("10 InstallReadinessCheckView Next=True [Resolve this problem now automatically|Help|The installer's log folder does not exist yet; the fix creates it.|A folder for the installer's logs]\n", output);
+            Assert.Contains("10 InstallReadinessCheckView Next=True [A folder for the installer's logs]\n", output);
+            Assert.True(Directory.Exists(Path.Combine(run.Temp, "IRC Fix")));
+        }
+
+        /// <summary>
+        /// Install with IT Analytics chosen opens the report server page at its step (after the analysis server page,
+        /// whose success is stood in for: there is no Analysis Services stand-in); Next there checks the connection
+        /// against the report server stand-in and takes its browser role.
+        /// </summary>
+        [Fact]
+        public void ReportServerPageChecksTheConnectionAgainstTheReportServer()
+        {
+            var run = Sandbox(SampleListing, Platform810);
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            string url = "http://127.0.0.1:" + ((System.Net.IPEndPoint)listener.LocalEndpoint).Port + "/ReportServer/";
+            listener.Stop();
+            Process server = run.Start(Path.Combine(ProcessRun.BinDir, "ReportServer.exe"), "--port " + url.Split(':', '/')[4]);
+            try
+            {
+                Assert.StartsWith("Listening", server.StandardOutput.ReadLine());
+                string output = WalkWizard(run, "Install",
+                    @"SimWizardContext.Current.InstallManager.ITAConfigurationManager.IsITASelectedForInstallation = true; Check(""Alvovio Asset Solution"");",
+                    @"Click(""Next >"");", @"Click(""I accept the terms in the license agreements"");", @"Click(""Next >"");", @"Click(""Next >"");",
+                    @"var view = all(form).OfType<AnalysisServerConfigurationView>().First(); SimWizardContext.Current.InstallManager.ITAConfigurationManager.AnalysisServerSQLVersion = ""2008"";
+                      typeof(BaseView).GetMethod(""NavigateWizard"", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(view, new object[] { WizardStepEventArgs.Next });",
+                    @"all(form).OfType<TextBox>().First(t => t.Parent.Name == ""txtServerURL"").Text = """ + url + @""";
+                      var ns = SimWizardContext.Current.InstallManager.ConfigParams; ns.NsUserName = ""ita""; ns.NsPassword = new System.Security.SecureString(); ns.NsPassword.AppendChar('x');
+                      Click(""Next >"");");
+                Assert.Contains("13 ReportServerConfigurationView", output);
+                Assert.Contains("report server: " + url + " Browser", output);
+            }
+            finally
+            {
+                server.Kill();
+            }
         }
 
         /// <summary>Unattended Uninstall skips its pages and runs the wizard step PerformUninstall (not the removal helper of the same name).</summary>

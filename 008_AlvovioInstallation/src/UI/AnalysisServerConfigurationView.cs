@@ -1043,8 +1043,11 @@ namespace Alvovio.Installation.UI
         {
             // Stops the Windows identity from flowing to work started from this thread. The
             // returned AsyncFlowControl must be undone on the same thread, which the finally block
-            // does.
-            AsyncFlowControl context = SecurityContext.SuppressFlowWindowsIdentity();
+            // does. Mono has no Windows identity to flow and throws NotSupportedException; there
+            // nothing is suppressed or undone.
+            AsyncFlowControl? context = null;
+            try { context = SecurityContext.SuppressFlowWindowsIdentity(); }
+            catch (NotSupportedException) { }
             try
             {
                 //initialize local params
@@ -1113,7 +1116,7 @@ namespace Alvovio.Installation.UI
             }
             finally
             {
-                context.Undo();
+                if (context.HasValue) context.Value.Undo();
             }
         }
 

@@ -127,6 +127,8 @@ namespace Alvovio.Installation.UI
 				item.RecommendedNotMetText = data.Strings.RecommendedNotMet;
 				item.ResultText = data.Strings.Result;
 				item.HelpContent = data.HelpContent;
+				item.Runner = data.Runner;
+				item.FixLinkText = "Resolve this problem now automatically";
 				if (!string.IsNullOrEmpty(data.HelpContent))
 				{
 					item.HelpLinkText = "Help";

@@ -778,8 +778,11 @@ namespace Alvovio.Installation.UI
             // The Windows identity of this thread is kept from flowing into asynchronous work
             // started during the check. Undo in the finally block restores the flow on every exit
             // path, including exceptions, and runs on the same thread that suppressed it, as
-            // AsyncFlowControl requires.
-            AsyncFlowControl impersonationContext = System.Security.SecurityContext.SuppressFlowWindowsIdentity();
+            // AsyncFlowControl requires. Mono has no Windows identity to flow and throws
+            // NotSupportedException; there nothing is suppressed or undone.
+            AsyncFlowControl? impersonationContext = null;
+            try { impersonationContext = System.Security.SecurityContext.SuppressFlowWindowsIdentity(); }
+            catch (NotSupportedException) { }
             try
             {
                 LogActivity.ReportInfo(string.Format("Report Server Configuration View - Verify report server connection"));
@@ -852,7 +855,7 @@ namespace Alvovio.Installation.UI
             }
             finally
             {
-                impersonationContext.Undo();
+                if (impersonationContext.HasValue) impersonationContext.Value.Undo();
             }
         }
 
