@@ -19,6 +19,9 @@
  *   [<Table>]            first line the tab-separated column names, then one row per line
  *   [File]               column File: paths relative to INSTALLDIR created on install, removed
  *                        on uninstall (the only files the stand-in writes besides its store)
+ *   [Upgrade]            columns UpgradeCode, VersionMin, VersionMax: a major upgrade; installing
+ *                        first removes the installed products of that upgrade code whose version
+ *                        is at least VersionMin and below VersionMax (an empty bound is open)
  * Queries: SELECT col[,col] FROM table [WHERE col = ?|'text'] [ORDER BY col].
  */
 #include <stdio.h>
@@ -470,6 +473,41 @@ static int repair(const char *code, const char *cmdline)
     return rc;
 }
 
+/* Compares dotted versions ("8.1.0" < "8.2.0"); an empty version is the lowest. */
+static int version_cmp(const char *a, const char *b)
+{
+    while (*a || *b) {
+        char *ea, *eb; long x = strtol(a, &ea, 10), y = strtol(b, &eb, 10);
+        if (x != y) return x < y ? -1 : 1;
+        if (ea == a && eb == b) break;
+        a = *ea == '.' ? ea + 1 : ea; b = *eb == '.' ? eb + 1 : eb;
+    }
+    return 0;
+}
+
+/* FindRelatedProducts and RemoveExistingProducts of a major upgrade: the installed products that a
+   row of the package's Upgrade table names are uninstalled before the package is installed. */
+static void remove_existing_products(pkg_t *p, const char *code)
+{
+    table_t *t = find_table(p, "Upgrade");
+    char dir[4096]; store_dir(dir, sizeof dir, NULL);
+    for (int r = 0; t && t->ncols >= 3 && r < t->nrows; r++) {
+        DIR *d = opendir(dir);
+        struct dirent *e;
+        while (d && (e = readdir(d))) {
+            if (e->d_name[0] != '{' || !strcasecmp(e->d_name, code)) continue;
+            char *uc = store_value(e->d_name, "UpgradeCode"), *version = store_value(e->d_name, "DisplayVersion");
+            if (uc && version && !strcasecmp(uc, t->rows[r][0]) && version_cmp(version, t->rows[r][1]) >= 0
+                && (!*t->rows[r][2] || version_cmp(version, t->rows[r][2]) < 0)) {
+                logf_("Upgrade: removing the related product %s %s", e->d_name, version);
+                uninstall(e->d_name);
+            }
+            free(uc); free(version);
+        }
+        if (d) closedir(d);
+    }
+}
+
 static int install_product(const char *path, const char *cmdline)
 {
     if (*log_path && !log_append) { FILE *f = fopen(log_path, "w"); if (f) fclose(f); }
@@ -485,6 +523,7 @@ static int install_product(const char *path, const char *cmdline)
     if (remove && !strcasecmp(remove, "ALL"))
         rc = installed(code) ? uninstall(code) : ERROR_UNKNOWN_PRODUCT;
     else {
+        remove_existing_products(p, code);
         rc = apply(p, &pr, code);
         logf_("Product: %s -- Installation completed with status %s.", prop_get(&pr, "ProductName"), rc ? "error" : "success");
     }
@@ -891,3 +930,11 @@ unsigned int MsiSummaryInfoGetPropertyW(uintptr_t h, unsigned int pid, unsigned 
     if (len && *len <= 0) *len = 1024;
     return u2w_out(v, buf, len);
 }
+
+#ifdef MSIINSTALL
+/* bin/msiinstall "<package>" ["NAME=value ..."]: the msiexec stand-in's /i, installing through MsiInstallProduct. */
+int main(int argc, char **argv)
+{
+    return MsiInstallProductA(argc > 1 ? argv[1] : "", argc > 2 ? argv[2] : "") ? 1 : 0;
+}
+#endif
