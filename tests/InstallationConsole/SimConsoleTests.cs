@@ -19,6 +19,8 @@ namespace Alvovio.Tests.InstallationConsole
         private const string UninstallKey = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\";
         private const string PlatformCode = "{B1D626C9-13C6-4422-A16F-B0AE6F37D012}";
         private const string SolutionCode = "{4D8CD7D8-2941-44DF-82E4-30A6AB0FA53E}";
+        /// <summary>The Asset Solution 8.1.0 (by name the listing gives its newest version, 8.2.0).</summary>
+        private const string Solution810 = "<productInstallGuid>8c019aee-df4a-4221-ad8e-e7bbbbacf12d</productInstallGuid>";
 
         private readonly int _telemetryPort = FreePort();
         private readonly Process _telemetry;
@@ -83,7 +85,7 @@ namespace Alvovio.Tests.InstallationConsole
             var run = Sandbox();
             var solutionFile = Path.Combine(run.Dir, "ns", "Asset Solution", "bin", "Alvovio.Asset.dll");
 
-            RunConfig(run, "Install", "<productInstallGuid name=\"AlvovioAssetSolution\"/>", options: "/nons /saveresults:" + run.Dir + "/results.xml");
+            RunConfig(run, "Install", Solution810, options: "/nons /saveresults:" + run.Dir + "/results.xml");
             Assert.True(run.ExitCode == 0, run.Output);
             Assert.Contains("Wizard mode: Install - Executing step PerformInstallAndConfig", run.Output);
             Assert.True(run.RegistryKeyExists(UninstallKey + PlatformCode) && run.RegistryKeyExists(UninstallKey + SolutionCode), run.Output);
@@ -91,7 +93,7 @@ namespace Alvovio.Tests.InstallationConsole
             Assert.Contains("state=\"InstalledAndConfigured\" type=\"Install\" comment=\"Alvovio Asset Solution 8.1.0\"", File.ReadAllText(Path.Combine(run.Dir, "results.xml")));
 
             // No IIS (no InetStp key): the uninstall stops before removing anything, with the code's message.
-            RunConfig(run, "Uninstall", "<productInstallGuid name=\"AlvovioAssetSolution\"/>");
+            RunConfig(run, "Uninstall", Solution810);
             Assert.True(run.ExitCode == 1, run.Output);
             Assert.Contains("Uninstall failed: Install failed no IIS", run.Output);
             Assert.True(run.RegistryKeyExists(UninstallKey + SolutionCode) && File.Exists(solutionFile), run.Output);
@@ -99,7 +101,7 @@ namespace Alvovio.Tests.InstallationConsole
             // IIS installed (its version in the registry, W3SVC in the service manager): the solution goes, the platform stays.
             SetValues(run, @"SOFTWARE\Microsoft\InetStp", "int", ("MajorVersion", "10"), ("MinorVersion", "0"));
             File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(run.Dir, "services")).FullName, "w3svc"), "Stopped");
-            RunConfig(run, "Uninstall", "<productInstallGuid name=\"AlvovioAssetSolution\"/>");
+            RunConfig(run, "Uninstall", Solution810);
             Assert.True(run.ExitCode == 0, run.Output);
             Assert.False(run.RegistryKeyExists(UninstallKey + SolutionCode) || File.Exists(solutionFile), run.Output);
             Assert.True(run.RegistryKeyExists(UninstallKey + PlatformCode));
@@ -112,7 +114,7 @@ namespace Alvovio.Tests.InstallationConsole
             var run = Sandbox();
             File.AppendAllText(Path.Combine(run.Dir, "listing", "AlvovioAssetSolution_8_1_0.msi"), "changed");
 
-            RunConfig(run, "Install", "<productInstallGuid name=\"AlvovioAssetSolution\"/>");
+            RunConfig(run, "Install", Solution810);
 
             Assert.Equal(1, run.ExitCode);
             Assert.Contains("File validation failure: \n, file://" + run.Dir + "/listing/AlvovioAssetSolution_8_1_0.msi", run.Output);
@@ -131,8 +133,22 @@ namespace Alvovio.Tests.InstallationConsole
             Assert.True(run.ExitCode == 0, run.Output);
             var package = Directory.GetFiles(Path.Combine(run.Dir, "package"), "*.exe").Single();
             using (var archive = ZipFile.OpenRead(package))
-                Assert.Equal(new[] { "AlvovioAssetSolution_8_1_0.msi", "AlvovioInstallationManager_8_1_0.msi", "AlvovioPlatform_8_1_0.msi" },
+                Assert.Equal(new[] { "AlvovioAssetSolution_8_2_0.msi", "AlvovioInstallationManager_8_1_0.msi", "AlvovioPlatform_8_2_0.msi" },
                     archive.Entries.Select(entry => entry.FullName).OrderBy(name => name));
+        }
+
+        [Fact]
+        public void UpdateUpgradesThePlatformAndTheSolutionToTheNewRelease()
+        {
+            var run = Sandbox();
+            RunConfig(run, "Install", Solution810);
+            Assert.True(run.ExitCode == 0 && run.RegistryKeyExists(UninstallKey + PlatformCode) && run.RegistryKeyExists(UninstallKey + SolutionCode), run.Output);
+
+            RunConfig(run, "Update", "", "<UpgradePlatform comment=\"Alvovio Platform 8.2.0\">58c6bb9f-8db1-4bbb-a75e-3fb03aced901</UpgradePlatform>");
+
+            Assert.True(run.ExitCode == 0, run.Output);
+            Assert.Equal(new[] { "{931ea91a-608a-4b35-9437-0ef6c1691a50}", "{c5bbe5b9-c315-456b-a133-70357e7af3b0}" },
+                Directory.GetDirectories(Path.Combine(run.Registry, "LocalMachine", UninstallKey.Replace('\\', '/').ToLowerInvariant())).Select(Path.GetFileName).OrderBy(code => code));
         }
 
         [Fact]

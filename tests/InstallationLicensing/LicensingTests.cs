@@ -39,7 +39,7 @@ class Program
     static Alvovio.Installation.Xml.Product Asset()
     {
         var listing = Alvovio.Installation.Xml.ProductListing.Load(@""" + Path.Combine(InstallerBin, "SampleListing", "alvovio_sample.pl.xml") + @""");
-        return listing.Products.Values.Single(p => p.Licenses.Any(l => l.LicenseGuid == new Guid(""" + AssetLicence + @""")));
+        return listing.Products.Values.First(p => p.Licenses.Any(l => l.LicenseGuid == new Guid(""" + AssetLicence + @""")));
     }
     static void Main()
     {

@@ -18,6 +18,7 @@ namespace Alvovio.Tests.InstallationUI
     {
         private const string Platform810 = "{B1D626C9-13C6-4422-A16F-B0AE6F37D012}";
         private const string Platform811 = "{BFD71C20-9FE2-476F-AB1E-DA0DD13EEEAF}";
+        private const string Solution810 = "{4D8CD7D8-2941-44DF-82E4-30A6AB0FA53E}";
 
         private static string InstallerBin =>
             File.Exists(Path.Combine(ProcessRun.BinDir, "LorneNia.exe")) ? ProcessRun.BinDir
@@ -179,6 +180,38 @@ class Program
         Console.WriteLine(""state: "" + SimWizardContext.Current.WizardManager.State(WizardManagerTask.ManageWizardNavigation));");
             Assert.Contains("Wizard mode: Uninstall - Executing step PerformUninstall", run.Output);
             Assert.Contains("state: CompletedSuccess", run.Output);
+        }
+
+        /// <summary>The Update wizard's page "Product updates" over an installed 8.1 offers the newer platform release and lists what it installs.</summary>
+        [Fact]
+        public void UpdatePageListsTheNewPlatformReleaseAndItsProducts()
+        {
+            var run = RunProgram(Sandbox(SampleListing, Platform810, Solution810), "Update", @"
+        var context = SimApplicationContext.Current;
+        ((System.Collections.IDictionary)typeof(SimContext).GetProperty(""Properties"", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(context, null))
+            [""console_events""] = Activator.CreateInstance(typeof(SimApplicationContext).Assembly.GetType(""Alvovio.Installation.Automation.ConsoleEvents""), true);
+        context.Initialize();
+        var form = new WizardForm(WizardMode.Update);
+        Func<Control, System.Collections.Generic.IEnumerable<Control>> all = null;
+        all = c => new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(all));
+        int tick = 0;
+        var timer = new Timer { Interval = 1000 };
+        timer.Tick += (s, e) =>
+        {
+            var items = all(form).OfType<Alvovio.Installation.UI.Controls.ExpandableListViewItem>().Where(i => i.Visible).OrderBy(i => i.ItemColumn1Text).ToList();
+            if (items.Count == 0 && ++tick < 60) return;
+            timer.Stop();
+            foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f != form).ToList())
+                box.Close();
+            Console.WriteLine(all(form).OfType<BaseView>().First().PageTitle + "": "" + string.Join("","", all(form).OfType<Alvovio.Installation.UI.Controls.DropDown>().First().Items.Cast<object>()));
+            Console.WriteLine(""upgrade: "" + string.Join("","", items.Select(i => i.ItemColumn1Text + "" "" + i.ItemColumn2Text)));
+            form.Close();
+        };
+        form.Shown += (s, e) => timer.Start();
+        form.ShowDialog();");
+            string output = run.Output.Replace("\r", "");
+            Assert.Contains("Product updates: Alvovio 8.2\n", output);
+            Assert.Contains("upgrade: Alvovio Asset Solution 8.2.0,Alvovio Platform 8.2.0\n", output);
         }
     }
 }

@@ -17,6 +17,8 @@ namespace Alvovio.Tests.InstallationXml
         private static readonly Guid Solution = new Guid("8c019aee-df4a-4221-ad8e-e7bbbbacf12d");
         private static readonly Guid PlatformUpdate = new Guid("479c23ce-f7ab-4336-b01f-fb099d479078");
         private static readonly Guid InstallationManager = new Guid("e6b40d2f-91c8-4a7e-b3f5-08d2c7a169e4");
+        private static readonly Guid Platform820 = new Guid("58c6bb9f-8db1-4bbb-a75e-3fb03aced901");
+        private static readonly Guid Solution820 = new Guid("efa19c1c-c91f-4aee-872c-dd56b256db4e");
 
         private static PartialProductListing LoadXml(string xml)
         {
@@ -31,7 +33,7 @@ namespace Alvovio.Tests.InstallationXml
         {
             var pl = ProductListing.Load(Sample);
 
-            Assert.Equal(new[] { Platform, Solution, PlatformUpdate, InstallationManager }, pl.Products.Keys.ToArray());
+            Assert.Equal(new[] { Platform, Solution, PlatformUpdate, InstallationManager, Platform820, Solution820 }, pl.Products.Keys.ToArray());
             var solution = pl.Products[Solution];
             Assert.Equal("Alvovio Asset Solution 8.1.0", solution.NameAndVersion);
 
@@ -68,7 +70,7 @@ namespace Alvovio.Tests.InstallationXml
         {
             var pl = ProductListing.Load(Sample + ".zip");
 
-            Assert.Equal(new[] { Platform, Solution, PlatformUpdate, InstallationManager }, pl.Products.Keys.ToArray());
+            Assert.Equal(new[] { Platform, Solution, PlatformUpdate, InstallationManager, Platform820, Solution820 }, pl.Products.Keys.ToArray());
             Assert.Equal("Alvovio Platform 8.1 Update 1", pl.Products[PlatformUpdate].Name);
             Assert.Equal(SampleDir, pl.Products[Platform].ProductComponents.OfType<ProductComponentPackage>().Single().GetEntity().Repository);
         }
