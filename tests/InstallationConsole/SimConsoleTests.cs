@@ -70,13 +70,13 @@ namespace Alvovio.Tests.InstallationConsole
         }
 
         /// <summary>Writes a configuration file naming the operation and products, and runs the wrapper with it.</summary>
-        private static ProcessRun RunConfig(ProcessRun run, string operation, string products, string extra = "", string options = "/nons")
+        private static ProcessRun RunConfig(ProcessRun run, string operation, string products, string extra = "", string options = "/nons", string program = Wrapper)
         {
             var config = Path.Combine(run.Dir, operation + ".xml");
             File.WriteAllText(config, "<simConfig><operation>" + operation + "</operation><products>" + products + "</products>"
                 + "<downloadConfig><productListing><path>" + run.Dir + "/listing/alvovio_sample.pl.xml</path></productListing></downloadConfig>"
                 + extra + "</simConfig>");
-            return run.Run(Path.Combine(run.Dir, Wrapper), "/config:" + config + " " + options, run.Dir);
+            return run.Run(Path.Combine(run.Dir, program), "/config:" + config + " " + options, run.Dir);
         }
 
         [Fact]
@@ -149,6 +149,21 @@ namespace Alvovio.Tests.InstallationConsole
             Assert.True(run.ExitCode == 0, run.Output);
             Assert.Equal(new[] { "{931ea91a-608a-4b35-9437-0ef6c1691a50}", "{c5bbe5b9-c315-456b-a133-70357e7af3b0}" },
                 Directory.GetDirectories(Path.Combine(run.Registry, "LocalMachine", UninstallKey.Replace('\\', '/').ToLowerInvariant())).Select(Path.GetFileName).OrderBy(code => code));
+        }
+
+        /// <summary>UpgradeSIM: the console ends with 3 (002 would wait for the new version) and msiexec /i registers the installer.</summary>
+        [Fact]
+        public void InstallOfTheInstallerUpgradesItThroughMsiexec()
+        {
+            var run = Sandbox();
+            var installer = UninstallKey + "{9F4E1A62-7C3B-4D85-A0E2-6B18D3C5F7A1}";
+
+            RunConfig(run, "Install", "<productInstallGuid name=\"AlvovioInstallationManager\"/>", program: "SimConsole.exe");
+
+            Assert.True(run.ExitCode == 3, run.Output);
+            for (int i = 0; i < 20 && !run.RegistryKeyExists(installer); i++)
+                System.Threading.Thread.Sleep(500);
+            Assert.True(run.RegistryKeyExists(installer), run.Output);
         }
 
         [Fact]

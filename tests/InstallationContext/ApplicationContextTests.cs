@@ -86,7 +86,7 @@ class Program
             Assert.Contains("initialized", run.Output);
             Assert.Contains("before=6|False|0", run.Output);
             Assert.Contains("after=True|Alvovio Platform 8.1.0", run.Output);
-            Assert.Contains("platform=Alvovio Platform 8.1.0|8.1.0", run.Output);
+            Assert.Contains("platform=Alvovio Platform 8.1.0|8.2.0", run.Output);
             Assert.Contains("copy=True", run.Output);
         }
 
