@@ -199,9 +199,11 @@ class Program
         timer.Tick += (s, e) =>
         {
             var items = all(form).OfType<Alvovio.Installation.UI.Controls.ExpandableListViewItem>().Where(i => i.Visible).OrderBy(i => i.ItemColumn1Text).ToList();
-            if (items.Count == 0 && ++tick < 60) return;
+            // no licence allows the upgrade: the page tells so in a message box, shown once the list is filled
+            var box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == ""MessageBoxForm"");
+            if (box == null && ++tick < 60) return;
             timer.Stop();
-            foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f != form).ToList())
+            if (box != null)
                 box.Close();
             Console.WriteLine(all(form).OfType<BaseView>().First().PageTitle + "": "" + string.Join("","", all(form).OfType<Alvovio.Installation.UI.Controls.DropDown>().First().Items.Cast<object>()));
             Console.WriteLine(""upgrade: "" + string.Join("","", items.Select(i => i.ItemColumn1Text + "" "" + i.ItemColumn2Text)));
