@@ -18,7 +18,10 @@
  *                        Manufacturer, INSTALLDIR, ... ; values may name other properties as [NAME])
  *   [<Table>]            first line the tab-separated column names, then one row per line
  *   [File]               column File: paths relative to INSTALLDIR created on install, removed
- *                        on uninstall (the only files the stand-in writes besides its store)
+ *                        on uninstall (the only files the stand-in writes besides its store);
+ *                        one that the Configuration table names is written as a product
+ *                        configuration (<item><name>ProductName ProductVersion</name></item>),
+ *                        the others hold "ProductName ProductVersion"
  * Queries: SELECT col[,col] FROM table [WHERE col = ?|'text'] [ORDER BY col].
  */
 #include <stdio.h>
@@ -376,6 +379,15 @@ static int copy_file(const char *from, const char *to)
     return in && out ? 0 : -1;
 }
 
+/* Whether the file is one of the package's product configurations: a cell of its Configuration table. */
+static int config_file(pkg_t *p, const char *rel)
+{
+    table_t *t = find_table(p, "Configuration");
+    for (int r = 0; t && r < t->nrows; r++)
+        for (int c = 0; c < t->ncols; c++) if (!strcasecmp(t->rows[r][c], rel)) return 1;
+    return 0;
+}
+
 /* Writes the files the package lists and its registration; used by install and repair. */
 static int apply(pkg_t *p, props_t *pr, const char *code)
 {
@@ -393,7 +405,7 @@ static int apply(pkg_t *p, props_t *pr, const char *code)
         char *slash = strrchr(fp, '/');
         if (slash) { *slash = 0; mkdirs(fp); *slash = '/'; }
         FILE *f = fopen(fp, "w");
-        if (f) { fprintf(f, "%s %s\n", prop_get(pr, "ProductName") ? prop_get(pr, "ProductName") : "", prop_get(pr, "ProductVersion") ? prop_get(pr, "ProductVersion") : ""); fclose(f); }
+        if (f) { fprintf(f, config_file(p, files->rows[r][0]) ? "<item><name>%s %s</name></item>\n" : "%s %s\n", prop_get(pr, "ProductName") ? prop_get(pr, "ProductName") : "", prop_get(pr, "ProductVersion") ? prop_get(pr, "ProductVersion") : ""); fclose(f); }
         logf_("Installed file %s%s", fp, "");
         free(fp);
         if (ui(0x0A000000, "1: 2 2: 1 3: 0 ") == 2) { free(installdir); return ERROR_INSTALL_USEREXIT; }

@@ -77,7 +77,7 @@ class Program
         Console.WriteLine(""uninstall="" + msi.UninstallPackage() + ""|"" + msi.UninstallPackage() + ""|"" + Directory.Exists(dir + ""/platform""));");
 
             Assert.Contains("install=True|100", run.Output);
-            Assert.Contains("config=ConfigurationTable|" + run.Dir + @"/platform/Notification Server\Config\|AlvovioPlatform.config|{0A91419D-F815-4B99-9C0C-A5F655467B4B}", run.Output);
+            Assert.Contains("config=ConfigurationTable|" + run.Dir + @"/platform/Notification Server\Config\|Notification Server\Config\AlvovioPlatform.config|{0A91419D-F815-4B99-9C0C-A5F655467B4B}", run.Output);
             Assert.Contains("related=" + PlatformCode + "|True", run.Output);
             Assert.Contains("uninstall=True|False|False", run.Output);
             Assert.Contains("Installation completed with status success", File.ReadAllText(Path.Combine(run.Dir, "install.log")));
@@ -193,7 +193,7 @@ class Program
         plm.SetInstalledProducts(0);
         Console.WriteLine(""left="" + plm.GetInstalledProducts().Count);");
 
-            Assert.Contains("installed=AlvovioAssetSolution,AlvovioPlatform|2|True|AlvovioPlatform.config,AlvovioAssetSolution.config|True", run.Output);
+            Assert.Contains(@"installed=AlvovioAssetSolution,AlvovioPlatform|2|True|Notification Server\Config\AlvovioPlatform.config,Notification Server\Config\AlvovioAssetSolution.config|True", run.Output);
             Assert.Contains("left=0", run.Output);
             Assert.False(Directory.Exists(Path.Combine(run.Dir, "ns", "Asset Solution")));
         }

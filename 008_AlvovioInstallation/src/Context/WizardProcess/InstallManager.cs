@@ -289,10 +289,13 @@ namespace Alvovio.Installation.Context.WizardProcess
             try
             {
                 SetTaskState(InstallManagerTask.ExecuteInstallSessions, ManagerTaskState.Running);
-                // With NoNS the queue is advanced and NS configuration is skipped.
+                // With NoNS NS configuration is skipped: the run completes as a configured one and
+                // the queue is advanced.
                 if (SimApplicationContext.Current.NoNS)
                 {
                     SimApplicationContext.Current.ProductListingManager.SetInstalledProducts(4);
+                    if (ConfigureCompleteEvent != null)
+                        ConfigureCompleteEvent(this, new ConfigureProgressEventArgs(UIStrings.Complete, 0, 0, 100));
                     SessionQueue.ExecuteNextTask();
                     return;
                 }
