@@ -89,6 +89,7 @@ namespace Alvovio.Tests.InstallationConsole
             Assert.True(run.RegistryKeyExists(UninstallKey + PlatformCode) && run.RegistryKeyExists(UninstallKey + SolutionCode), run.Output);
             Assert.True(File.Exists(solutionFile));
             Assert.Contains("state=\"InstalledAndConfigured\" type=\"Install\" comment=\"Alvovio Asset Solution 8.1.0\"", File.ReadAllText(Path.Combine(run.Dir, "results.xml")));
+            Assert.Contains("<result>Success</result>", File.ReadAllText(Path.Combine(run.Dir, "results.xml")));
 
             // No IIS (no InetStp key): the uninstall stops before removing anything, with the code's message.
             RunConfig(run, "Uninstall", "<productInstallGuid name=\"AlvovioAssetSolution\"/>");
@@ -104,6 +105,34 @@ namespace Alvovio.Tests.InstallationConsole
             Assert.False(run.RegistryKeyExists(UninstallKey + SolutionCode) || File.Exists(solutionFile), run.Output);
             Assert.True(run.RegistryKeyExists(UninstallKey + PlatformCode));
             Assert.Equal("Running", File.ReadAllText(Path.Combine(run.Dir, "services", "w3svc")));
+        }
+
+        [Fact]
+        public void InstallWithoutThePlatformConfiguresTheProductsOnTheNSServer()
+        {
+            var run = Sandbox();
+            SetValues(run, @"SOFTWARE\Microsoft\InetStp", "int", ("MajorVersion", "10"), ("MinorVersion", "0"));
+            File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(run.Dir, "services")).FullName, "w3svc"), "Stopped");
+            int port = FreePort();
+            var ns = run.Start(Path.Combine(ProcessRun.RepoDir, "stubs", "NSConfigurationServer", "bin", "Debug", "net48", "NSConfigurationServer.exe"), "--port " + port + " --dir nsconfig");
+            try
+            {
+                Assert.StartsWith("Listening", ns.StandardOutput.ReadLine());
+                RunConfig(run, "Install", "<productInstallGuid name=\"AlvovioAssetSolution\"/>", "<installPath>" + run.Dir + "/ns/</installPath><nsConfig>"
+                    + "<nsServerCredentials encryptedPassword=\"false\"><userName>HOST\\admin</userName><password>pw</password></nsServerCredentials>"
+                    + "<sqlServer><serverName>127.0.0.1</serverName><databaseName>NS</databaseName></sqlServer><webConfig><webSite>Default Web Site</webSite>"
+                    + "<webSiteHost>127.0.0.1</webSiteHost><webSitePort>" + port + "</webSitePort></webConfig></nsConfig>", "/silent /saveresults:" + run.Dir + "/results.xml");
+            }
+            finally
+            {
+                ns.Kill();
+            }
+
+            Assert.True(run.ExitCode == 0, run.Output);
+            Assert.Contains("Wizard mode: PlatformInstall - Executing step PerformInstallAndConfig", run.Output);
+            Assert.Contains("<result>Success</result>", File.ReadAllText(Path.Combine(run.Dir, "results.xml")));
+            Assert.Equal(new[] { "AlvovioPlatform.config", "AlvovioAssetSolution.config" }.Select(f => run.Dir + @"/ns/Notification Server\Config\" + f),
+                File.ReadAllLines(Path.Combine(run.Dir, "nsconfig", "configured.txt")));
         }
 
         [Fact]

@@ -193,7 +193,7 @@ class Program
         plm.SetInstalledProducts(0);
         Console.WriteLine(""left="" + plm.GetInstalledProducts().Count);");
 
-            Assert.Contains(@"installed=AlvovioAssetSolution,AlvovioPlatform|2|True|Notification Server\Config\AlvovioPlatform.config,Notification Server\Config\AlvovioAssetSolution.config|True", run.Output);
+            Assert.Contains("installed=AlvovioAssetSolution,AlvovioPlatform|2|True|AlvovioPlatform.config,AlvovioAssetSolution.config|True", run.Output);
             Assert.Contains("left=0", run.Output);
             Assert.False(Directory.Exists(Path.Combine(run.Dir, "ns", "Asset Solution")));
         }
