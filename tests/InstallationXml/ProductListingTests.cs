@@ -37,7 +37,7 @@ namespace Alvovio.Tests.InstallationXml
 
             var package = solution.ProductComponents.OfType<ProductComponentPackage>().Single().GetEntity();
             Assert.Equal("AlvovioAssetSolution_8_1_0.msi", package.FileName);
-            Assert.Equal(998, package.FileSize);
+            Assert.Equal(1052, package.FileSize);
             Assert.Equal(new Guid("4d8cd7d8-2941-44df-82e4-30a6ab0fa53e"), package.ProductCode);
             // The repository "." is the listing's own folder, where the package file lies.
             Assert.True(File.Exists(Path.Combine(package.Repository, package.FileName)));
