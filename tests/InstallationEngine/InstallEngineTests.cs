@@ -77,7 +77,7 @@ class Program
         Console.WriteLine(""uninstall="" + msi.UninstallPackage() + ""|"" + msi.UninstallPackage() + ""|"" + Directory.Exists(dir + ""/platform""));");
 
             Assert.Contains("install=True|100", run.Output);
-            Assert.Contains("config=ConfigurationTable|" + run.Dir + @"/platform/Notification Server\Config\|AlvovioPlatform.config|{0A91419D-F815-4B99-9C0C-A5F655467B4B}", run.Output);
+            Assert.Contains("config=ConfigurationTable|" + run.Dir + @"/platform/Notification Server\Config\|Notification Server\Config\AlvovioPlatform.config|{0A91419D-F815-4B99-9C0C-A5F655467B4B}", run.Output);
             Assert.Contains("related=" + PlatformCode + "|True", run.Output);
             Assert.Contains("uninstall=True|False|False", run.Output);
             Assert.Contains("Installation completed with status success", File.ReadAllText(Path.Combine(run.Dir, "install.log")));
