@@ -214,7 +214,7 @@ class Program
                 .Replace("path=\".\"", "path=\"" + Path.GetDirectoryName(SampleListing) + "\""));
             var run = Sandbox(listing, Platform810);
             string output = WalkWizard(run, "Install",
-                @"Microsoft.Win32.Registry.SetValue(@""HKEY_LOCAL_MACHINE\SOFTWARE\Brareza\Aim\InstallReadinessCheck"", ""AllowTextChecks"", 1); Check(""Alvovio Asset Solution"");",
+                @"Microsoft.Win32.Registry.SetValue(@""HKEY_LOCAL_MACHINE\SOFTWARE\Brareza\Aim\InstallReadinessCheck"", ""AllowTextChecks"", 1); Check(""Alvovio Asset Solution Product 8.1.0"");",
                 @"Click(""Next >"");", @"Click(""I accept the terms in the license agreements"");", @"Click(""Next >"");",
                 @"Click(""Resolve this problem now automatically"");",
                 @"all(form).OfType<Alvovio.Installation.UI.Controls.ListItem>().Single(i => i.Condition == Alvovio.Installation.UI.Controls.ReadinessCondition.Okay);");
@@ -241,7 +241,7 @@ class Program
             {
                 Assert.StartsWith("Listening", server.StandardOutput.ReadLine());
                 string output = WalkWizard(run, "Install",
-                    @"SimWizardContext.Current.InstallManager.ITAConfigurationManager.IsITASelectedForInstallation = true; Check(""Alvovio Asset Solution"");",
+                        @"SimWizardContext.Current.InstallManager.ITAConfigurationManager.IsITASelectedForInstallation = true; Check(""Alvovio Asset Solution Product 8.1.0"");",
                     @"Click(""Next >"");", @"Click(""I accept the terms in the license agreements"");", @"Click(""Next >"");", @"Click(""Next >"");",
                     @"var view = all(form).OfType<AnalysisServerConfigurationView>().First(); SimWizardContext.Current.InstallManager.ITAConfigurationManager.AnalysisServerSQLVersion = ""2008"";
                       typeof(BaseView).GetMethod(""NavigateWizard"", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(view, new object[] { WizardStepEventArgs.Next });",
