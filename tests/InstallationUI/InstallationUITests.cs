@@ -90,6 +90,17 @@ class Program
             return log;
         }
 
+        /// <summary>Probe code: the application context initialized as the console does it, and the wizard window of
+        /// <paramref name="mode"/> as form, with all (a control and its descendants).</summary>
+        private static string WizardWindow(string mode) => @"
+        var context = SimApplicationContext.Current;
+        ((System.Collections.IDictionary)typeof(SimContext).GetProperty(""Properties"", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(context, null))
+            [""console_events""] = Activator.CreateInstance(typeof(SimApplicationContext).Assembly.GetType(""Alvovio.Installation.Automation.ConsoleEvents""), true);
+        context.Initialize();
+        var form = new WizardForm(WizardMode." + mode + @");
+        Func<Control, System.Collections.Generic.IEnumerable<Control>> all = null;
+        all = c => new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(all));";
+
         /// <summary>
         /// Opens the wizard window of <paramref name="mode"/> and every 1.5 s prints its page (step, view, whether Next
         /// is enabled and each readiness item's shown texts), then runs the next action, a C# statement over form, all
@@ -98,14 +109,7 @@ class Program
         /// </summary>
         private static string WalkWizard(ProcessRun run, string mode, params string[] actions)
         {
-            return RunProgram(run, "Walk", @"
-        var context = SimApplicationContext.Current;
-        ((System.Collections.IDictionary)typeof(SimContext).GetProperty(""Properties"", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(context, null))
-            [""console_events""] = Activator.CreateInstance(typeof(SimApplicationContext).Assembly.GetType(""Alvovio.Installation.Automation.ConsoleEvents""), true);
-        context.Initialize();
-        var form = new WizardForm(WizardMode." + mode + @");
-        Func<Control, System.Collections.Generic.IEnumerable<Control>> all = null;
-        all = c => new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(all));
+            return RunProgram(run, "Walk", WizardWindow(mode) + @"
         Action<string> Click = text =>
         {
             var c = all(form).First(b => b.Text == text && b.Enabled && b.Visible);
@@ -171,14 +175,7 @@ class Program
         [Fact]
         public void WizardWindowWalksTheSequenceAndCancelClosesIt()
         {
-            var run = RunProgram(Sandbox(SampleListing), "Wizard", @"
-        var context = SimApplicationContext.Current;
-        ((System.Collections.IDictionary)typeof(SimContext).GetProperty(""Properties"", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(context, null))
-            [""console_events""] = Activator.CreateInstance(typeof(SimApplicationContext).Assembly.GetType(""Alvovio.Installation.Automation.ConsoleEvents""), true);
-        context.Initialize();
-        var form = new WizardForm(WizardMode.Install);
-        Func<Control, System.Collections.Generic.IEnumerable<Control>> all = null;
-        all = c => new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(all));
+            var run = RunProgram(Sandbox(SampleListing), "Wizard", WizardWindow("Install") + @"
         string[] actions = { ""check"", ""Next >"", ""< Back"", ""Cancel"" };
         int tick = 0;
         var timer = new Timer { Interval = 1500 };
@@ -283,14 +280,7 @@ class Program
         [Fact]
         public void UpdatePageListsTheNewPlatformReleaseAndItsProducts()
         {
-            var run = RunProgram(Sandbox(SampleListing, Platform810, Solution810), "Update", @"
-        var context = SimApplicationContext.Current;
-        ((System.Collections.IDictionary)typeof(SimContext).GetProperty(""Properties"", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(context, null))
-            [""console_events""] = Activator.CreateInstance(typeof(SimApplicationContext).Assembly.GetType(""Alvovio.Installation.Automation.ConsoleEvents""), true);
-        context.Initialize();
-        var form = new WizardForm(WizardMode.Update);
-        Func<Control, System.Collections.Generic.IEnumerable<Control>> all = null;
-        all = c => new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(all));
+            var run = RunProgram(Sandbox(SampleListing, Platform810, Solution810), "Update", WizardWindow("Update") + @"
         int tick = 0;
         var timer = new Timer { Interval = 1000 };
         timer.Tick += (s, e) =>
