@@ -22,6 +22,9 @@ namespace Alvovio.Tests.InstallationConsole
         /// <summary>The Asset Solution 8.1.0 (by name the listing gives its newest version, 8.2.0).</summary>
         private const string Solution810 = "<productInstallGuid>8c019aee-df4a-4221-ad8e-e7bbbbacf12d</productInstallGuid>";
 
+        private const string ITAnalytics = "<productInstallGuid>e1e7116b-2faa-42db-b469-39fad72264f4</productInstallGuid>";
+        private const string ITAnalyticsCode = "{2C5F8F15-C27E-40AA-A05C-1D9CB67BD087}";
+
         private readonly int _telemetryPort = FreePort();
         private readonly Process _telemetry;
 
@@ -193,6 +196,50 @@ namespace Alvovio.Tests.InstallationConsole
             for (int i = 0; i < 20 && !run.RegistryKeyExists(installer); i++)
                 System.Threading.Thread.Sleep(500);
             Assert.True(run.RegistryKeyExists(installer), run.Output);
+        }
+
+        /// <summary>
+        /// Install of IT Analytics with its settings: a new database (with its role) on the analysis server stand-in, a new
+        /// folder with the data source on the report server stand-in. Another machine naming the same database as new is
+        /// told it exists, and its install goes on.
+        /// </summary>
+        [Fact]
+        public void InstallOfITAnalyticsCreatesItsDatabaseAndReportFolder()
+        {
+            int asPort = FreePort(), rsPort = FreePort();
+            var servers = new[] { ("AnalysisServer.exe", asPort), ("ReportServer.exe", rsPort) }.Select(s => new ProcessRun().Start(Path.Combine(ProcessRun.BinDir, s.Item1), "--port " + s.Item2)).ToList();
+            try
+            {
+                Assert.All(servers, server => Assert.StartsWith("Listening", server.StandardOutput.ReadLine()));
+                string reportServer = "http://127.0.0.1:" + rsPort + "/ReportServer/";
+                Func<string, string> settings = folder => "<nsConfig><nsServerCredentials encryptedPassword=\"false\"><userName>HOST\\admin</userName><password>pw</password></nsServerCredentials>"
+                    + "<sqlServer><serverName>127.0.0.1</serverName><databaseName>NS</databaseName></sqlServer><webConfig><webSite>Default Web Site</webSite></webConfig></nsConfig>"
+                    + "<itaConfig><analysisServerName>127.0.0.1:" + asPort + "</analysisServerName><analysisServerDBName>ITA Cubes</analysisServerDBName>"
+                    + "<reportServerName>" + reportServer + "</reportServerName><reportFolderName>" + folder + "</reportFolderName></itaConfig>";
+
+                var run = Sandbox();
+                RunConfig(run, "Install", ITAnalytics, settings("IT Analytics"));
+                Assert.True(run.ExitCode == 0 && run.RegistryKeyExists(UninstallKey + ITAnalyticsCode), run.Output);
+                using (var connection = new Microsoft.AnalysisServices.AdomdClient.AdomdConnection { ConnectionString = "Data Source=127.0.0.1:" + asPort })
+                {
+                    connection.Open();
+                    var restrictions = new Microsoft.AnalysisServices.AdomdClient.AdomdRestrictionCollection();
+                    restrictions.Add("DatabaseID", "ITA Cubes");
+                    Assert.Contains("<Name>IT Analytics Users</Name>", connection.GetSchemaDataSet("DISCOVER_XML_METADATA", restrictions).Tables[0].Rows[0][0].ToString());
+                }
+                var report = new Alvovio.Installation.ITAConfiguration.ReportServerConfiguration(reportServer, "HOST\\admin", new NetworkCredential("", "pw").SecurePassword);
+                Assert.True(report.VerifyConnection() && report.IsFolderExists("IT Analytics"), run.Output);
+
+                var second = Sandbox();
+                RunConfig(second, "Install", ITAnalytics, settings("IT Analytics 2"));
+                Assert.True(second.ExitCode == 0 && second.RegistryKeyExists(UninstallKey + ITAnalyticsCode), second.Output);
+                Assert.Contains("Database with the same name already exists on the Analysis Server", File.ReadAllText(Directory.GetFiles(Path.Combine(second.Temp, "SIM Logs")).Single()));
+                Assert.False(report.IsFolderExists("IT Analytics 2"));
+            }
+            finally
+            {
+                servers.ForEach(server => server.Kill());
+            }
         }
 
         [Fact]

@@ -130,9 +130,11 @@ class Program
             try { actions[tick](); tick++; } catch (InvalidOperationException) { }
         };
         form.Shown += (s, e) => timer.Start();
+        // read while the form closes: once closed, the wizard frees its context on a thread of its own
+        string reportServer = null;
+        form.FormClosing += (s, e) => { var ita = SimWizardContext.Current.InstallManager.ITAConfigParams; reportServer = ita.ITAReportServerName + "" "" + ita.ITARSBrowserRole; };
         Console.WriteLine(""result: "" + form.ShowDialog());
-        var ita = SimWizardContext.Current.InstallManager.ITAConfigParams;
-        Console.WriteLine(""report server: "" + ita.ITAReportServerName + "" "" + ita.ITARSBrowserRole);").Output;
+        Console.WriteLine(""report server: "" + reportServer);").Output;
         }
 
         [Fact]

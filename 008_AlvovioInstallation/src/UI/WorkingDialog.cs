@@ -36,6 +36,7 @@ namespace Alvovio.Installation.UI
 				_cancel.Enabled = false;
 				if (CancelClick != null)
 					CancelClick(this, e);
+				CloseDialog();
 			};
 			Controls.Add(_message);
 			Controls.Add(_progress);
@@ -45,7 +46,7 @@ namespace Alvovio.Installation.UI
 			_autoTimer.Tick += (s, e) => _progress.Value = _progress.Value >= _progress.Maximum - 5 ? 10 : _progress.Value + 5;
 		}
 
-		/// <summary>Raised when the user clicks Cancel.</summary>
+		/// <summary>Raised when the user clicks Cancel; the dialog then closes.</summary>
 		public event EventHandler CancelClick;
 
 		public bool IsClosed
