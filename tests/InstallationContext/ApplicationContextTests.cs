@@ -84,7 +84,7 @@ class Program
         Console.WriteLine(""platform="" + ProductListingManager.GetPlatform(new Alvovio.Installation.Xml.Product[0]).NameAndVersion + ""|"" + plm.GetPlatfromVersion(plm.GetProducts(true)));
         Console.WriteLine(""copy="" + File.Exists(Path.Combine(plm.LocalRepositoryPath, ""alvovio_sample.pl.xml"")));");
             Assert.Contains("initialized", run.Output);
-            Assert.Contains("before=6|False|0", run.Output);
+            Assert.Contains("before=7|False|0", run.Output);
             Assert.Contains("after=True|Alvovio Platform 8.1.0", run.Output);
             Assert.Contains("platform=Alvovio Platform 8.1.0|8.2.0", run.Output);
             Assert.Contains("copy=True", run.Output);
@@ -112,7 +112,7 @@ class Program
         context.Initialize();
         var plm = context.ProductListingManager;
         Console.WriteLine(""loaded="" + plm.ProductListing.Products.Count + ""|"" + File.Exists(Path.Combine(plm.LocalRepositoryPath, ""alvovio_sample.pl.xml"")));");
-                Assert.Contains("loaded=6|True", run.Output);
+                Assert.Contains("loaded=7|True", run.Output);
             }
         }
 

@@ -120,14 +120,18 @@ class Program
         Action<string> Check = name => all(form).OfType<Alvovio.Installation.UI.Controls.ExpandableListViewItem>().First(i => i.ToString().StartsWith(name)).CheckBoxSelectChecked = true;
         var actions = new Action[] {" + string.Concat(actions.Select(a => " () => { " + a + " },")) + @" };
         int tick = 0, tries = 0;
+        bool busy = false;
         var timer = new Timer { Interval = 1500 };
         timer.Tick += (s, e) =>
         {
+            // an action that shows a modal dialog (a page's progress dialog) ends when that dialog closes; ticks meanwhile only count
+            if (busy) { if (tries++ == 40) Environment.Exit(0); return; }
             Console.WriteLine(""page: "" + SimWizardContext.Current.WizardManager.CurrentStep + "" "" + all(form).OfType<BaseView>().Select(v => v.GetType().Name).FirstOrDefault()
                 + "" Next="" + all(form).OfType<Button>().Any(b => b.Text == ""Next >"" && b.Enabled && b.Visible) + "" ""
                 + string.Concat(all(form).OfType<Alvovio.Installation.UI.Controls.ListItem>().Select(i => ""["" + string.Join(""|"", all(i).Where(c => c != i && c.Visible && c.Text != """").Select(c => c.Text)) + ""]"")));
             if (tick == actions.Length || tries++ == 40) Environment.Exit(0);
-            try { actions[tick](); tick++; } catch (InvalidOperationException) { }
+            busy = true;
+            try { actions[tick](); tick++; } catch (InvalidOperationException) { } finally { busy = false; }
         };
         form.Shown += (s, e) => timer.Start();
         // read while the form closes: once closed, the wizard frees its context on a thread of its own
@@ -223,35 +227,43 @@ class Program
         }
 
         /// <summary>
-        /// Install with IT Analytics chosen opens the report server page at its step (after the analysis server page,
-        /// whose success is stood in for: there is no Analysis Services stand-in); Next there checks the connection
-        /// against the report server stand-in and takes its browser role.
+        /// Install with IT Analytics chosen opens the analysis server page: Verify and Next check the server (the analysis
+        /// server stand-in) and open the report server page, whose Next checks the connection against the report server
+        /// stand-in and takes its browser role.
         /// </summary>
         [Fact]
         public void ReportServerPageChecksTheConnectionAgainstTheReportServer()
         {
             var run = Sandbox(SampleListing, Platform810);
-            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-            listener.Start();
-            string url = "http://127.0.0.1:" + ((System.Net.IPEndPoint)listener.LocalEndpoint).Port + "/ReportServer/";
-            listener.Stop();
-            Process server = run.Start(Path.Combine(ProcessRun.BinDir, "ReportServer.exe"), "--port " + url.Split(':', '/')[4]);
+            var ports = new int[2];
+            for (int i = 0; i < 2; i++)
+            {
+                var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+                listener.Start();
+                ports[i] = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+                listener.Stop();
+            }
+            string url = "http://127.0.0.1:" + ports[1] + "/ReportServer/";
+            Process analysis = run.Start(Path.Combine(ProcessRun.BinDir, "AnalysisServer.exe"), "--port " + ports[0]);
+            Process server = run.Start(Path.Combine(ProcessRun.BinDir, "ReportServer.exe"), "--port " + ports[1]);
             try
             {
+                Assert.StartsWith("Listening", analysis.StandardOutput.ReadLine());
                 Assert.StartsWith("Listening", server.StandardOutput.ReadLine());
                 string output = WalkWizard(run, "Install",
-                        @"SimWizardContext.Current.InstallManager.ITAConfigurationManager.IsITASelectedForInstallation = true; Check(""Alvovio Asset Solution Product 8.1.0"");",
-                    @"Click(""Next >"");", @"Click(""I accept the terms in the license agreements"");", @"Click(""Next >"");", @"Click(""Next >"");",
-                    @"var view = all(form).OfType<AnalysisServerConfigurationView>().First(); SimWizardContext.Current.InstallManager.ITAConfigurationManager.AnalysisServerSQLVersion = ""2008"";
-                      typeof(BaseView).GetMethod(""NavigateWizard"", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(view, new object[] { WizardStepEventArgs.Next });",
-                    @"all(form).OfType<TextBox>().First(t => t.Parent.Name == ""txtServerURL"").Text = """ + url + @""";
-                      var ns = SimWizardContext.Current.InstallManager.ConfigParams; ns.NsUserName = ""ita""; ns.NsPassword = new System.Security.SecureString(); ns.NsPassword.AppendChar('x');
-                      Click(""Next >"");");
+                        @"SimWizardContext.Current.InstallManager.ITAConfigurationManager.IsITASelectedForInstallation = true; Check(""Alvovio IT Analytics Product 8.1.0"");
+                      var ns = SimWizardContext.Current.InstallManager.ConfigParams; ns.NsUserName = ""ita""; ns.NsPassword = new System.Security.SecureString(); ns.NsPassword.AppendChar('x');",
+                    @"Click(""Next >"");", @"Click(""I accept the terms in the license agreements"");", @"Click(""Next >"");",
+                    @"all(form).OfType<TextBox>().First(t => t.Parent.Name == ""txtServerName"").Text = ""127.0.0.1:" + ports[0] + @"""; Click(""Verify Connection"");",
+                    @"Click(""Next >"");",
+                    @"all(form).OfType<TextBox>().First(t => t.Parent.Name == ""txtServerURL"").Text = """ + url + @"""; Click(""Next >"");");
+                Assert.Contains("12 AnalysisServerConfigurationView", output);
                 Assert.Contains("13 ReportServerConfigurationView", output);
                 Assert.Contains("report server: " + url + " Browser", output);
             }
             finally
             {
+                analysis.Kill();
                 server.Kill();
             }
         }

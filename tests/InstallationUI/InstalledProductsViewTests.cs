@@ -74,7 +74,7 @@ class Program
             // not installed have no Uninstall button
             string output = run.Output.Replace("\r", "");
             Assert.Contains("\nAlvovio Platform 8.1.0 False\n", "\n" + output);
-            Assert.Contains("\nAlvovio Asset Solution 8.1.0 False,Alvovio Asset Solution 8.2.0 False,Alvovio Installation Manager 8.1.0 False,Alvovio Platform 8.1.0 False,"
+            Assert.Contains("\nAlvovio Asset Solution 8.1.0 False,Alvovio Asset Solution 8.2.0 False,Alvovio Installation Manager 8.1.0 False,Alvovio IT Analytics 8.1.0 False,Alvovio Platform 8.1.0 False,"
                 + "Alvovio Platform 8.2.0 False,Alvovio Platform 8.1 Update 1 8.1.1 False\n", output);
             Assert.Contains("uninstall buttons: 1", output);
         }

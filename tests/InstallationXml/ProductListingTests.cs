@@ -15,6 +15,7 @@ namespace Alvovio.Tests.InstallationXml
 
         private static readonly Guid Platform = new Guid("a0c2faf7-ee6d-48d5-87e9-990f0b5f69c0");
         private static readonly Guid Solution = new Guid("8c019aee-df4a-4221-ad8e-e7bbbbacf12d");
+        private static readonly Guid ITAnalytics = new Guid("e1e7116b-2faa-42db-b469-39fad72264f4");
         private static readonly Guid PlatformUpdate = new Guid("479c23ce-f7ab-4336-b01f-fb099d479078");
         private static readonly Guid InstallationManager = new Guid("e6b40d2f-91c8-4a7e-b3f5-08d2c7a169e4");
         private static readonly Guid Platform820 = new Guid("58c6bb9f-8db1-4bbb-a75e-3fb03aced901");
@@ -33,7 +34,7 @@ namespace Alvovio.Tests.InstallationXml
         {
             var pl = ProductListing.Load(Sample);
 
-            Assert.Equal(new[] { Platform, Solution, PlatformUpdate, InstallationManager, Platform820, Solution820 }, pl.Products.Keys.ToArray());
+            Assert.Equal(new[] { Platform, Solution, ITAnalytics, PlatformUpdate, InstallationManager, Platform820, Solution820 }, pl.Products.Keys.ToArray());
             var solution = pl.Products[Solution];
             Assert.Equal("Alvovio Asset Solution 8.1.0", solution.NameAndVersion);
 
@@ -70,7 +71,7 @@ namespace Alvovio.Tests.InstallationXml
         {
             var pl = ProductListing.Load(Sample + ".zip");
 
-            Assert.Equal(new[] { Platform, Solution, PlatformUpdate, InstallationManager, Platform820, Solution820 }, pl.Products.Keys.ToArray());
+            Assert.Equal(new[] { Platform, Solution, ITAnalytics, PlatformUpdate, InstallationManager, Platform820, Solution820 }, pl.Products.Keys.ToArray());
             Assert.Equal("Alvovio Platform 8.1 Update 1", pl.Products[PlatformUpdate].Name);
             Assert.Equal(SampleDir, pl.Products[Platform].ProductComponents.OfType<ProductComponentPackage>().Single().GetEntity().Repository);
         }
@@ -142,7 +143,7 @@ namespace Alvovio.Tests.InstallationXml
             var filters = pl.Filters;
 
             Assert.Equal(new[] { "Product Family" }, filters.FilterCategories.Keys.ToArray());
-            Assert.Equal(new[] { "Platform", "Asset Management" }, filters.GetFiltersByName("Product Family").Select(f => f.Name).ToArray());
+            Assert.Equal(new[] { "Platform", "Asset Management", "IT Analytics" }, filters.GetFiltersByName("Product Family").Select(f => f.Name).ToArray());
             Assert.Empty(filters.GetFiltersByName(FilterCategory.Default.Name));
 
             var assets = filters.GetFilterByName("Product Family", "Asset Management");
