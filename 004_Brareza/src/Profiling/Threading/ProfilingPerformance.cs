@@ -160,8 +160,8 @@ namespace Brareza.Profiling.Threading
 				if (identity != null && identity.IsAuthenticated)
 					return identity.Name ?? string.Empty;
 
-				// With no authenticated identity the result is the user's domain name.
-				return Environment.UserDomainName;
+				// With no authenticated identity the result is the account's user name.
+				return Environment.UserName;
 			}
 		}
 
