@@ -45,6 +45,7 @@ namespace Alvovio.Tests.BrarezaCommon
             Assert.Equal(5000000000L, LongOps.Obj2Long(Wide.Big, 0));
             Assert.Equal(2L, LongOps.Obj2Long(Small.Two, 0));
             Assert.Equal(2, IntOps.Obj2Int(DayOfWeek.Tuesday, 0));
+            Assert.Equal(2, IntOps.Obj2Int(Small.Two, 0));
             Assert.Equal(DayOfWeek.Tuesday, EnumOps.Parse(typeof(DayOfWeek), 2));
         }
     }

@@ -115,11 +115,10 @@ namespace Brareza.Diagnostics.Utility
                 int i;
                 return int.TryParse(s, out i) ? i : d;
             }
-            // Must come after the string test; unboxing to int works only for enums whose
-            // underlying type is int.
+            // Must come after the string test; enums are converted by their underlying type.
             if (v.GetType().IsEnum) //enum
             {
-                return (int)v;
+                return Any2Int(v, d).Value;
             }
             {
                 int i;
