@@ -188,9 +188,9 @@ namespace Alvovio.Telemetry.Helpers
                 return true;
             }
 
-            // Only the result of the last send is returned, so an earlier failed request does not
-            // change the outcome if the last one succeeds.
+            // Any failed request makes the whole report fail, even if later requests succeed.
             bool result = false;
+            bool anyFailed = false;
             var requestBuilder = new TelemetryServerJsonRequestBuilder(telemetryServerUrl, new TypedMetricManager(values));
 
             for (int i = 0; i < values.Count; i++)
@@ -226,12 +226,13 @@ namespace Alvovio.Telemetry.Helpers
 
                     int transferred;
                     result = requestBuilder.TelemetryConnector.SendData(url, urlPostData, out transferred);
+                    anyFailed |= !result;
                     incurredTrafficBytes += transferred;
                     requestBuilder.Reset();
                 }
             }
 
-            return result;
+            return result && !anyFailed;
 
         }
 
