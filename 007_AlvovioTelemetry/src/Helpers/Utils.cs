@@ -23,9 +23,11 @@ namespace Alvovio.Telemetry.Helpers
                 req.CachePolicy = new System.Net.Cache.RequestCachePolicy(
                     System.Net.Cache.RequestCacheLevel.NoCacheNoStore);
 
-                HttpWebResponse result = req.GetResponse() as HttpWebResponse;
-                EventLog.ReportVerbose("HttpWebRequest Response status = " + result.StatusCode);
-                return result.StatusCode == HttpStatusCode.OK;
+                using (HttpWebResponse result = req.GetResponse() as HttpWebResponse)
+                {
+                    EventLog.ReportVerbose("HttpWebRequest Response status = " + result.StatusCode);
+                    return result.StatusCode == HttpStatusCode.OK;
+                }
             }
             catch (Exception ex)
             {
