@@ -86,9 +86,9 @@ namespace Alvovio.Telemetry.Items
 
             foreach (Guid providerGuid in _ProviderStatisticMap.Keys)
             {
-                // Returns null for an unknown provider id, and the AddRange call on the next line
-                // would then throw.
+                // Returns null for an unknown provider id, and such a provider is skipped.
                 IStatisticsProvider provider = StatisticsProviders.GetProvider(providerGuid);
+                if (provider == null) continue;
                 Result.AddRange(provider.GetStatistics(_ProviderStatisticMap[providerGuid], startTime, endTime));
             }
             return Result;
@@ -129,6 +129,7 @@ namespace Alvovio.Telemetry.Items
             foreach (Guid providerGuid in _ProviderStatisticMap.Keys)
             {
                 IStatisticsProvider provider = StatisticsProviders.GetProvider(providerGuid);
+                if (provider == null) continue;
                 Result = provider.IsStatisticCollected(_ProviderStatisticMap[providerGuid], startTime, endTime);
                 if (Result) break;
             }
@@ -143,6 +144,7 @@ namespace Alvovio.Telemetry.Items
             foreach (Guid providerGuid in _ProviderStatisticMap.Keys)
             {
                 IStatisticsProvider provider = StatisticsProviders.GetProvider(providerGuid);
+                if (provider == null) continue;
                 provider.ForgetStatistics(_ProviderStatisticMap[providerGuid], startTime, endTime);
             }
         }
