@@ -37,8 +37,8 @@ namespace Alvovio.Telemetry.Providers
                 if (!processedValueIds.ContainsKey(statistic.ValueId))
                 {
                     // The extra parameters hold the semicolon-separated setting names, trimmed; a
-                    // null value would throw here, outside the per-statistic catch.
-                    collectedSamples.Add(this.TakeStatisticSample(statistic.Name, statistic.ValueId, statistic.ExtraParameters.Trim()));
+                    // null value is passed on as null.
+                    collectedSamples.Add(this.TakeStatisticSample(statistic.Name, statistic.ValueId, statistic.ExtraParameters == null ? null : statistic.ExtraParameters.Trim()));
                     processedValueIds[statistic.ValueId] = statistic;
                 }
             }
