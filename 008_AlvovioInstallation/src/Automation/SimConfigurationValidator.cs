@@ -103,8 +103,7 @@ namespace Alvovio.Installation.Automation
 		{
 			try
 			{					
-				// Only the empty string is rejected here; a null Path passes this check and
-				// reaches the path test.
+				// A null or empty Path is rejected here before the path test.
 				if (!ValidateRequiredField(settings.Path))
 				{
 					throw new ValidationException("Product Listing Path cannot be empty");
@@ -474,6 +473,10 @@ namespace Alvovio.Installation.Automation
 			{
 				return false;
 			}
+			catch (ArgumentNullException)
+			{
+				return false;
+			}
 
 			if (shouldexist)
 			{
@@ -535,8 +538,8 @@ namespace Alvovio.Installation.Automation
 
 		private static bool ValidateRequiredField(string str)
 		{
-			// Null is treated as present; only the empty string fails.
-			return (str != string.Empty);
+			// Null and the empty string both fail.
+			return !string.IsNullOrEmpty(str);
 		}
 
 		private static bool ValidateNonEmptyCollection(System.Collections.ICollection collection)
