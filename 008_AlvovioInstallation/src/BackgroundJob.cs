@@ -59,13 +59,16 @@ namespace Alvovio.Installation
         {
             LogActivity.ReportInfo(String.Format("BackgroundJob - Abort requested on Job '{0}'", Name));
        
-            foreach (Thread t in _threads)
+            lock (_threads)
             {
-                // Stopped workers are skipped; others are aborted before JobAborted is raised, and
-                // only then is the manager thread aborted.
-                if(t.ThreadState != ThreadState.Stopped) {
-                    LogActivity.ReportInfo(String.Format("BackgroundJob - Aborting worker thread '{0}'", t.Name));
-                    t.Abort();
+                foreach (Thread t in _threads)
+                {
+                    // Stopped workers are skipped; others are aborted before JobAborted is raised, and
+                    // only then is the manager thread aborted.
+                    if(t.ThreadState != ThreadState.Stopped) {
+                        LogActivity.ReportInfo(String.Format("BackgroundJob - Aborting worker thread '{0}'", t.Name));
+                        t.Abort();
+                    }
                 }
             }
 
@@ -91,11 +94,14 @@ namespace Alvovio.Installation
         {
             get
             {
-                foreach (Thread th in this.Threads)
+                lock (_threads)
                 {
-                    if (th.ThreadState != ThreadState.Stopped)
+                    foreach (Thread th in this.Threads)
                     {
-                        return true;
+                        if (th.ThreadState != ThreadState.Stopped)
+                        {
+                            return true;
+                        }
                     }
                 }
                 return false;
@@ -104,10 +110,13 @@ namespace Alvovio.Installation
 
         public ManualResetEvent GetResetEvent(string resetEventId)
         {
-            if (_resetEvents.ContainsKey(resetEventId))
-                return _resetEvents[resetEventId];
-            else
-                throw new KeyNotFoundException(string.Format("Reset event with id '{0}' not defined",resetEventId));
+            lock (_resetEvents)
+            {
+                if (_resetEvents.ContainsKey(resetEventId))
+                    return _resetEvents[resetEventId];
+                else
+                    throw new KeyNotFoundException(string.Format("Reset event with id '{0}' not defined",resetEventId));
+            }
         }
 
         public ManualResetEvent QueueWorkItem(string resetEventId, WaitCallback workMethod)
@@ -119,20 +128,22 @@ namespace Alvovio.Installation
                 WaitCallback workmethod = (object state) =>
                 {
                     Thread.CurrentThread.Name = (String)state;
-                    _threads.Add(Thread.CurrentThread);
+                    lock (_threads)
+                        _threads.Add(Thread.CurrentThread);
                     LogActivity.ReportInfo(String.Format("BackgroundJob - Executing Job '{0}'", Thread.CurrentThread.Name));
                     workMethod(null);
                 };
 
-                LogActivity.ReportInfo(String.Format("BackgroundJob - Queueing Job '{0}'", resetEventId));
-                // The item is queued before its event is added, so the work may already be running
-                // when the caller receives the event.
-                ThreadPool.QueueUserWorkItem(workmethod, resetEventId);
-
                 ManualResetEvent mre = new ManualResetEvent(false);
                 // A duplicate id throws below, so each id maps to exactly one queued item and one
                 // event.
-                _resetEvents.Add(resetEventId, mre);
+                lock (_resetEvents)
+                    _resetEvents.Add(resetEventId, mre);
+
+                LogActivity.ReportInfo(String.Format("BackgroundJob - Queueing Job '{0}'", resetEventId));
+                // The event is added before the item is queued, so the work can look it up as soon
+                // as it runs.
+                ThreadPool.QueueUserWorkItem(workmethod, resetEventId);
                 return mre;
             }
             else
@@ -171,9 +182,9 @@ namespace Alvovio.Installation
         {
             foreach (Thread t in this.Threads)
             {
-                // Only threads in the Running state are joined; a thread that is sleeping or
-                // blocked at that moment is not waited for.
-                if (t.ThreadState == ThreadState.Running)
+                // Every started thread is joined, whether it is running, sleeping or blocked at
+                // that moment.
+                if ((t.ThreadState & ThreadState.Unstarted) == 0)
                     t.Join();
             }
         }
