@@ -660,6 +660,7 @@ namespace Alvovio.Installation
         internal void BeginConfiguration()
         {
             _currentTask = 0;
+            _configFailed = false;
             var performInstall = SimApplicationContext.Current.MetricsLog.BeginTransaction("creating and queueing configuration tasks", MetricCategory.SIM);
 
             try
