@@ -56,11 +56,13 @@ namespace Alvovio.Installation.Context
                     // Bypasses the local HTTP cache so a cached answer cannot report the site as
                     // reachable when the network no longer allows it.
                     req.CachePolicy = new System.Net.Cache.RequestCachePolicy(System.Net.Cache.RequestCacheLevel.NoCacheNoStore);
-                    var resp = req.GetResponse() as HttpWebResponse;
-                    LogActivity.ReportInfo(string.Format("HttpWebRequest Response status = {0}", resp.StatusCode.ToString()));
-                    // Only a 200 counts; WebRequest throws for most other status codes, and those
-                    // land in the catch and give false.
-                    return resp.StatusCode == HttpStatusCode.OK;
+                    using (var resp = req.GetResponse() as HttpWebResponse)
+                    {
+                        LogActivity.ReportInfo(string.Format("HttpWebRequest Response status = {0}", resp.StatusCode.ToString()));
+                        // Only a 200 counts; WebRequest throws for most other status codes, and those
+                        // land in the catch and give false.
+                        return resp.StatusCode == HttpStatusCode.OK;
+                    }
                 }
                 catch (Exception ex)
                 {
