@@ -106,9 +106,9 @@ namespace Alvovio.Installation.Context
             FieldInfo[] managers = GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance);
             foreach (FieldInfo manager in managers)
             {
-                // A field is matched by its declared type implementing IThreadManager; a manager
+                // A field is matched by its declared type being or implementing IThreadManager; a manager
                 // held in a field typed as object or as an unrelated base type is not stopped.
-                if (manager.FieldType.GetInterface(typeof(IThreadManager).FullName) != null)
+                if (typeof(IThreadManager).IsAssignableFrom(manager.FieldType))
                 {
                     var threadedmanager = manager.GetValue(this);
                     if (threadedmanager != null)
