@@ -274,6 +274,11 @@ namespace Alvovio.Installation.Context.WizardProcess
                 LogActivity.ReportInfo("Thread read ITA settings is aborted.");
                 _isITAConfigurationCheckCompleted = false;
             }
+            catch (Exception exception)
+            {
+                LogActivity.ReportException("Failed to read ITA configurations.", exception);
+                _itaAlreadyConfigured = false;
+            }
             finally
             {
                 // The unload runs asynchronously and this thread waits on the event for at most
