@@ -338,12 +338,13 @@ namespace Alvovio.Installation.Context.WizardProcess
 				// Teardown runs off the calling thread, which may be the UI thread, and progress
 				// reporting is suppressed during it. _current is cleared only after OnFreeContext
 				// completes, which is what WaitOnCurrentContext waits for.
+				SimWizardContext contextToFree = _current;
 				new Thread(delegate()
 				{
 					using (Progress.Supress())
 					{
-						_current.OnFreeContext();
-						_current = null;
+						contextToFree.OnFreeContext();
+						Interlocked.CompareExchange(ref _current, null, contextToFree);
 					}
 				}) { Name = "FreeContextThread" }.Start();
 				// The licence manager is detached right away on the caller's thread, before the
@@ -677,8 +678,9 @@ namespace Alvovio.Installation.Context.WizardProcess
 					// object.
 					if (!ita.ITAReportServerUseWindowsAuthentication && config.ItaConfig.ReportServerCredentials != null)
 					{
-						ita.ITAReportServerUserName = config.ItaConfig.ReportServerCredentials.UserName;
-						InstallManager.ITAConfigurationManager.ITAStoredCredentialPassword = config.ItaConfig.ReportServerCredentials.Password;
+						Credentials reportCreds = Credentials.DecryptCredentials(config.ItaConfig.ReportServerCredentials);
+						ita.ITAReportServerUserName = reportCreds.UserName;
+						InstallManager.ITAConfigurationManager.ITAStoredCredentialPassword = reportCreds.Password;
 					}
 				}
             
