@@ -102,12 +102,12 @@ namespace Alvovio.Installation.Context.WizardProcess
                 {
                     case WizardStepAction.Back:
                         IWizardStep previousStep = null;
-                        if (_currentsteps.Count > 0)
+                        if (_currentsteps.Count > 1)
                         {
                             // Back pops the current step and re-runs the one now on top without
                             // pushing it again, so the stack depth stays equal to the index of the
-                            // next step to fetch. With only one step on the stack, Peek throws on
-                            // the empty stack and the catch turns that into a fatal close.
+                            // next step to fetch. With only one step on the stack, Back does
+                            // nothing and the wizard stays on the first step.
                             _currentsteps.Pop();
                             previousStep = _currentsteps.Peek();
                             ExecuteWizardStep(previousStep, e.Action);
