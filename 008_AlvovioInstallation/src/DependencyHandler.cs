@@ -161,6 +161,7 @@ namespace Alvovio.Installation
                 Product productMeSupersedes = Context.SimApplicationContext.Current.ProductListingManager.GetProduct(supersedes.ProductInstallGuid);
                 foreach (Incompatibility incompat in productMeSupersedes.Incompatibilities)
                 {
+                    foundSupplant = false;
                     Product productMeSupersedesIncompatibleWith = null;
                     try
                     {
@@ -430,6 +431,10 @@ namespace Alvovio.Installation
         /// </summary>
         private bool IsOnlySelectedOrInstalledDependent(Guid itemGuid, ref List<Dependency> group)
         {
+            if (!group.Any(d => d.ProductInstallGuid == itemGuid))
+            {
+                return false;
+            }
             if (_considerInstalledDependencies)
             {
                 //doesn't select the product (b/c it's already installed)
