@@ -45,7 +45,7 @@ namespace Alvovio.Installation
             SilentMode = silent;
             ServicePointManager.ServerCertificateValidationCallback = (sender, cert, chain, policy) => policy == SslPolicyErrors.None;
 #pragma warning disable 618
-            ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+            ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 #pragma warning restore 618
         }
 
