@@ -119,6 +119,7 @@ namespace Alvovio.Tests.InstallationITA
             Assert.False(config.VerifyConnection());
             Assert.Equal(Message("AdomdConnectionExceptionMsg", server), config.ErrorMessage);
             Assert.False(config.IsAnalysisServerExist);
+            Assert.False(config.CreateDatabase("ITA Cubes"));
         }
     }
 }

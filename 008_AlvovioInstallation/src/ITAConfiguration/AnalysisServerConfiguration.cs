@@ -398,8 +398,8 @@ namespace Alvovio.Installation.ITAConfiguration
         }
 
         /// <summary>
-        /// A null or closed connection makes this return without running the command and without an
-        /// exception, so callers above cannot tell that the command did not run.
+        /// A null or closed connection makes this throw without running the command, so callers
+        /// above can tell that the command did not run.
         /// </summary>
         private void ExecXMLQuery(string xmlQuery)
         {
@@ -407,6 +407,10 @@ namespace Alvovio.Installation.ITAConfiguration
             {
                 AdomdConnection adomdconn = OpenConnection();
 
+                if (adomdconn == null || !adomdconn.State.Equals(ConnectionState.Open))
+                {
+                    throw new InvalidOperationException(_errorMessage);
+                }
                 if (adomdconn != null)
                 {
                     if (adomdconn.State.Equals(ConnectionState.Open))
@@ -490,9 +494,14 @@ namespace Alvovio.Installation.ITAConfiguration
 
         private String GetConnectionString()
         {
-            // The password is placed as plain text in the connection string. A value containing
-            // ';' would split into another key in the string.
-            return string.Format("Data Source = {0}; User ID = {1}; Password = {2}", this._analysisServerName, this._analysisServerUsername, Utils.GetPassword(this._analysisServerPassword));
+            // The password is placed as plain text in the connection string, wrapped in double
+            // quotes so characters such as ';' or '=' stay part of the value.
+            return string.Format("Data Source = {0}; User ID = {1}; Password = {2}", this._analysisServerName, this._analysisServerUsername, QuoteConnectionValue(Utils.GetPassword(this._analysisServerPassword)));
+        }
+
+        private static string QuoteConnectionValue(string value)
+        {
+            return "\"" + value.Replace("\"", "\"\"") + "\"";
         }
 
         /// <summary>
