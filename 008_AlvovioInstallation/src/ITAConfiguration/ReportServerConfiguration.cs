@@ -94,7 +94,7 @@ namespace Alvovio.Installation.ITAConfiguration
             // user.
             _originalUrl = ReportServerUrl;
             _reportServerUrl = string.Format("{0}{1}", ReportServerUrl, "ReportService2005.asmx");
-            _reportServerUsername = HttpUtility.HtmlEncode(ReportServerUsername);
+            _reportServerUsername = ReportServerUsername;
             _reportServerPassword = ReportServerPassword;
         }
 
@@ -325,7 +325,7 @@ namespace Alvovio.Installation.ITAConfiguration
 
                 rs.Url = this.ReportServerUrl;
 
-                rs.Credentials = CredentialCache.DefaultCredentials;
+                rs.Credentials = new NetworkCredential(_reportServerUsername, _reportServerPassword);
                 // An empty header is attached before the first call so that the SOAP response can
                 // fill it. VerifyConnection then reads the edition and version from this header.
                 rs.ServerInfoHeaderValue = new ServerInfoHeader();
