@@ -158,16 +158,19 @@ namespace Alvovio.Installation
 				// whose handles are already closed.
 				_impersonatedUser.Undo(); //Stop impersonating the user.
 				_impersonatedUser.Dispose();
+				_impersonatedUser = null;
 			}
 
 			//Close the token handles
 			if (_tokenHandle != IntPtr.Zero)
 			{
 				CloseHandle(_tokenHandle);
+				_tokenHandle = IntPtr.Zero;
 			}
 			if (_dupeTokenHandle != IntPtr.Zero)
 			{
 				CloseHandle(_dupeTokenHandle);
+				_dupeTokenHandle = IntPtr.Zero;
 			}
 
 			// Logs the identity the thread runs as once the impersonation is reverted.
@@ -323,7 +326,7 @@ namespace Alvovio.Installation
 		#region IDisposable Members
 
 		/// <summary>
-		/// Calls Undo, so disposing twice closes the same handles twice.
+		/// Calls Undo; handles already closed are not closed again.
 		/// </summary>
 		public void Dispose()
 		{
