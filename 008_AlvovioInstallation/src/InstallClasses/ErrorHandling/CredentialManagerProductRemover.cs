@@ -30,7 +30,7 @@ namespace Alvovio.Installation.InstallClasses.ErrorHandling
         }
 
         /// <summary>
-        /// Deletes the whole CredentialManager key under HKLM\SOFTWARE\Brareza, including its
+        /// Deletes the whole Credential Manager key under HKLM\SOFTWARE\Brareza, including its
         /// subkeys and values.
         /// </summary>
         protected override IEnumerable<RegistryDefinition> GetRegistryToDeleteList()
@@ -42,7 +42,7 @@ namespace Alvovio.Installation.InstallClasses.ErrorHandling
                                    Hive = RegistryHive.LocalMachine,
                                    RegType = RegistryDefinition.Type.kKey,
                                    Path = @"SOFTWARE\Brareza",
-                                   Name = "CredentialManager"
+                                   Name = "Credential Manager"
                                }
                        };
         }
