@@ -430,9 +430,8 @@ namespace Alvovio.Installation.InstallClasses.PL
 
         /// <summary>
         /// Searches the product's components for a package with the given product code and reports
-        /// whether the product holding it is an update. The first nested product component ends the
-        /// search, whether or not the package was found inside it, so later siblings are never
-        /// examined.
+        /// whether the product holding it is an update. A nested product component ends the search
+        /// only when it reports an update; otherwise later siblings are examined.
         /// </summary>
         private static bool PackageisHF(Guid packageGuid, Product component)
         {
@@ -451,9 +450,9 @@ namespace Alvovio.Installation.InstallClasses.PL
                 }
 
                 ProductComponentProduct pcProduct = productComponent as ProductComponentProduct;
-                if (pcProduct != null)
+                if (pcProduct != null && PackageisHF(packageGuid, pcProduct.GetEntity()))
                 {
-                    return PackageisHF(packageGuid, pcProduct.GetEntity());
+                    return true;
                 }
             }
 
