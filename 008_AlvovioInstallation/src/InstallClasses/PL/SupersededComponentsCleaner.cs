@@ -39,8 +39,8 @@ namespace Alvovio.Installation.InstallClasses.PL
         }
 
         /// <summary>
-        /// Replacement is followed transitively, and a later match overrides an earlier one, so
-        /// installed products win over selected ones. A chain that loops back on itself, with
+        /// Replacement is followed transitively; among selected products the newest match is kept,
+        /// and an installed match overrides it, so installed products win over selected ones. A chain that loops back on itself, with
         /// versions rising at each step, cannot form, because every step must strictly raise the
         /// version.
         /// </summary>
@@ -52,7 +52,9 @@ namespace Alvovio.Installation.InstallClasses.PL
                 if (component.ContainsInSupersedes(productToCheck.ProductInstallGuid) &&
                     (new Version(productToCheck.Version) < new Version(component.Version)))
                 {
-                    productToBeReturned = CheckForReplacement(component);
+                    Product candidate = CheckForReplacement(component);
+                    if (new Version(candidate.Version) > new Version(productToBeReturned.Version))
+                        productToBeReturned = candidate;
                 }
                 else
                 {
@@ -64,7 +66,9 @@ namespace Alvovio.Installation.InstallClasses.PL
                         if (productme.ContainsInSupersedes(productToCheck.ProductInstallGuid) &&
                             (new Version(productToCheck.Version) < new Version(productme.Version)))
                         {
-                            productToBeReturned = CheckForReplacement(productme);
+                            Product nestedCandidate = CheckForReplacement(productme);
+                            if (new Version(nestedCandidate.Version) > new Version(productToBeReturned.Version))
+                                productToBeReturned = nestedCandidate;
                         }
                     }
                 }
