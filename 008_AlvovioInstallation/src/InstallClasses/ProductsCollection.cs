@@ -264,12 +264,17 @@ namespace Alvovio.Installation.InstallClasses
         }
 
         /// <summary>
-        /// Removing by GUID does not raise CollectionChanged, unlike removing by Product, so
-        /// listeners are not told about this change.
+        /// Removing by GUID raises CollectionChanged, like removing by Product, when something
+        /// was removed.
         /// </summary>
         public bool Remove(Guid item, ProductsTree.RemoveFlags flags = ProductsTree.RemoveFlags.Components | ProductsTree.RemoveFlags.ParentProducts | ProductsTree.RemoveFlags.Dependencies)
         {
-            return _tree.RemoveProduct(item, flags);
+            if (_tree.RemoveProduct(item, flags))
+            {
+                FireCollectionChanged();
+                return true;
+            }
+            return false;
         }
 
         public void AddRange(IEnumerable<Product> products)
