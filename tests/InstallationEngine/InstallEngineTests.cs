@@ -95,6 +95,21 @@ class Program
         }
 
         [Fact]
+        public void ProductsThatRequireEachOtherGiveTheirReadinessChecks()
+        {
+            var run = RunProgram(@"
+        string product = ""<product installGuid='{0}' productGuid='{1}' definitionName='{2}' version='1.0.0'><name>{2}</name><dependency product='{3}' type='Required' group='1' /></product>"";
+        string a = ""6f1d3c2e-0b7a-4c55-9f1e-2a8d4b6c7e01"", b = ""6f1d3c2e-0b7a-4c55-9f1e-2a8d4b6c7e02"";
+        string xml = ""<productListing>"" + string.Format(product, a, Guid.NewGuid(), ""A"", b) + string.Format(product, b, Guid.NewGuid(), ""B"", a) + ""</productListing>"";
+        var listing = Alvovio.Installation.Xml.ProductListing.Load(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(xml)), dir);
+        var products = new ProductsCollection();
+        foreach (var p in listing.Products.Values) products.Add(p);
+        Console.WriteLine(""checks="" + products.Count + ""|"" + products.GetReadinessChecks().Count());");
+
+            Assert.Contains("checks=2|0", run.Output);
+        }
+
+        [Fact]
         public void DownloadedPackagesAreValidatedByTheirListedHash()
         {
             var listed = XDocument.Load(Path.Combine(SampleListing, "alvovio_sample.pl.xml")).Root.Elements("package")

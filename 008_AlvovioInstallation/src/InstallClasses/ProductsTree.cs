@@ -709,11 +709,20 @@ namespace Alvovio.Installation.InstallClasses
 
             public void GetIRC(List<InstallReadinessCheck> checks)
             {
+                GetIRC(checks, new HashSet<Node>());
+            }
+
+            private void GetIRC(List<InstallReadinessCheck> checks, ISet<Node> visited)
+            {
+                if (!visited.Add(this))
+                {
+                    return;
+                }
                 // Children are processed first, so their checks are placed before the parent's
                 // checks are inserted.
                 foreach (var child in _children)
                 {
-                    child.Node.GetIRC(checks);
+                    child.Node.GetIRC(checks, visited);
                 }
                 if (Product != null)
                 {
