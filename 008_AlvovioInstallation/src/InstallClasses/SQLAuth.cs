@@ -555,7 +555,7 @@ namespace Alvovio.Installation.InstallClasses
                         using (new DatabaseContext(Server, databaseName, _sqlUserName, _sqlPassword, _useIntegratedSecurity, retries))
                         {
                             LogActivity.ReportInfo("PingDatabase: NS database is accessible.");
-                            return false;
+                            return true;
                         }
                     }
                     catch (SqlException ex)
@@ -581,7 +581,7 @@ namespace Alvovio.Installation.InstallClasses
             {
                 LogActivity.ReportException("PingDatabase failed", ex);
             }
-            return true;
+            return false;
         }
 
         /// <summary>
@@ -758,58 +758,58 @@ namespace Alvovio.Installation.InstallClasses
                         // Every update in this method performs the same literal REPLACE on a
                         // specific item's State. A row whose text differs in any attribute is left
                         // unchanged, so running the method again does nothing further.
-                        using (var command = new SqlCommand(@"update Item set State = REPLACE(Cast(State as varchar(4000)), '<executionEnvironment executionContext=""User"" userName="""" userDomain="""" userPassword="""" interactive=""false"" canRunWhen=""Only when a user is logged on"" startWindow=""Normal"" minConnectionSpeed=""0"" />','<executionEnvironment executionContext=""Administrator"" userName="""" userDomain="""" userPassword="""" interactive=""false"" canRunWhen=""Whether or not a user is logged on"" startWindow=""Normal"" minConnectionSpeed=""-1"" />') where Guid = 'DA063821-9B7D-418a-B8C3-6898D329D10C'", context.Connection))
+                        using (var command = new SqlCommand(@"update Item set State = REPLACE(Cast(State as nvarchar(max)), '<executionEnvironment executionContext=""User"" userName="""" userDomain="""" userPassword="""" interactive=""false"" canRunWhen=""Only when a user is logged on"" startWindow=""Normal"" minConnectionSpeed=""0"" />','<executionEnvironment executionContext=""Administrator"" userName="""" userDomain="""" userPassword="""" interactive=""false"" canRunWhen=""Whether or not a user is logged on"" startWindow=""Normal"" minConnectionSpeed=""-1"" />') where Guid = 'DA063821-9B7D-418a-B8C3-6898D329D10C'", context.Connection))
                         {
                             command.ExecuteNonQuery();
                         }
 
-                        using (var command = new SqlCommand(@"update Item set State = REPLACE(Cast(State as varchar(4000)), '<executionEnvironment executionContext=""User"" userName="""" userDomain="""" userPassword="""" interactive=""false"" canRunWhen=""Only when a user is logged on"" startWindow=""Normal"" minConnectionSpeed=""0"" />','<executionEnvironment executionContext=""Administrator"" userName="""" userDomain="""" userPassword="""" interactive=""false"" canRunWhen=""Whether or not a user is logged on"" startWindow=""Normal"" minConnectionSpeed=""-1"" />') where Guid = 'C1F096EF-68E6-4a93-ABE0-D3A37787F478'", context.Connection))
+                        using (var command = new SqlCommand(@"update Item set State = REPLACE(Cast(State as nvarchar(max)), '<executionEnvironment executionContext=""User"" userName="""" userDomain="""" userPassword="""" interactive=""false"" canRunWhen=""Only when a user is logged on"" startWindow=""Normal"" minConnectionSpeed=""0"" />','<executionEnvironment executionContext=""Administrator"" userName="""" userDomain="""" userPassword="""" interactive=""false"" canRunWhen=""Whether or not a user is logged on"" startWindow=""Normal"" minConnectionSpeed=""-1"" />') where Guid = 'C1F096EF-68E6-4a93-ABE0-D3A37787F478'", context.Connection))
                         {
                             command.ExecuteNonQuery();
                         }
 
-                        using (var command = new SqlCommand(@"update Item set State = REPLACE(Cast(State as varchar(4000)), '<executionEnvironment executionContext=""User"" userName="""" userDomain="""" userPassword="""" interactive=""false"" canRunWhen=""Only when a user is logged on"" startWindow=""Normal"" minConnectionSpeed=""0"" />','<executionEnvironment executionContext=""Administrator"" userName="""" userDomain="""" userPassword="""" interactive=""false"" canRunWhen=""Whether or not a user is logged on"" startWindow=""Normal"" minConnectionSpeed=""-1"" />') where Guid = 'F002FE6F-9EFD-4d84-9CFA-5C3D8D56CF87'", context.Connection))
+                        using (var command = new SqlCommand(@"update Item set State = REPLACE(Cast(State as nvarchar(max)), '<executionEnvironment executionContext=""User"" userName="""" userDomain="""" userPassword="""" interactive=""false"" canRunWhen=""Only when a user is logged on"" startWindow=""Normal"" minConnectionSpeed=""0"" />','<executionEnvironment executionContext=""Administrator"" userName="""" userDomain="""" userPassword="""" interactive=""false"" canRunWhen=""Whether or not a user is logged on"" startWindow=""Normal"" minConnectionSpeed=""-1"" />') where Guid = 'F002FE6F-9EFD-4d84-9CFA-5C3D8D56CF87'", context.Connection))
                         {
                             command.ExecuteNonQuery();
                         }
 
-                        using (var command = new SqlCommand(@"update Item set State = REPLACE(Cast(State as varchar(4000)), '<executionEnvironment executionContext=""User"" userName="""" userDomain="""" userPassword="""" interactive=""false"" canRunWhen=""Only when a user is logged on"" startWindow=""Normal"" minConnectionSpeed=""0"" />','<executionEnvironment executionContext=""Administrator"" userName="""" userDomain="""" userPassword="""" interactive=""false"" canRunWhen=""Whether or not a user is logged on"" startWindow=""Normal"" minConnectionSpeed=""-1"" />') where Guid = 'FD3BA7BD-C342-4718-932E-007F35D11B26'", context.Connection))
+                        using (var command = new SqlCommand(@"update Item set State = REPLACE(Cast(State as nvarchar(max)), '<executionEnvironment executionContext=""User"" userName="""" userDomain="""" userPassword="""" interactive=""false"" canRunWhen=""Only when a user is logged on"" startWindow=""Normal"" minConnectionSpeed=""0"" />','<executionEnvironment executionContext=""Administrator"" userName="""" userDomain="""" userPassword="""" interactive=""false"" canRunWhen=""Whether or not a user is logged on"" startWindow=""Normal"" minConnectionSpeed=""-1"" />') where Guid = 'FD3BA7BD-C342-4718-932E-007F35D11B26'", context.Connection))
                         {
                             command.ExecuteNonQuery();
                         }
 
-                        using (var command = new SqlCommand(@"update Item set State = REPLACE(Cast(State as varchar(4000)), '<executionEnvironment executionContext=""User"" userName="""" userDomain="""" userPassword="""" interactive=""false"" canRunWhen=""Only when a user is logged on"" startWindow=""Normal"" minConnectionSpeed=""0"" />','<executionEnvironment executionContext=""Administrator"" userName="""" userDomain="""" userPassword="""" interactive=""false"" canRunWhen=""Whether or not a user is logged on"" startWindow=""Normal"" minConnectionSpeed=""-1"" />') where Guid = 'cd03abd2-5913-4cfe-8092-45c2168ca5e0'", context.Connection))
+                        using (var command = new SqlCommand(@"update Item set State = REPLACE(Cast(State as nvarchar(max)), '<executionEnvironment executionContext=""User"" userName="""" userDomain="""" userPassword="""" interactive=""false"" canRunWhen=""Only when a user is logged on"" startWindow=""Normal"" minConnectionSpeed=""0"" />','<executionEnvironment executionContext=""Administrator"" userName="""" userDomain="""" userPassword="""" interactive=""false"" canRunWhen=""Whether or not a user is logged on"" startWindow=""Normal"" minConnectionSpeed=""-1"" />') where Guid = 'cd03abd2-5913-4cfe-8092-45c2168ca5e0'", context.Connection))
                         {
                             command.ExecuteNonQuery();
                         }
 
-                        using (var command = new SqlCommand(@"update Item set State = REPLACE(Cast(State as varchar(4000)), '<executionEnvironment executionContext=""User"" userName="""" userDomain="""" userPassword="""" interactive=""false"" canRunWhen=""Only when a user is logged on"" startWindow=""Normal"" minConnectionSpeed=""0"" />','<executionEnvironment executionContext=""Administrator"" userName="""" userDomain="""" userPassword="""" interactive=""false"" canRunWhen=""Whether or not a user is logged on"" startWindow=""Normal"" minConnectionSpeed=""-1"" />') where Guid = 'aa36e9e7-f513-4553-beff-019c741264dd'", context.Connection))
+                        using (var command = new SqlCommand(@"update Item set State = REPLACE(Cast(State as nvarchar(max)), '<executionEnvironment executionContext=""User"" userName="""" userDomain="""" userPassword="""" interactive=""false"" canRunWhen=""Only when a user is logged on"" startWindow=""Normal"" minConnectionSpeed=""0"" />','<executionEnvironment executionContext=""Administrator"" userName="""" userDomain="""" userPassword="""" interactive=""false"" canRunWhen=""Whether or not a user is logged on"" startWindow=""Normal"" minConnectionSpeed=""-1"" />') where Guid = 'aa36e9e7-f513-4553-beff-019c741264dd'", context.Connection))
                         {
                             command.ExecuteNonQuery();
                         }
 
                         LogActivity.ReportInfo(@"Applying Software Management Solution fixes");
-                        using (var command = new SqlCommand(@"update Item set State = REPLACE(Cast(State as varchar(4000)), '<executionEnvironment executionContext=""User"" userName="""" userDomain="""" userPassword="""" interactive=""false"" canRunWhen=""Only when a user is logged on"" startWindow=""Normal"" minConnectionSpeed=""0"" />','<executionEnvironment executionContext=""Administrator"" userName="""" userDomain="""" userPassword="""" interactive=""false"" canRunWhen=""Whether or not a user is logged on"" startWindow=""Normal"" minConnectionSpeed=""-1"" />') where Guid = 'd5edef44-0767-418e-9d53-66c82c6682fb'", context.Connection))
+                        using (var command = new SqlCommand(@"update Item set State = REPLACE(Cast(State as nvarchar(max)), '<executionEnvironment executionContext=""User"" userName="""" userDomain="""" userPassword="""" interactive=""false"" canRunWhen=""Only when a user is logged on"" startWindow=""Normal"" minConnectionSpeed=""0"" />','<executionEnvironment executionContext=""Administrator"" userName="""" userDomain="""" userPassword="""" interactive=""false"" canRunWhen=""Whether or not a user is logged on"" startWindow=""Normal"" minConnectionSpeed=""-1"" />') where Guid = 'd5edef44-0767-418e-9d53-66c82c6682fb'", context.Connection))
                         {
                             command.ExecuteNonQuery();
                         }
 
-                        using (var command = new SqlCommand(@"update Item set State = REPLACE(Cast(State as varchar(4000)), '<executionEnvironment executionContext=""User"" userName="""" userDomain="""" userPassword="""" interactive=""false"" canRunWhen=""Only when a user is logged on"" startWindow=""Normal"" minConnectionSpeed=""0"" />','<executionEnvironment executionContext=""Administrator"" userName="""" userDomain="""" userPassword="""" interactive=""false"" canRunWhen=""Whether or not a user is logged on"" startWindow=""Normal"" minConnectionSpeed=""-1"" />') where Guid = '1de88a88-06b8-413d-9549-8428e98a54a9'", context.Connection))
+                        using (var command = new SqlCommand(@"update Item set State = REPLACE(Cast(State as nvarchar(max)), '<executionEnvironment executionContext=""User"" userName="""" userDomain="""" userPassword="""" interactive=""false"" canRunWhen=""Only when a user is logged on"" startWindow=""Normal"" minConnectionSpeed=""0"" />','<executionEnvironment executionContext=""Administrator"" userName="""" userDomain="""" userPassword="""" interactive=""false"" canRunWhen=""Whether or not a user is logged on"" startWindow=""Normal"" minConnectionSpeed=""-1"" />') where Guid = '1de88a88-06b8-413d-9549-8428e98a54a9'", context.Connection))
                         {
                             command.ExecuteNonQuery();
                         }
 
-                        using (var command = new SqlCommand(@"update Item set State = REPLACE(Cast(State as varchar(4000)), '<executionEnvironment executionContext=""User"" userName="""" userDomain="""" userPassword="""" interactive=""false"" canRunWhen=""Only when a user is logged on"" startWindow=""Normal"" minConnectionSpeed=""0"" />','<executionEnvironment executionContext=""Administrator"" userName="""" userDomain="""" userPassword="""" interactive=""false"" canRunWhen=""Whether or not a user is logged on"" startWindow=""Normal"" minConnectionSpeed=""-1"" />') where Guid = '92F59BE2-126D-4a92-A729-9E4BBA0F9273'", context.Connection))
+                        using (var command = new SqlCommand(@"update Item set State = REPLACE(Cast(State as nvarchar(max)), '<executionEnvironment executionContext=""User"" userName="""" userDomain="""" userPassword="""" interactive=""false"" canRunWhen=""Only when a user is logged on"" startWindow=""Normal"" minConnectionSpeed=""0"" />','<executionEnvironment executionContext=""Administrator"" userName="""" userDomain="""" userPassword="""" interactive=""false"" canRunWhen=""Whether or not a user is logged on"" startWindow=""Normal"" minConnectionSpeed=""-1"" />') where Guid = '92F59BE2-126D-4a92-A729-9E4BBA0F9273'", context.Connection))
                         {
                             command.ExecuteNonQuery();
                         }
 
-                        using (var command = new SqlCommand(@"update Item set State = REPLACE(Cast(State as varchar(4000)), '<executionEnvironment executionContext=""User"" userName="""" userDomain="""" userPassword="""" interactive=""false"" canRunWhen=""Only when a user is logged on"" startWindow=""Normal"" minConnectionSpeed=""0"" />','<executionEnvironment executionContext=""Administrator"" userName="""" userDomain="""" userPassword="""" interactive=""false"" canRunWhen=""Whether or not a user is logged on"" startWindow=""Normal"" minConnectionSpeed=""-1"" />') where Guid = '28338669-164D-48a8-9F64-CA055D9E752F'", context.Connection))
+                        using (var command = new SqlCommand(@"update Item set State = REPLACE(Cast(State as nvarchar(max)), '<executionEnvironment executionContext=""User"" userName="""" userDomain="""" userPassword="""" interactive=""false"" canRunWhen=""Only when a user is logged on"" startWindow=""Normal"" minConnectionSpeed=""0"" />','<executionEnvironment executionContext=""Administrator"" userName="""" userDomain="""" userPassword="""" interactive=""false"" canRunWhen=""Whether or not a user is logged on"" startWindow=""Normal"" minConnectionSpeed=""-1"" />') where Guid = '28338669-164D-48a8-9F64-CA055D9E752F'", context.Connection))
                         {
                             command.ExecuteNonQuery();
                         }
 
-                        using (var command = new SqlCommand(@"update Item set State = REPLACE(Cast(State as varchar(4000)), '<executionEnvironment executionContext=""User"" userName="""" userDomain="""" userPassword="""" interactive=""false"" canRunWhen=""Only when a user is logged on"" startWindow=""Normal"" minConnectionSpeed=""0"" />','<executionEnvironment executionContext=""Administrator"" userName="""" userDomain="""" userPassword="""" interactive=""false"" canRunWhen=""Whether or not a user is logged on"" startWindow=""Normal"" minConnectionSpeed=""-1"" />') where Guid = 'F68C7452-A15E-4ab4-A954-6B6A685A6F95'", context.Connection))
+                        using (var command = new SqlCommand(@"update Item set State = REPLACE(Cast(State as nvarchar(max)), '<executionEnvironment executionContext=""User"" userName="""" userDomain="""" userPassword="""" interactive=""false"" canRunWhen=""Only when a user is logged on"" startWindow=""Normal"" minConnectionSpeed=""0"" />','<executionEnvironment executionContext=""Administrator"" userName="""" userDomain="""" userPassword="""" interactive=""false"" canRunWhen=""Whether or not a user is logged on"" startWindow=""Normal"" minConnectionSpeed=""-1"" />') where Guid = 'F68C7452-A15E-4ab4-A954-6B6A685A6F95'", context.Connection))
                         {
                             command.ExecuteNonQuery();
                         }
@@ -1172,9 +1172,9 @@ namespace Alvovio.Installation.InstallClasses
 
                                         if (!isDBOwner)
                                         {
-                                            if ((int)new SqlCommand("SELECT count(*) FROM sys.database_permissions WHERE grantee_principal_id=database_principal_id() AND permission_name in ('CREATE DATABASE', 'CREATE ANY DATABASE',  'ALTER ANY DATABASE, ALTER DATABASE' )", context.Connection).ExecuteScalar() > 0)
+                                            if ((int)new SqlCommand("SELECT count(*) FROM sys.database_permissions WHERE grantee_principal_id=database_principal_id() AND permission_name in ('CREATE DATABASE', 'CREATE ANY DATABASE',  'ALTER ANY DATABASE', 'ALTER DATABASE' )", context.Connection).ExecuteScalar() > 0)
                                             {
-
+                                                isDBOwner = true;
                                                 LogActivity.ReportInfo(String.Format("VerifyDBPermissions determined user '{0}' for database {1} associated with login '{2}' has explicit database permissions to alter database {1}", userAccountName, dbname, userName));
                                             }
                                             else
