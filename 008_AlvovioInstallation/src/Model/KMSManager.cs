@@ -181,6 +181,7 @@ namespace Alvovio.Installation.Model
             catch (Exception exception)
             {
                 LogActivity.ReportException(LogActivity.SEVERITY_WARNING, "Invalid KMS File store: ", exception);
+                isValid = false;
             }
             finally
             {
