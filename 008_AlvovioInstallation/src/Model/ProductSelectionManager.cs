@@ -113,7 +113,7 @@ namespace Alvovio.Installation.Model
             if (_productfilter != null)
                 return;
 
-            _productfilter = CreateFilterForInstalledProducts(!_selectionModeProducts, InstallState.Installed);
+            _productfilter = CreateFilterForInstalledProducts(false, InstallState.Installed);
         }
 
         internal static ProductFilter CreateFilterForInstalledProducts(bool selectOptional, InstallState installState)
