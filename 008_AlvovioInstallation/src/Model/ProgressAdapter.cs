@@ -19,6 +19,10 @@ namespace Alvovio.Installation.Model
 					if (_dialog.IsClosed)
 						return;
 
+					// Setting an opacity greater than 0 makes our window visible
+					if (_dialog.Opacity <= 0)
+						return;
+
 					_dialog.ProgressPercentage = (int)prog.Value;
 					_dialog.Message = prog.Message;
 				});
@@ -26,9 +30,7 @@ namespace Alvovio.Installation.Model
 
 		public void Report(IProgress value)
 		{
-			// Setting an opacity greater than 0 makes our window visible
-			if (_dialog.Opacity > 0)
-				_progress.Report(value);
+			_progress.Report(value);
 		}
 	}
 }
