@@ -30,11 +30,11 @@ namespace Alvovio.Installation.Model
             if (content == null)
                 return false;
 
-            // The content check is nested inside the provider lambda, so with no providers the
-            // content list is never checked and the result is true.
+            // The provider and content checks are separate, so the content list is checked even
+            // when there are no providers.
             return _recoveryContent.Any(x => x.GroupGuid == content.GroupGuid
-                                            && content.Providers.All(prov => x.Providers.Contains(prov)
-                                            && content.ContentList.All(cnt => x.ContentList.Select(c => c.ContentData.ContentId).Contains(cnt.ContentData.ContentId))));
+                                            && content.Providers.All(prov => x.Providers.Contains(prov))
+                                            && content.ContentList.All(cnt => x.ContentList.Select(c => c.ContentData.ContentId).Contains(cnt.ContentData.ContentId)));
         }
 
         public void Add(RecoveryContentSelection item)
