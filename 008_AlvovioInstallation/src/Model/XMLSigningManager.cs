@@ -184,12 +184,12 @@ namespace Alvovio.Installation.Model
 			List<string> resultNames = new List<string>();
 			while (sSubject.Length > 0)
 			{
-				int indexOf = sSubject.IndexOf(sDelimeter, StringComparison.InvariantCultureIgnoreCase);
+				int indexOf = IndexOfOutsideQuotes(sSubject, sDelimeter, true);
 				if (indexOf < 0)
 				{
 					return resultNames;
 				}
-				int indexOfEnd = sSubject.Substring(indexOf + sDelimeter.Length).IndexOf(sEndDelimeter, StringComparison.InvariantCultureIgnoreCase);
+				int indexOfEnd = IndexOfOutsideQuotes(sSubject.Substring(indexOf + sDelimeter.Length), sEndDelimeter, false);
 				string sCN = indexOfEnd > 0 ? sSubject.Substring(indexOf + sDelimeter.Length, indexOfEnd) : sSubject.Substring(indexOf + sDelimeter.Length);
 				if (chTrimEnd != null)
 				{
@@ -211,9 +211,36 @@ namespace Alvovio.Installation.Model
 					sCN = sCN.Substring(nextStart);
 				}
 
-				sSubject = sSubject.Substring(indexOf + sDelimeter.Length + sCN.Length + (chTrimEnd != null ? chTrimEnd.Length : 0));
+				sSubject = indexOfEnd >= 0 ? sSubject.Substring(indexOf + sDelimeter.Length + indexOfEnd) : string.Empty;
 			}
 			return resultNames;
+		}
+
+		private static int IndexOfOutsideQuotes(string sText, string sValue, bool bFieldStart)
+		{
+			bool inQuotes = false;
+			bool atFieldStart = true;
+			for (int i = 0; i < sText.Length; i++)
+			{
+				if (!inQuotes && (!bFieldStart || atFieldStart) && string.Compare(sText, i, sValue, 0, sValue.Length, StringComparison.InvariantCultureIgnoreCase) == 0)
+				{
+					return i;
+				}
+				char c = sText[i];
+				if (c == '\"')
+				{
+					inQuotes = !inQuotes;
+				}
+				if (!inQuotes && c == ',')
+				{
+					atFieldStart = true;
+				}
+				else if (c != ' ')
+				{
+					atFieldStart = false;
+				}
+			}
+			return -1;
 		}
 	}
 }
