@@ -67,7 +67,7 @@ namespace Alvovio.Installation.NSConfiguration
             var msiExecRestartDelay = 10*1000;
             // If TryParse fails it writes 0 to the out variable, so a non-numeric registry value
             // gives no delay rather than the 10 second default.
-            int.TryParse(Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Brareza\Aim", "MsiExecRestartDelay", 10*1000).ToString(), out msiExecRestartDelay);
+            int.TryParse((Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Brareza\Aim", "MsiExecRestartDelay", 10*1000) ?? 10*1000).ToString(), out msiExecRestartDelay);
             StopService("msiserver", DefaultRetryCount);
             // The delay sits between stop and start so the installer service has settled before it
             // is started again.
