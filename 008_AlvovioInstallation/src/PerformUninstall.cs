@@ -183,6 +183,16 @@ namespace Alvovio.Installation
                     {
                         if (!this.UninstallProductSafe(product, hierProductsList))
                         {
+                            if (ConfigureNS.VerifyIISInstalled() == true)
+                            {
+                                ConfigureNS.StartIIS();
+                            }
+
+                            if (SimWizardContext.Current.CurrentWizardMode != WizardMode.UninstallAll)
+                            {
+                                PerformInstall.StartCoreServices("restart core services (and AexNSClient)");
+                            }
+
                             return false;
                         }
                     }
@@ -279,9 +289,15 @@ namespace Alvovio.Installation
                 ProductComponentProduct productComponent = component as ProductComponentProduct;
                 if (productComponent != null)
                 {
-                    // A child's result only feeds the "something ran" flag. A failure inside a
-                    // child has already been reported through its own error event.
-                    somePackagesExecuted |= this.UninstallProductSafe(productComponent.GetEntity(), remainingProductCollection);
+                    // A child's failure has already been reported through its own error event and
+                    // ends this product too; otherwise it feeds the "something ran" flag.
+                    if (!this.UninstallProductSafe(productComponent.GetEntity(), remainingProductCollection))
+                    {
+                        this.currentlyUninstallingProduct = parentProduct;
+                        return false;
+                    }
+
+                    somePackagesExecuted = true;
                 }
             }
 
@@ -304,6 +320,7 @@ namespace Alvovio.Installation
                         this.UninstallErrorEvent.Invoke(this, new UninstallErrorEventArgs(UIStrings.Uninstallation_Failed, WindowsInstallerError.NoError));
                     }
 
+                    this.currentlyUninstallingProduct = parentProduct;
                     return false;
                 }
             }
