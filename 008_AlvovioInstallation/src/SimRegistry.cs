@@ -414,7 +414,8 @@ namespace Alvovio.Installation
             RegistryHelper tmp_registry = new RegistryHelper(BaseKey);
             if (tmp_registry.ReadRegistryItem(AimConfigurationKey, setting.ToString()) != null)
             {
-                tmp_registry.DeleteSubKeyTree(AimITAConfigurationKey);
+                tmp_registry.DeleteValue(AimConfigurationKey, setting.ToString());
+                tmp_registry.DeleteSubKeyTree(AimConfigurationKey + @"\" + setting.ToString());
             }
         }
 
