@@ -548,13 +548,12 @@ namespace Alvovio.Installation
                 }
 
                 string urlParams = GetUrlParams(value);
-                // The header has already been appended here. If one value is too large for an
-                // empty post, the header-only body is sent and the value is retried, over and
-                // over.
+                // The header has already been appended here. A value too large for an empty
+                // post is left out.
                 if (m_postData.Length + urlParams.Length > MAX_DATA_LENGTH)
                 {
-                    m_isUrlReady = true;
-                    return false;
+                    m_isUrlReady = !firstValue || lastValue;
+                    return firstValue;
                 }
 
                 m_postData.Append( urlParams );
