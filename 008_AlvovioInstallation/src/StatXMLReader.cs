@@ -205,6 +205,7 @@ namespace Alvovio.Installation
 
                             // move pointer to read value children
                             xmlReader.Read();
+                            xmlReader.MoveToContent();
                             // read values
                             List<NamedValue> values = ReadValue(XmlReader.Create(new StringReader(xmlReader.ReadOuterXml())));
                             //add named values to this sattistics list
