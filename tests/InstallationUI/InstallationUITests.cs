@@ -268,18 +268,28 @@ class Program
             }
         }
 
-        /// <summary>Verify on the analysis server page without NS credentials fails in its worker; Cancel on its progress dialog closes the dialog.</summary>
+        /// <summary>Verify on the analysis server page against a server that never answers keeps its progress dialog open; Cancel closes it.</summary>
         [Fact]
         public void CancelClosesTheAnalysisServerVerifyProgressDialog()
         {
-            string output = WalkWizard(Sandbox(SampleListing, Platform810), "Install",
-                @"SimWizardContext.Current.InstallManager.ITAConfigurationManager.IsITASelectedForInstallation = true; Check(""Alvovio IT Analytics Product 8.1.0"");",
-                @"Click(""Next >"");", @"Click(""I accept the terms in the license agreements"");", @"Click(""Next >"");",
-                @"all(form).OfType<TextBox>().First(t => t.Parent.Name == ""txtServerName"").Text = ""127.0.0.1:1""; form.BeginInvoke((Action)(() => Click(""Verify Connection"")));",
-                @"Application.OpenForms.OfType<WorkingDialog>().Single().Controls.OfType<Button>().Single(b => b.Text == ""Cancel"" && b.Visible).PerformClick();",
-                @"Console.WriteLine(""progress dialogs: "" + Application.OpenForms.OfType<WorkingDialog>().Count());");
-            Assert.Contains("12 AnalysisServerConfigurationView", output);
-            Assert.Contains("progress dialogs: 0", output);
+            var silent = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            silent.Start();
+            try
+            {
+                string output = WalkWizard(Sandbox(SampleListing, Platform810), "Install",
+                    @"SimWizardContext.Current.InstallManager.ITAConfigurationManager.IsITASelectedForInstallation = true; Check(""Alvovio IT Analytics Product 8.1.0"");
+                      var ns = SimWizardContext.Current.InstallManager.ConfigParams; ns.NsUserName = ""ita""; ns.NsPassword = new System.Security.SecureString(); ns.NsPassword.AppendChar('x');",
+                    @"Click(""Next >"");", @"Click(""I accept the terms in the license agreements"");", @"Click(""Next >"");",
+                    @"all(form).OfType<TextBox>().First(t => t.Parent.Name == ""txtServerName"").Text = ""127.0.0.1:" + ((System.Net.IPEndPoint)silent.LocalEndpoint).Port + @"""; form.BeginInvoke((Action)(() => Click(""Verify Connection"")));",
+                    @"Application.OpenForms.OfType<WorkingDialog>().Single().Controls.OfType<Button>().Single(b => b.Text == ""Cancel"" && b.Visible).PerformClick();",
+                    @"Console.WriteLine(""progress dialogs: "" + Application.OpenForms.OfType<WorkingDialog>().Count());");
+                Assert.Contains("12 AnalysisServerConfigurationView", output);
+                Assert.Contains("progress dialogs: 0", output);
+            }
+            finally
+            {
+                silent.Stop();
+            }
         }
 
         /// <summary>Unattended Uninstall skips its pages and runs the wizard step PerformUninstall (not the removal helper of the same name).</summary>

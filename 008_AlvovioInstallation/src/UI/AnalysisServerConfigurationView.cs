@@ -785,6 +785,7 @@ namespace Alvovio.Installation.UI
             _dlgVerifyDBConnection.CancelClick += (sender1, eArgs) =>
             {
                 _verifyDBThread.Abort();
+                _isConnectionSuccessful = false;
                 btnBack.Enabled = true;
                 btnNext.Enabled = true;
             };
@@ -1113,6 +1114,11 @@ namespace Alvovio.Installation.UI
             catch (Exception e)
             {
                 LogActivity.ReportException("Exception:", e);
+                if (!(e is ThreadAbortException))
+                {
+                    _errorMessage = e.Message;
+                    VerifyDatabaseCompleteEvent(this, new CompleteEventArgs(ManagerTaskState.CompletedSuccess));
+                }
             }
             finally
             {
