@@ -174,10 +174,17 @@ namespace Alvovio.Installation.UI
                 {
                     this.downloadLocation = SimApplicationContext.Current.ProductListingManager.LocalRepositoryPath;
                     this.backImage = Alvovio.Installation.Properties.Resources.BILLBOARD_1;
-                    if (this.backImage != null)
-                        this.backImage.Save(downloadLocation + @"\back.bmp", ImageFormat.Bmp);
+                    try
+                    {
+                        if (this.backImage != null)
+                            this.backImage.Save(downloadLocation + @"\back.bmp", ImageFormat.Bmp);
+                    }
+                    catch (Exception e)
+                    {
+                        LogActivity.ReportException("Unable run Billboards.", e);
+                    }
 
-                    webBrowserBillboards.DocumentText =
+                    string html =
                         "<html>\r\n" +
                         "<head>\r\n" +
                         "\r\n" +
@@ -206,6 +213,15 @@ namespace Alvovio.Installation.UI
                         + "</a></div>\r\n" +
                         "</body>\r\n" +
                         "</html>";
+                    // BeginInvoke needs a created handle, as in runBillboards.
+                    if (this.Created)
+                    {
+                        this.BeginInvoke(
+                        (MethodInvoker)delegate
+                        {
+                            webBrowserBillboards.DocumentText = html;
+                        });
+                    }
                 }
             }
             catch (ThreadAbortException)
