@@ -59,6 +59,9 @@ namespace Alvovio.Installation.UI
 		[System.Runtime.InteropServices.DllImportAttribute("user32.dll", EntryPoint="SendMessage")]
 		public static extern System.IntPtr SendMessage(System.Runtime.InteropServices.HandleRef hWnd, uint Msg, long wParam, System.IntPtr lParam);
 
+		[System.Runtime.InteropServices.DllImportAttribute("user32.dll", EntryPoint="SendMessage", CharSet=System.Runtime.InteropServices.CharSet.Unicode)]
+		private static extern System.IntPtr SendMessage(System.Runtime.InteropServices.HandleRef hWnd, uint Msg, System.IntPtr wParam, System.IntPtr lParam);
+
 		[System.Runtime.InteropServices.DllImport("user32.dll", EntryPoint = "SendMessage", CharSet = System.Runtime.InteropServices.CharSet.Auto)]
 		public static extern IntPtr SendMessage(HandleRef hWnd, Int32 msg, Int32 wParam, string lParam);
 		
@@ -88,7 +91,7 @@ namespace Alvovio.Installation.UI
 					{
 						// The status text is only updated when the highlighted item resolves to a
 						// file-system path. Virtual folders leave the previous text in place.
-						SendMessage(new HandleRef(null, hWnd), BFFM_SETSTATUSTEXTW, 0, path);
+						SendMessage(new HandleRef(null, hWnd), BFFM_SETSTATUSTEXTW, IntPtr.Zero, path);
 					}
 					Marshal.FreeHGlobal(path);
 
@@ -119,7 +122,7 @@ namespace Alvovio.Installation.UI
 			// The parsed initial folder becomes the root of the tree, so browsing is limited to
 			// that folder and below it.
 			browseInfo.pidlRoot = initPath;
-			browseInfo.pszDisplayName = initPath;
+			browseInfo.pszDisplayName = pszPath;
 			browseInfo.lpszTitle = caption;
 			// The new dialog style needs COM to be initialized on the calling thread.
 			browseInfo.ulFlags = BIF_NEWDIALOGSTYLE | BIF_SHAREABLE;
