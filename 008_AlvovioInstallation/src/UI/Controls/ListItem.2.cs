@@ -238,6 +238,7 @@ namespace Alvovio.Installation.UI.Controls
             {                
                 secondLineSize = TextRenderer.MeasureText(labelRequirementRecommendedNotMet.Text, labelRequirementRecommendedNotMet.Font, labelRequirementRecommendedNotMet.Size, TextFormatFlags.WordBreak);
                 labelRequirementRecommendedNotMet.Height = secondLineSize.Height;
+                secondLineSize.Height += labelSize.Height - TextRenderer.MeasureText(labelRequirementRecommended.Text, labelRequirementRecommended.Font).Height;
                 // The explanation is placed 25 px below the measured height of the first line. A
                 // 13 px first line puts it at Y 38.
                 labelRequirementRecommendedNotMet.Location = new System.Drawing.Point(labelRequirementRecommendedNotMet.Location.X, labelSize.Height + fixLinkBuffer);                         
@@ -329,7 +330,7 @@ namespace Alvovio.Installation.UI.Controls
                 linkHeights += this.linkLabelHelpLinkText.Height;
             }
 
-            // The row height is the larger of the result text and the left column (second line
+            // The row height is the larger of the result text and the left column (text lines
             // plus visible links), plus buttonOffset. For Okay, buttonOffset is 30 in both
             // branches.
             if (labelSize.Height > (secondLineSize.Height + linkHeights))
