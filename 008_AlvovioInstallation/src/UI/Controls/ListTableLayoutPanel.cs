@@ -23,7 +23,7 @@ namespace Alvovio.Installation.UI.Controls
 			bool oldvscroll = this.GetScrollState( 0x04 ); //0x04 = ScrollStateVScrollVisible
 
 			// Adjusting prevents continous resizing.
-			if ( oldvscroll != _vscroll && !_adjusting )
+			if ( oldvscroll != _vscroll && !_adjusting && this.Created )
 			{
 				// Set until AdjustPanel runs, so the layout caused by the width change does not
 				// queue another adjustment.
@@ -31,7 +31,7 @@ namespace Alvovio.Installation.UI.Controls
 				_vscroll = oldvscroll;
 
 				// Deferred with BeginInvoke so the resize happens outside the current layout pass;
-				// before the handle exists nothing is adjusted and _adjusting stays true.
+				// the change is only acted on once the handle exists.
 				if ( this.Created )
 					this.BeginInvoke( new MethodInvoker( AdjustPanel ) );
 			}
