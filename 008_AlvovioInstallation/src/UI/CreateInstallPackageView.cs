@@ -286,7 +286,7 @@ namespace Alvovio.Installation.UI
 
 				using (var log = PerformanceLogger.Start("Add items to panel"))
 				{
-					productsListView.ItemsAddRange(installNewProductsListViewItems);
+					productsListView.ItemsAddRange(installNewProductsListViewItems.Where(i => !productsListView.ContainsItem(i.ItemKey)).ToList());
 				}
 				await overallProgress.IncrementAsync();
 
@@ -713,7 +713,11 @@ namespace Alvovio.Installation.UI
                     // The filter is rebuilt with the installed products. ResetSelectedItems then
                     // clears the selection, reselects the latest SIM product and repopulates the
                     // view.
+                    ProductFilter previousFilter = _productfilter;
                     _productfilter = ProductFilter.CreateFilterForPackageBuildSelection(SimApplicationContext.Current.ProductListingManager.ProductListing.Products.Values, _installedProducts);
+                    _productfilter.Filter = previousFilter.Filter;
+                    _productfilter.SearchString = previousFilter.SearchString;
+                    _productfilter.ShowAllVersions = previousFilter.ShowAllVersions;
                     SimWizardContext.Current.WizardManager.WizardForm.PageTitle = UIStrings.Product_Updates;
                     ResetSelectedItems();
                    
