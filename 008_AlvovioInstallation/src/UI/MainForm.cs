@@ -343,11 +343,13 @@ namespace Alvovio.Installation.UI
 							}
 						}));
 
-					UpdatePlUpdateTimer(true);
+					if (Created)
+						BeginInvoke(new MethodInvoker(() => UpdatePlUpdateTimer(true)));
 				}
 				else
 				{
-					UpdatePlUpdateTimer(false);
+					if (Created)
+						BeginInvoke(new MethodInvoker(() => UpdatePlUpdateTimer(false)));
 				}
 				if (!releasedSemaphoreAndClearedFlag)
 				{
