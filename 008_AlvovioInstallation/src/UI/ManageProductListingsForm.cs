@@ -408,16 +408,15 @@ namespace Alvovio.Installation.UI
         {
             if (this.DialogResult != DialogResult.OK)
             {
-                // Deletion runs from the highest key down to zero and assumes the keys are the
-                // contiguous integers 0..Count-1; a key outside that range would be left in place
-                // and the snapshot entries would be added beside it.
-                for (int i = (SimRegistry.SimProductListings.GetAllItems().Count - 1); i >= 0; i--)
+                // Every listing present now is deleted by its real key, and the snapshot is
+                // written back under its original keys, so Current and Previous stay valid.
+                foreach (System.Collections.DictionaryEntry entry in SimRegistry.SimProductListings.GetAllItems())
                 {
-                    SimRegistry.SimProductListings.DeleteItem(i.ToString());
+                    SimRegistry.SimProductListings.DeleteItem(entry.Key.ToString());
                 }
                 foreach (System.Collections.DictionaryEntry item in m_initialProductListing)
                 {
-                    SimRegistry.SimProductListings.AddItem((ProductListingInfo)item.Value);
+                    SimRegistry.SimProductListings.SetItem(item.Key.ToString(), (ProductListingInfo)item.Value);
                 }
                 SimRegistry.SetSimSetting(SimProductListingsSetting.Current, m_initialDefaultPL);
             }
