@@ -112,6 +112,9 @@ namespace Alvovio.Installation.UI
             CreateAndAddNodes(root);         
             items.Add(root);
 
+            // Next becomes available once the tree has been built.
+            winButtonNext.Enabled = true;
+
             base.InitializeView();
         }
 
