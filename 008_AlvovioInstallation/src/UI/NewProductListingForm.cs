@@ -102,7 +102,7 @@ namespace Alvovio.Installation.UI
 
                         if (newWidth > maxWidth)
                         {
-                            maxWidth = newWidth - 100;
+                            maxWidth = newWidth;
                         }
                     }
                     // The Graphics is disposed by hand because no using block wraps it.
@@ -283,8 +283,7 @@ namespace Alvovio.Installation.UI
 
                     if (!tokens[0].Contains("\\")) // use hostname if domain is not specififed
                     {
-                        domainUsername = host + "\\" + domainUsername;
-                        tokens = domainUsername.Split('\\');
+                        tokens = new string[] { host.TrimStart('\\').Split('\\')[0], domainUsername };
                     }
 
                 }
