@@ -962,6 +962,7 @@ namespace Alvovio.Installation.UI
                 dlgVerifyConnection.CancelClick += delegate(object sender, EventArgs e)
                 {
                     _populateFolderNames.Abort();
+                    _isPopulatingFolderNames = false;
                     ToggleFoldersReset();
                     tbltPnlMain.Enabled = true;
                 };                
