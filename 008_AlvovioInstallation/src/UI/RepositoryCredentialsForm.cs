@@ -85,9 +85,11 @@ namespace Alvovio.Installation.UI
                 Settings.Domain = inDomain;
                 Settings.UserName = inUserName;
                 // A read-only SecureString cannot be appended to, so a fresh one is made;
-                // otherwise the typed characters are added after the existing ones.
+                // a writable one is cleared first so the typed characters replace the existing ones.
                 if (Settings.Password == null || Settings.Password.IsReadOnly())
                     Settings.Password = new System.Security.SecureString();
+                else
+                    Settings.Password.Clear();
                 foreach (char c in winTextBoxPassword.Text)
                 {
                     Settings.Password.AppendChar(c);
@@ -123,7 +125,7 @@ namespace Alvovio.Installation.UI
                     // if just a username sent (no domain/hostname) add hostname to make it domain\username
                     if (!DU[0].Contains("\\"))
                     {
-                        domainUsername = host + "\\" + domainUsername;
+                        domainUsername = host.TrimStart('\\').Split('\\')[0] + "\\" + domainUsername;
                         winTextBoxUserName.Text = domainUsername;
                         DU = domainUsername.Split(new char[] { '\\' });
                     }
