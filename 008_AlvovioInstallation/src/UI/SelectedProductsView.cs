@@ -502,8 +502,8 @@ namespace Alvovio.Installation.UI
         private bool CheckChangeMatchingNodes(SmartItem item, string guid, bool itemChecked)
         {
             // Only nodes tagged with a Product scan their children with an early stop. Any other
-            // item, such as the untagged root, visits every child, ignores their results and
-            // returns true.
+            // item, such as the untagged root, visits its children and returns false at the first
+            // failure.
             if (item.Tag != null && item.Tag is Product)
             {
                 var returnVal = true;
@@ -550,7 +550,10 @@ namespace Alvovio.Installation.UI
             }
             foreach (SmartItem subItem in item.Items)
             {
-                CheckChangeMatchingNodes(subItem, guid, itemChecked);
+                if (!CheckChangeMatchingNodes(subItem, guid, itemChecked))
+                {
+                    return false;
+                }
             }
             return true;
         }
