@@ -407,14 +407,14 @@ namespace Alvovio.Installation.UI
 
                 var platformProduct = new ProductsCollection(ProductsTree.ReturnMode.Normal);
                 platformProduct.AddRange(prodList);
-                // Evaluated against the products just passed in, so the later call for the
-                // uninstall list sets the final visibility of the port field.
-                if (SimApplicationContext.Current.ProductListingManager.GetPlatfromVersion(platformProduct) >= new Version(8,0,0) && !UHSInstalled)
+                // Evaluated against the products just passed in; only the upgrade list sets the
+                // visibility of the port field.
+                if (IsInstall && SimApplicationContext.Current.ProductListingManager.GetPlatfromVersion(platformProduct) >= new Version(8,0,0) && !UHSInstalled)
                 {
                     lblUHS.Visible = true;
                     winTextUHSPort.Visible = true;
                 }
-                else
+                else if (IsInstall)
                 {
                     lblUHS.Visible = false;
                     winTextUHSPort.Visible = false;
@@ -633,7 +633,7 @@ namespace Alvovio.Installation.UI
                 item.WarningText = prodEnable.WarningsSummary;
                 item.WarningIconType = prodEnable.WarningsSeverity >= ProductWarningKey.WarningReason.Incompatible ? WarningIconType.Blocking : WarningIconType.NonBlocking;
                 item.ItemImage = GetProductIconImage(prodEnable);
-                item.ItemEnabled = !prodEnable.Enabled;
+                item.ItemEnabled = prodEnable.Enabled;
             }
             if (productListViewForUninstall.ContainsItem(e.ProductGuid))
             {
@@ -644,7 +644,7 @@ namespace Alvovio.Installation.UI
                 item.WarningText = formateString;
                 item.WarningIconType = prodEnableincom.WarningsSeverity >= ProductWarningKey.WarningReason.Incompatible ? WarningIconType.Blocking : WarningIconType.NonBlocking;
                 item.ItemImage = GetProductIconImage(prodEnableincom);
-                item.ItemEnabled = !prodEnableincom.Enabled;
+                item.ItemEnabled = prodEnableincom.Enabled;
             }
         }
 
@@ -1020,9 +1020,9 @@ namespace Alvovio.Installation.UI
                     }
                     if (DialogResult.Yes == SimApplicationContext.Current.PromptUser(MessageBoxSIM.Create(string.Format(CultureInfo.CurrentCulture, message), SimSkin.Current.AppName, MessageBoxButtons.YesNo, MessageBoxIcon.Question)))
                     {
-                        // The port is saved when the field is enabled, even if it was hidden and
-                        // skipped validation. A port that is already in use keeps the page open.
-                        if (winTextUHSPort.Enabled)
+                        // The port is saved only when the field is visible and was validated.
+                        // A port that is already in use keeps the page open.
+                        if (winTextUHSPort.Visible)
                         {
                             if (IsValidUHSPort())
                             {
@@ -1047,7 +1047,7 @@ namespace Alvovio.Installation.UI
                     }
                     if (DialogResult.Yes == SimApplicationContext.Current.PromptUser(MessageBoxSIM.Create(string.Format(CultureInfo.CurrentCulture, message), SimSkin.Current.AppName, MessageBoxButtons.YesNo, MessageBoxIcon.Question)))
                     {
-                        if (winTextUHSPort.Enabled)
+                        if (winTextUHSPort.Visible)
                         {
                             if (IsValidUHSPort())
                             {
@@ -1070,7 +1070,7 @@ namespace Alvovio.Installation.UI
                         message = string.Format("{0}\r\n\r\n{1}", message, PCAnotSupportedmsg);
                         if (DialogResult.Yes == SimApplicationContext.Current.PromptUser(MessageBoxSIM.Create(string.Format(CultureInfo.CurrentCulture, message), SimSkin.Current.AppName, MessageBoxButtons.YesNo, MessageBoxIcon.Question)))
                         {
-                            if (winTextUHSPort.Enabled)
+                            if (winTextUHSPort.Visible)
                             {
                                 if (IsValidUHSPort())
                                 {
@@ -1087,7 +1087,7 @@ namespace Alvovio.Installation.UI
                     }
                     else
                     {
-                        if (winTextUHSPort.Enabled)
+                        if (winTextUHSPort.Visible)
                         {
                             if (IsValidUHSPort())
                             {
