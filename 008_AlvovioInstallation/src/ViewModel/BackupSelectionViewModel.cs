@@ -214,8 +214,8 @@ namespace Alvovio.Installation.ViewModel
             {
                 _selectedMode = value;
                 // The mode change is started without being awaited, so the setter returns before
-                // the items reload.
-                OperationChanged().ConfigureAwait(false);
+                // the items reload. It runs after any earlier mode change has finished.
+                _operationChangedTask = ChainOperationChanged(_operationChangedTask);
             }
         }
 
@@ -554,6 +554,20 @@ namespace Alvovio.Installation.ViewModel
         private BackupSelectionViewModelType _lastType;
         private BackupSelectionViewModelType _type;
         private bool _skipFailedBackupEntities;
+        private Task _operationChangedTask = Task.FromResult(0);
+
+        private async Task ChainOperationChanged(Task previous)
+        {
+            await previous;
+            try
+            {
+                await OperationChanged();
+            }
+            catch (Exception exception)
+            {
+                LogActivity.ReportException("Failed to change operation mode.", exception);
+            }
+        }
 
         /// <summary>
         /// Performs operation mode change between Backup/Restore
@@ -931,14 +945,16 @@ namespace Alvovio.Installation.ViewModel
             // Data modes fall back to the repository path when no folder is remembered. KMS
             // restore falls back to the last KMS backup folder. KMS backup has no fallback, so its
             // value can be null.
-            _defaultLocationForMode.Add(BackupRestoreSelectionManager.ManagerMode.kRestore, new LocationForMode { Value = SimRegistry.GetSimSetting(SimConfigurationSetting.LastRestoreFolder) as string ?? _selectionManager.GetRepositoryPath(), Setting = SimConfigurationSetting.LastRestoreFolder });
-            _defaultLocationForMode.Add(BackupRestoreSelectionManager.ManagerMode.kBackup, new LocationForMode { Value = SimRegistry.GetSimSetting(SimConfigurationSetting.LastBackupFolder) as string ?? _selectionManager.GetRepositoryPath(), Setting = SimConfigurationSetting.LastBackupFolder });
-            _defaultLocationForMode.Add(BackupRestoreSelectionManager.ManagerMode.kKMSBackup, new LocationForMode { Value = SimRegistry.GetSimSetting(SimConfigurationSetting.LastKMSBackupFolder) as string, Setting = SimConfigurationSetting.LastKMSBackupFolder });
-            _defaultLocationForMode.Add(BackupRestoreSelectionManager.ManagerMode.kKMSRestore, new LocationForMode { Value = SimRegistry.GetSimSetting(SimConfigurationSetting.LastKMSRestoreFolder) as string ?? SimRegistry.GetSimSetting(SimConfigurationSetting.LastKMSBackupFolder) as string, Setting = SimConfigurationSetting.LastKMSRestoreFolder });
+            _defaultLocationForMode[BackupRestoreSelectionManager.ManagerMode.kRestore] = new LocationForMode { Value = SimRegistry.GetSimSetting(SimConfigurationSetting.LastRestoreFolder) as string ?? _selectionManager.GetRepositoryPath(), Setting = SimConfigurationSetting.LastRestoreFolder };
+            _defaultLocationForMode[BackupRestoreSelectionManager.ManagerMode.kBackup] = new LocationForMode { Value = SimRegistry.GetSimSetting(SimConfigurationSetting.LastBackupFolder) as string ?? _selectionManager.GetRepositoryPath(), Setting = SimConfigurationSetting.LastBackupFolder };
+            _defaultLocationForMode[BackupRestoreSelectionManager.ManagerMode.kKMSBackup] = new LocationForMode { Value = SimRegistry.GetSimSetting(SimConfigurationSetting.LastKMSBackupFolder) as string, Setting = SimConfigurationSetting.LastKMSBackupFolder };
+            _defaultLocationForMode[BackupRestoreSelectionManager.ManagerMode.kKMSRestore] = new LocationForMode { Value = SimRegistry.GetSimSetting(SimConfigurationSetting.LastKMSRestoreFolder) as string ?? SimRegistry.GetSimSetting(SimConfigurationSetting.LastKMSBackupFolder) as string, Setting = SimConfigurationSetting.LastKMSRestoreFolder };
 
             BackupViewBranding.AvailableOperations availableOperations = GetCurrentBranding(_type).Operations;
 
             Version actualVersion = Utils.GetActualSMPVersion(true);
+
+            AvailableModes.Clear();
 
             // Data backup and data restore are offered only from Smp85Ru2Version on. KMS modes are
             // offered on any version.
@@ -965,6 +981,7 @@ namespace Alvovio.Installation.ViewModel
             // Every branding includes at least one KMS operation, and KMS modes are added
             // regardless of version, so the list is never empty here.
             SelectedMode = AvailableModes.First();
+            await _operationChangedTask;
 
             await InitializeOperationMode();
             UpdateControls();
