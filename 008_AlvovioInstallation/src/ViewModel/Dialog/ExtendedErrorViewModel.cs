@@ -97,7 +97,16 @@ namespace Alvovio.Installation.ViewModel.Dialog
             Thread thread = new Thread(() =>
             {
                 // Copies the details when present, otherwise the error message.
-                System.Windows.Clipboard.SetText(string.IsNullOrEmpty(DetailsMessage) ? ErrorMessage : DetailsMessage, System.Windows.TextDataFormat.UnicodeText);
+                try
+                {
+                    System.Windows.Clipboard.SetText(string.IsNullOrEmpty(DetailsMessage) ? ErrorMessage : DetailsMessage, System.Windows.TextDataFormat.UnicodeText);
+                }
+                catch (ArgumentException)
+                {
+                }
+                catch (System.Runtime.InteropServices.ExternalException)
+                {
+                }
             });
 
             thread.SetApartmentState(System.Threading.ApartmentState.STA);
