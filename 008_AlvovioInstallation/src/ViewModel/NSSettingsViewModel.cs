@@ -696,7 +696,7 @@ namespace Alvovio.Installation.ViewModel
                 if (_uhsSectionVisible && !_uhsPortValidationProvider.Validate(UHSPort))
                     isValid = false;
 
-                if (!_fqdnValidationProvider.Validate(FQDN))
+                if (_fqdnSectionVisible && !_fqdnValidationProvider.Validate(FQDN))
                     isValid = false;
                 if (!isValid)
                     return false;
