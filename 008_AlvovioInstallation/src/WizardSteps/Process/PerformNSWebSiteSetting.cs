@@ -247,7 +247,6 @@ namespace Alvovio.Installation.WizardSteps.Process
 
 					if (!noPrivateKey) {
 						Output.ReportError (String.Format ("Could not verify certificate '{0}'. Problem list: {1}", cert.FriendlyName, issues) + exception.Message);
-						throw;
 					} else {
 						throw;
 					}
