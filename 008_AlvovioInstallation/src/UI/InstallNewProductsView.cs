@@ -399,7 +399,7 @@ namespace Alvovio.Installation.UI
 
                 using (PerformanceLogger.Start("Add items to panel"))
                 {
-                    productsListView.ItemsAddRange(installNewProductsListViewItems);
+                    productsListView.ItemsAddRange(installNewProductsListViewItems.Where(i => !productsListView.ContainsItem(i.ItemKey)).ToList());
                 }
 
                 await overallProgress.IncrementAsync();
