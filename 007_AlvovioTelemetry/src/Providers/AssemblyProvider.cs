@@ -43,7 +43,7 @@ namespace Alvovio.Telemetry.Providers
                 // wins.
                 if (!processedValueIds.ContainsKey(statistic.ValueId))
                 {
-                    collectedSamples.Add(this.TakeStatisticSample(statistic.Name, statistic.ValueId, statistic.ExtraParameters.Trim()));
+                    collectedSamples.Add(this.TakeStatisticSample(statistic.Name, statistic.ValueId, statistic.ExtraParameters == null ? null : statistic.ExtraParameters.Trim()));
                     processedValueIds[statistic.ValueId] = statistic;
                 }
             }

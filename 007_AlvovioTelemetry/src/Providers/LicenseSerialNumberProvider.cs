@@ -37,7 +37,7 @@ namespace Alvovio.Telemetry.Providers
                 if (!processedValueIds.ContainsKey(statistic.ValueId))
                 {
                     // The trimmed extra parameters are passed as a registry value path.
-                    collectedSamples.Add(this.TakeStatisticSample(statistic.Name, statistic.ValueId, statistic.ExtraParameters.Trim()));
+                    collectedSamples.Add(this.TakeStatisticSample(statistic.Name, statistic.ValueId, statistic.ExtraParameters == null ? null : statistic.ExtraParameters.Trim()));
                     processedValueIds[statistic.ValueId] = statistic;
                 }
             }

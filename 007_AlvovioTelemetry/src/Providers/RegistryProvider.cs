@@ -33,7 +33,7 @@ namespace Alvovio.Telemetry.Providers
 					// ExtraParameters holds the full path, e.g. "HKLM\Software\Vendor\Version":
 					// root "HKLM", key "Software\Vendor", value "Version". It is trimmed so stray
 					// spaces cannot reach the root-key match or the value name.
-					samples.Add(TakeStatisticSample(stat.Name, stat.ValueId, stat.ExtraParameters.Trim()));
+					samples.Add(TakeStatisticSample(stat.Name, stat.ValueId, stat.ExtraParameters == null ? null : stat.ExtraParameters.Trim()));
 					takenStatistics[stat.ValueId] = stat;
 				}
 			}
