@@ -915,6 +915,7 @@ namespace Alvovio.Installation.UI
                 // Abort raises ThreadAbortException in the worker, where it is caught and logged.
                 // No completion event follows, so the buttons are re-enabled here instead.
                 _validateRSConfigurations.Abort();
+                _isConnectionSuccessful = false;
                 btnBack.Enabled = true;
                 btnNext.Enabled = true;
             };
