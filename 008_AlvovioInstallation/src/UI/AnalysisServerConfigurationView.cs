@@ -839,6 +839,7 @@ namespace Alvovio.Installation.UI
                     // Cancel aborts the fetch and falls back to creating a new database with an
                     // empty list.
                     _populateDatabases.Abort();
+                    _isPopulatingdbs = false;
                     ToggleDbReset();
                     tlpnlMain.Enabled = true;
                 };
