@@ -88,8 +88,8 @@ namespace Alvovio.Installation.Automation.ConsoleWrapper
                     Console.Write(".");
                     // Re-reads the installed version each pass; the loop ends only once it differs
                     // from the value ExecuteSIM recorded, with no timeout, and a missing registry
-                    // value counts as "7.0.0".
-                    currentVer = new Version((string)Microsoft.Win32.Registry.GetValue(AIMREGKEY, "ProductVersion", "7.0.0"));
+                    // value or key counts as "7.0.0".
+                    currentVer = new Version((string)Microsoft.Win32.Registry.GetValue(AIMREGKEY, "ProductVersion", "7.0.0") ?? "7.0.0");
 
                     // we'll wait for a second and then check again
                     System.Threading.Thread.Sleep(1000);
@@ -128,7 +128,7 @@ namespace Alvovio.Installation.Automation.ConsoleWrapper
         {
             // Records the version before launch; WaitForUpgradeToComplete compares against this to
             // detect that an upgrade took place.
-            string simVer = (string)Microsoft.Win32.Registry.GetValue(AIMREGKEY, "ProductVersion", "7.0.0");
+            string simVer = (string)Microsoft.Win32.Registry.GetValue(AIMREGKEY, "ProductVersion", "7.0.0") ?? "7.0.0";
             _currentSIMVersion = new Version(simVer);
 
             StringBuilder commandBuilder = new StringBuilder();
@@ -151,7 +151,7 @@ namespace Alvovio.Installation.Automation.ConsoleWrapper
             string exePath = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
 
             // Grab the exe name
-            string exeName = (string)Microsoft.Win32.Registry.GetValue(AIMREGKEY, "LaunchAppCmd", "SimConsole.dll");
+            string exeName = (string)Microsoft.Win32.Registry.GetValue(AIMREGKEY, "LaunchAppCmd", "SimConsole.dll") ?? "SimConsole.dll";
 
             // strip out the extension so that we can check for both dll and exe
             string exeNameStripped = Path.GetFileNameWithoutExtension(exeName);
