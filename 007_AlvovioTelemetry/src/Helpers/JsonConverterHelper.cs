@@ -21,19 +21,18 @@ namespace Alvovio.Telemetry.Helpers
             try
             {
                 var dictionary = "{";
-                // Despite its name, this flag is false only before the first pair and is then set,
-                // so a comma goes in front of every pair except the first.
-                bool isFirst = false;
+                // A comma goes in front of every pair except the first.
+                bool hasPrevious = false;
                 foreach (var namedValue in value.NamedValues)
                 {
-                    if (isFirst)
+                    if (hasPrevious)
                     {
                         dictionary += ",";
                     }
                     // Names and values are URL-encoded and a null becomes an empty string. For
                     // example, a pair named "a b" with value "1" is written as "a+b:1".
                     dictionary += HttpUtility.UrlEncode(namedValue.Name ?? string.Empty) + ":" + HttpUtility.UrlEncode(namedValue.Value ?? string.Empty);
-                    isFirst = true;
+                    hasPrevious = true;
                 }
                 dictionary += "}";   
                 result[value.Name] = dictionary;

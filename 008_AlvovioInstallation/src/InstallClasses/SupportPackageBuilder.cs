@@ -169,8 +169,8 @@ namespace Alvovio.Installation.InstallClasses
         {
             // example path : c:\temp
             // example folderEntryNamePrefix : myFolderInZIP\
-            Queue<string> folderStack = new Queue<string>();
-            folderStack.Enqueue(path);
+            Queue<string> folderQueue = new Queue<string>();
+            folderQueue.Enqueue(path);
             
             // Entry names are made relative to the parent of the added folder, so the folder's own
             // name is kept; for C:\temp\Logs\a.txt the entry becomes prefix + Logs\a.txt.
@@ -181,12 +181,12 @@ namespace Alvovio.Installation.InstallClasses
                 return;
             }
             
-            // Walks breadth first with a queue despite the variable name; empty folders yield no
+            // Walks breadth first with a queue; empty folders yield no
             // entries.
-            while (folderStack.Count > 0) 
+            while (folderQueue.Count > 0) 
             {
                 // dequeue 
-                string currentFolder = folderStack.Dequeue();
+                string currentFolder = folderQueue.Dequeue();
                 
                 // process files  
                 IEnumerable<string> files = Directory.EnumerateFiles(currentFolder);
@@ -202,7 +202,7 @@ namespace Alvovio.Installation.InstallClasses
                 IEnumerable<string> subDirectories = Directory.EnumerateDirectories(currentFolder);
                 foreach (string subfolder in subDirectories)
                 {
-                    folderStack.Enqueue(subfolder);
+                    folderQueue.Enqueue(subfolder);
                 }
             }
         }

@@ -457,9 +457,8 @@ namespace Alvovio.Installation.Context.WizardProcess
         /// </summary>
         public void CheckPlatformHierarchy()
         {            
-            // Despite its name, this ends up holding the user name paired with the chosen
-            // password, or empty when no credentials are set.
-            string passwordStr = String.Empty;
+            // The user name paired with the chosen password, or empty when no credentials are set.
+            string userName = String.Empty;
             IntPtr password = new IntPtr();
             NsConfigureParameters nsConfig = new NsConfigureParameters();
             try
@@ -482,18 +481,18 @@ namespace Alvovio.Installation.Context.WizardProcess
                         // finally block. When no password is set it stays IntPtr.Zero, and
                         // PtrToStringUni then returns null.
                         password = Marshal.SecureStringToBSTR(nsConfig.NsPassword);
-                        passwordStr = nsConfig.NsUserName;
+                        userName = nsConfig.NsUserName;
                     }
                     else if (nsConfig.SqlPassword != null)
                     {
                         password = Marshal.SecureStringToBSTR(nsConfig.SqlPassword);
-                        passwordStr = nsConfig.SqlUserName;
+                        userName = nsConfig.SqlUserName;
                     }
                 }
                 if (nsConfig != null)
                 {
                     HierarchyEnvironmentHelper hierarchyEnvironmentHelper = new HierarchyEnvironmentHelper();
-                    hierarchyEnvironmentHelper.PreconfigureDb(nsConfig.SqlServerName, nsConfig.DatabaseName, nsConfig.UseWindowsAuthentication, passwordStr, Marshal.PtrToStringUni(password), nsConfig.DatabaseTimeout);
+                    hierarchyEnvironmentHelper.PreconfigureDb(nsConfig.SqlServerName, nsConfig.DatabaseName, nsConfig.UseWindowsAuthentication, userName, Marshal.PtrToStringUni(password), nsConfig.DatabaseTimeout);
                     // Both flags can be set only on a child or parent server. A standalone server
                     // keeps the false values written above.
                     if (hierarchyEnvironmentHelper.IsChildSmp() || hierarchyEnvironmentHelper.IsParentSmp())
