@@ -26,63 +26,62 @@ namespace Alvovio.Installation
         /// </summary>
         public IList<string> GetTasksByApplicationName(string requiredAppName)
         {
-            IEnumWorkItems obj2;
-            IntPtr zero = IntPtr.Zero;
+            IEnumWorkItems workItems;
+            IntPtr namesBuffer = IntPtr.Zero;
             int pceltFetched = 0;
-            int num3 = 100;
-            List<string> list = new List<string>();
+            int batchSize = 100;
+            List<string> allTaskNames = new List<string>();
             if (this.m_taskScheduler == null)
             {
                 throw new InvalidOperationException("Failed to initialize the ITaskScheduler interface");
             }
-            this.m_taskScheduler.Enum(out obj2);
+            this.m_taskScheduler.Enum(out workItems);
             do
             {
                 // Next is declared with PreserveSig, so its HRESULT is dropped and never raises an
                 // exception; the loop relies only on pceltFetched.
-                obj2.Next(num3, out zero, out pceltFetched);
-                int num = pceltFetched;
-                while (num > 0)
+                workItems.Next(batchSize, out namesBuffer, out pceltFetched);
+                int index = pceltFetched;
+                while (index > 0)
                 {
                     // The buffer holds pceltFetched string pointers; each string and then the
                     // buffer itself are separate CoTaskMem blocks, so each string is copied before
                     // its pointer is freed. Reading from the last index down adds names in reverse
                     // order within each batch.
-                    IntPtr ptr = Marshal.ReadIntPtr(zero, (--num) * IntPtr.Size);
-                    string str = string.Empty;
-                    str = Marshal.PtrToStringUni(ptr);
-                    Marshal.FreeCoTaskMem(ptr);
-                    list.Add(str);
+                    IntPtr namePtr = Marshal.ReadIntPtr(namesBuffer, (--index) * IntPtr.Size);
+                    string taskName = Marshal.PtrToStringUni(namePtr);
+                    Marshal.FreeCoTaskMem(namePtr);
+                    allTaskNames.Add(taskName);
                 }
                 // Freed on every pass, including a pass that fetched nothing.
-                Marshal.FreeCoTaskMem(zero);
+                Marshal.FreeCoTaskMem(namesBuffer);
             }
-            while (pceltFetched == num3);
-            List<string> list2 = new List<string>();
-            foreach (string str2 in list)
+            while (pceltFetched == batchSize);
+            List<string> matchingTaskNames = new List<string>();
+            foreach (string taskName in allTaskNames)
             {
                 object ppUnk = null;
                 Guid riid = Marshal.GenerateGuidForType(typeof(ITask));
                 // Each name is activated again to read its application name. A task that cannot be
                 // activated as ITask is skipped without error.
-                this.m_taskScheduler.Activate(str2, ref riid, out ppUnk);
+                this.m_taskScheduler.Activate(taskName, ref riid, out ppUnk);
                 ITask task = ppUnk as ITask;
                 if (task != null)
                 {
-                    string str3;
-                    task.GetApplicationName(out str3);
+                    string applicationName;
+                    task.GetApplicationName(out applicationName);
                     // A task is kept only when its application name is non-empty and contains
                     // requiredAppName as a substring, compared after ToLower on both sides. For
                     // example "C:\Tools\Updater.EXE" matches "updater.exe". An empty
                     // requiredAppName matches every task with an application name. A null
                     // requiredAppName throws.
-                    if (!(string.IsNullOrEmpty(str3) || !str3.ToLower().Contains(requiredAppName.ToLower())))
+                    if (!(string.IsNullOrEmpty(applicationName) || !applicationName.ToLower().Contains(requiredAppName.ToLower())))
                     {
-                        list2.Add(str2);
+                        matchingTaskNames.Add(taskName);
                     }
                 }
             }
-            return list2;
+            return matchingTaskNames;
         }
 
         /// <summary>
@@ -112,27 +111,27 @@ namespace Alvovio.Installation
                 task.SetFlags(flags | TaskFlags.Disabled);
             }
             IPersistFile file = (IPersistFile) task;
-            string str2;
+            string taskFilePath;
             // GetCurFile gives the path of the task file that Save will write.
-            file.GetCurFile(out str2);
-            FileAttributes normal;
+            file.GetCurFile(out taskFilePath);
+            FileAttributes originalAttributes;
             try
             {
-                normal = File.GetAttributes(str2);
+                originalAttributes = File.GetAttributes(taskFilePath);
                 // Attributes are reset to Normal before saving, so that a read-only or hidden file
                 // can be overwritten by Save.
-                File.SetAttributes(str2, FileAttributes.Normal);
+                File.SetAttributes(taskFilePath, FileAttributes.Normal);
             }
             catch (FileNotFoundException)
             {
-                normal = FileAttributes.Normal;
+                originalAttributes = FileAttributes.Normal;
             }
             // A null file name with fRemember false saves to the file the task was loaded from.
             file.Save(null, false);
             // Archive is always added, so a file that was saved is marked as changed for backup
             // even if it did not carry that flag before.
-            normal |= FileAttributes.Archive;
-            File.SetAttributes(str2, normal);
+            originalAttributes |= FileAttributes.Archive;
+            File.SetAttributes(taskFilePath, originalAttributes);
         }
 
         /// <summary>
