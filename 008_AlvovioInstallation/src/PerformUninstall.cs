@@ -48,10 +48,10 @@ namespace Alvovio.Installation
         public event EventHandler<UninstallErrorEventArgs> UninstallErrorEvent;
         public event EventHandler<InstallConfigurationEventArgs> ModifyConfigurationEvent;
         #endregion
-        #region Y920795-3487522 Critical Updates
+        #region Critical Updates
         public bool IsCriticalUpdate { get; set; }
         #endregion
-        #region Y920795-Y1697582 repairs
+        #region repairs
 
         /// <summary>
         /// stack with guids for products to Repair.
@@ -196,7 +196,7 @@ namespace Alvovio.Installation
                             return false;
                         }
                     }
-                    // perform all gathered repairs of packages for "Y920795-Y1038647 #Uninstall needs to repair other products to keep them functional"
+                    // perform all gathered repairs of packages for "Uninstall needs to repair other products to keep them functional"
                     foreach (Product product in this._candidatesForRepair)
                     {
                         RepairOlderVersions(product);
@@ -325,7 +325,7 @@ namespace Alvovio.Installation
                 }
             }
 
-            // Y920795-D366490 the whole product is updated when any of its components got changed
+            // the whole product is updated when any of its components got changed
             if (somePackagesExecuted)
             {
                 if (product.ProductType == ProductType.kMigration)
@@ -438,7 +438,7 @@ namespace Alvovio.Installation
             }
             if (!package.DoNotExecute && ((SimApplicationContext.Current.ProductListingManager.PlatformFilter & package.PLArchitecture) != 0))
             {
-                // The agent needs to be shutdown and removed before allowing the core server to be replaced. See defect Y920750-Y820233.
+                // The agent needs to be shutdown and removed before allowing the core server to be replaced.
                 if (package.UpgradeCode.Equals(SimApplicationContext.NSUpgradeCode))
                 {
                     UninstallNSClient();
@@ -559,7 +559,6 @@ namespace Alvovio.Installation
                             LogActivity.ReportError(string.Format("Uninstall failure while removing {0}. msiexec.exe return code: {1}; {2}",
                                 currentlyUninstallingProduct.GetProperty("Name").GetString(Language.kDefault), e.ErrorCode, e.Error));
 
-                            // bug 3415592
                             SimWizardContext.Current.WizardDetectedErrors.Add(
                                 new ProcessError
                                 {
@@ -793,7 +792,6 @@ namespace Alvovio.Installation
                 return false;
             }
 
-            // Y920750-3193580
             if (this._prodRegisteredConfigPackages.ContainsKey(package.PackageCode))
             {
                 return true; // this package has been walked already
@@ -1000,7 +998,6 @@ namespace Alvovio.Installation
                     }
                     catch (Exception exInternal)
                     {
-                        // bug 3415592
                         SimWizardContext.Current.WizardDetectedErrors.Add(
                             new ProcessError
                             {

@@ -19,7 +19,7 @@ namespace Alvovio.Telemetry.Items
         /// </summary>
         protected static readonly Singleton<System.Threading.Mutex> ScheduleMutex = new Singleton<System.Threading.Mutex>(true, () =>
         {
-	        //Fixes #19789: Telemetry failing to collect UpdateLastScanResults statistic due to missing access rights on the Telemetry robustness feature.
+	        //Without these access rights Telemetry fails to collect the UpdateLastScanResults statistic on the Telemetry robustness feature.
 	        System.Security.AccessControl.MutexSecurity securitySettings = new System.Security.AccessControl.MutexSecurity();
 	        // Everyone is granted full control so that processes running under other accounts can
 	        // also open and wait on the same named mutex.

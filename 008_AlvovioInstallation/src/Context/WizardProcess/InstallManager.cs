@@ -389,7 +389,7 @@ namespace Alvovio.Installation.Context.WizardProcess
                     if (SimWizardContext.Current.WizardManager.CurrentWizardMode == WizardMode.ReconfigureDatabase
                         || SimWizardContext.Current.WizardManager.CurrentWizardMode == WizardMode.RepairITMS)
                     {
-                        //This condition is was added for fixing the issue IA-49910. We need to reconfigure properly in database failover scenarios. 
+                        //We need to reconfigure properly in database failover scenarios. 
                         configNs.Configurations.AddRange(DependencyWalker.GetOrderedConfigList(ComponentsToReconfigure, ((InstallAndConfigureSession)SessionQueue.CurrentSession).Configurations));
                     }
                     else
@@ -678,7 +678,7 @@ namespace Alvovio.Installation.Context.WizardProcess
                 && SimWizardContext.Current.InstallManager.ManagerReconfigurationMode == ReconfigurationMode.kReconfigureDatabase)
             {
                 _showConfiguredMessage = true;
-                //This condition is was added for fixing the issue IA-49910. We need to reconfigure properly in database failover scenarios.
+                //We need to reconfigure properly in database failover scenarios.
                 productsToRepair =
                     ConfigParams.NewSQLOrDatabaseCreation(PreserverdConfigParams)
                         ? DependencyWalker.BuildComponentSelectionFromInstalledListForReconfig()
