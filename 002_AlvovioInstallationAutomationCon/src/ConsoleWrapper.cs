@@ -58,13 +58,13 @@ namespace Alvovio.Installation.Automation.ConsoleWrapper
             {
                 // Prefixed with Failure (1) so WriteOutput prints the line in red.
                 WriteOutput(string.Format("{2}: {0}: Application terminated.  Failed to properly execute process: {1}", DateTime.Now.ToUniversalTime().ToString("HH:mm:ss"), ex.ToString(), (int)ApplicationReturnReason.Failure));
-                return 1;
+                return (int)ApplicationReturnReason.Failure;
             }
             finally
             {
                 // Provide a little wiggle room before exiting
                 int timeout = 10;
-                Console.Write(string.Format("Process exiting in {0} sec", 10));
+                Console.Write(string.Format("Process exiting in {0} sec", timeout));
                 // The bound is inclusive, so this runs eleven times, about 11 seconds, printing
                 // eleven dots, while the message says 10.
                 for (int i = 0; i <= timeout; i++)

@@ -228,7 +228,7 @@ namespace Alvovio.Installation.InstallClasses
         /// </summary>
         private int DetectCompatibilityLevel(DatabaseContext context, string databaseName)
         {
-            int compatLevel = 110;
+            int compatLevel = ServerValidationInfo.AcceptableCompatibilityLevel;
 
             try
             {
@@ -320,7 +320,7 @@ namespace Alvovio.Installation.InstallClasses
             databaseVersion = String.Empty;
             databaseAutoGrow = false;
             packageCount = 0;
-            compatibilityLevel = 110;
+            compatibilityLevel = ServerValidationInfo.AcceptableCompatibilityLevel;
             var list = new List<Version>();
 
             try{

@@ -2125,7 +2125,7 @@ namespace Alvovio.Installation.Model
             {
                 // Existing catalogs on 8.5 and later platforms need compatibility level 110 or
                 // higher.
-                if (_platformVersion >= new Version(8, 5, 0) && info.CompatibilityLevel < 110)
+                if (_platformVersion >= new Version(8, 5, 0) && info.CompatibilityLevel < ServerValidationInfo.AcceptableCompatibilityLevel)
                 {
                     LogActivity.ReportWarning(string.Format("Database catalog '{0}' has unsupported compatibility level: '{1}'.", info.RequestedDatabaseName, info.CompatibilityLevel));
                     return DBSettingsManagerErrors.kUnSupportedSQLCompatibilityLevel85;

@@ -37,7 +37,7 @@ namespace Alvovio.Installation.InstallClasses.Utils
         public static bool CheckSQLCompatibilityLevel()
         {
             object level = QueryPlatformDatabase("SELECT compatibility_level FROM sys.databases WHERE name = DB_NAME()");
-            return level == null || Convert.ToInt32(level) >= 110;
+            return level == null || Convert.ToInt32(level) >= ServerValidationInfo.AcceptableCompatibilityLevel;
         }
 
         /// <summary>
