@@ -27,7 +27,7 @@ namespace Alvovio.Installation
         // A failure without an exception, such as an ending state other than Complete, becomes a
         // ConfigTaskException.
         if (ex == null)
-          ex = (Exception) new ConfigTaskException(UIStrings.ConfigurationHasFailed + ": " + this.GetConfigFileName());
+          ex = new ConfigTaskException(UIStrings.ConfigurationHasFailed + ": " + this.GetConfigFileName());
         LogActivity.ReportError("Error during Configure, status: " + status + ", ex: " + ex.ToString());
         return ex;
       });

@@ -33,7 +33,7 @@ namespace Alvovio.Installation
 
     protected override void StartAsync(AsyncCallback callback)
     {
-      base.BaseWebService.BeginConfigureDatabase(this._server, this._database, this._credential, this._timeout, new StringPair[0], callback, (object) null);
+      base.BaseWebService.BeginConfigureDatabase(this._server, this._database, this._credential, this._timeout, new StringPair[0], callback, null);
     }
 
     protected override void EndAsyncImpl(IAsyncResult result)

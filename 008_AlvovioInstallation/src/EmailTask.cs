@@ -38,7 +38,7 @@ namespace Alvovio.Installation
     protected override void StartAsync(AsyncCallback callback)
     {
       StringPair[] parameters = { new StringPair { First = "EnableSsl", Second = this._enableSsl.ToString() } };
-      base.BaseWebService.BeginConfigureEmail(this._server, this._port, this._credential, this._fromAddress, this._toAddress, parameters, callback, (object) null);
+      base.BaseWebService.BeginConfigureEmail(this._server, this._port, this._credential, this._fromAddress, this._toAddress, parameters, callback, null);
     }
 
     protected override void EndAsyncImpl(IAsyncResult result)

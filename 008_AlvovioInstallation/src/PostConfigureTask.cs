@@ -24,7 +24,7 @@ namespace Alvovio.Installation
     protected override void StartAsync(AsyncCallback callback)
     {
       // The callback passed in must end up calling EndAsyncImpl, so that service faults surface.
-      base.BaseWebService.BeginPostConfigure((AsyncCallback) callback, (object) null);
+      base.BaseWebService.BeginPostConfigure(callback, null);
 
     }
 

@@ -23,7 +23,7 @@ namespace Alvovio.Installation
     protected override void StartAsync(AsyncCallback callback)
     {
       // The callback passed in must end up calling EndAsyncImpl, so that service faults surface.
-      base.BaseWebService.BeginPreConfigure((AsyncCallback) callback, (object) null);
+      base.BaseWebService.BeginPreConfigure(callback, null);
 
     }
 

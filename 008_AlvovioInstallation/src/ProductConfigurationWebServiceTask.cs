@@ -38,20 +38,20 @@ namespace Alvovio.Installation
         // still gives "Configure ...".
         if (string.IsNullOrEmpty(this._configName))
         {
-          XPathNavigator xpathNavigator = new XPathDocument(this.Path).CreateNavigator();
-          string str = string.Empty;
+          XPathNavigator navigator = new XPathDocument(this.Path).CreateNavigator();
+          string configName = string.Empty;
           try
           {
-            XPathNavigator xpathNavigator2 = xpathNavigator.SelectSingleNode("item/name");
-            if (xpathNavigator2 != null)
-              str = xpathNavigator2.Value;
+            XPathNavigator nameNode = navigator.SelectSingleNode("item/name");
+            if (nameNode != null)
+              configName = nameNode.Value;
           }
           catch
           {
           }
-          if (string.IsNullOrEmpty(str))
+          if (string.IsNullOrEmpty(configName))
             LogActivity.ReportWarning("Config file[" + Path + "] provides no name.");
-          this._configName = UIStrings.Configure + " " + str + "...";
+          this._configName = UIStrings.Configure + " " + configName + "...";
         }
         return this._configName;
       }
@@ -81,9 +81,9 @@ namespace Alvovio.Installation
           string progressMessage = string.Empty;
           int count = 0;
           // Joins the task parts with " - ", for example {"A","B"} becomes "A - B".
-          foreach (string str in status.CurrentTask)
+          foreach (string taskPart in status.CurrentTask)
           {
-            progressMessage += str;
+            progressMessage += taskPart;
             if (++count < status.CurrentTask.GetLength(0))
               progressMessage += " - ";
           }
@@ -100,8 +100,7 @@ namespace Alvovio.Installation
           }
           else
           {
-            int num = consecutiveFailures;
-            consecutiveFailures = num + 1;
+            consecutiveFailures++;
             // Fifteen consecutive failures while IIS is running, at least 45 seconds of
             // three-second delays, end the polling with that exception.
             if (consecutiveFailures == ProductConfigurationWebServiceTask.MaxConsecutiveFailures)
@@ -114,13 +113,13 @@ namespace Alvovio.Installation
         }
         await Task.Delay(3000).ConfigureAwait(false);
       }
-      string status1 = status != null ? status.State.ToString() : ProductConfigurationState.Unknown.ToString();
+      string finalState = status != null ? status.State.ToString() : ProductConfigurationState.Unknown.ToString();
       // When no status was ever read, the callback gets a null exception and its result becomes
       // the thrown error.
       if (status == null || error == null && status.State != ProductConfigurationState.Complete)
-        error = reportException((Exception) null, status1);
+        error = reportException(null, finalState);
       else if (error != null)
-        reportException(error, status1);
+        reportException(error, finalState);
       if (error != null)
         throw error;
     }

@@ -11,7 +11,7 @@ namespace Alvovio.Installation
     private string _appPool;
     public override string TaskDescription
     {
-      get { return (string.Format(UIStrings.RecyclingAppPool, (object)this._appPool)); }
+      get { return (string.Format(UIStrings.RecyclingAppPool, this._appPool)); }
     }
 
     /// <summary>
@@ -21,7 +21,7 @@ namespace Alvovio.Installation
     /// </summary>
     protected override async Task StartImpl()
     {
-      Version iisVerision = (Version) null;
+      Version iisVerision = null;
       if (ConfigureNS.GetIISVersion(ref iisVerision))
       {
         this._appPool = iisVerision.Major >= 7 ? "Classic .NET AppPool" : "DefaultAppPool";

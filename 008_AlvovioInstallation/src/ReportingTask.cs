@@ -26,7 +26,7 @@ namespace Alvovio.Installation
 
     protected override void StartAsync(AsyncCallback callback)
     {
-      base.BaseWebService.BeginConfigureDatabaseReporting(this._credential, new StringPair[0], callback, (object) null);
+      base.BaseWebService.BeginConfigureDatabaseReporting(this._credential, new StringPair[0], callback, null);
     }
 
     protected override void EndAsyncImpl(IAsyncResult result)

@@ -22,8 +22,8 @@ namespace Alvovio.Installation
         // A failure without an exception, such as an ending state other than Complete, becomes an
         // UnconfigTaskException.
         if (ex == null)
-          ex = (Exception) new UnconfigTaskException(UIStrings.Product_Failed_To_Uninstall);
-        LogActivity.ReportError("Error during Unconfigure, status: " + status + ", ex: " + (ex == null ? (string) null : ex.ToString()));
+          ex = new UnconfigTaskException(UIStrings.Product_Failed_To_Uninstall);
+        LogActivity.ReportError("Error during Unconfigure, status: " + status + ", ex: " + ex.ToString());
         return ex;
       });
     }

@@ -24,7 +24,7 @@ namespace Alvovio.Installation
       await PollProgress((ex, status) =>
       {
         if (ex == null)
-          ex = (Exception) new ConfigTaskException(UIStrings.ConfigurationHasFailed + ": " + this.GetConfigFileName());
+          ex = new ConfigTaskException(UIStrings.ConfigurationHasFailed + ": " + this.GetConfigFileName());
         LogActivity.ReportError("Error during Upgrade configure, status: " + status + ", ex: " + ex.ToString());
         return ex;
       });

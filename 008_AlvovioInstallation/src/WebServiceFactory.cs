@@ -27,19 +27,19 @@ namespace Alvovio.Installation
             T webService = (T) Activator.CreateInstance(typeof(T));
             if (webService is NSConfigurationWebServiceProxy)
             {
-                ((NSConfigurationWebServiceProxy) (SoapHttpClientProtocol) webService).Url = string.Format(NSCONFIG_SERVICE_URL, (object) webServiceRootUrl);
+                ((NSConfigurationWebServiceProxy) (SoapHttpClientProtocol) webService).Url = string.Format(NSCONFIG_SERVICE_URL, webServiceRootUrl);
             }
             else if (webService is ProductConfigurationWebServiceProxy)
             {
-                ((ProductConfigurationWebServiceProxy) (SoapHttpClientProtocol) webService).Url = string.Format(PRODCONFIG_SERVICE_URL, (object) webServiceRootUrl);
+                ((ProductConfigurationWebServiceProxy) (SoapHttpClientProtocol) webService).Url = string.Format(PRODCONFIG_SERVICE_URL, webServiceRootUrl);
             }
             else if (webService is ServiceConfigurationWebServiceProxy)
             {
-                ((ServiceConfigurationWebServiceProxy) (SoapHttpClientProtocol) webService).Url = string.Format(SERVICECONFIG_SERVICE_URL, (object) webServiceRootUrl);
+                ((ServiceConfigurationWebServiceProxy) (SoapHttpClientProtocol) webService).Url = string.Format(SERVICECONFIG_SERVICE_URL, webServiceRootUrl);
             }
 
-            ((WebClientProtocol)(SoapHttpClientProtocol) webService).Credentials = Alvovio.Installation.Context.WizardProcess.SimWizardContext.Current.InstallManager == null ? CredentialCache.DefaultCredentials : (ICredentials) new NetworkCredential(Alvovio.Installation.Context.WizardProcess.SimWizardContext.Current.InstallManager.ConfigParams.NsUserName, Alvovio.Installation.Context.WizardProcess.SimWizardContext.Current.InstallManager.ConfigParams.NsPassword);
-            ((WebClientProtocol)(SoapHttpClientProtocol) webService).Timeout = (int)SimRegistry.GetSimSetting(SimConfigurationSetting.ConfigurationWebServiceTimeout);
+            webService.Credentials = Alvovio.Installation.Context.WizardProcess.SimWizardContext.Current.InstallManager == null ? CredentialCache.DefaultCredentials : new NetworkCredential(Alvovio.Installation.Context.WizardProcess.SimWizardContext.Current.InstallManager.ConfigParams.NsUserName, Alvovio.Installation.Context.WizardProcess.SimWizardContext.Current.InstallManager.ConfigParams.NsPassword);
+            webService.Timeout = (int)SimRegistry.GetSimSetting(SimConfigurationSetting.ConfigurationWebServiceTimeout);
             return webService;
         }
 
@@ -57,15 +57,15 @@ namespace Alvovio.Installation
             {
                 try
                 {
-                    url = ((WebClientProtocol)(SoapHttpClientProtocol) Create<T>(webServiceRootUrl)).Url;
-                    Alvovio.Installation.Logging.LogActivity.ReportInfo(string.Format("Verifying webservice is available at Url: {0}", (object) url));
+                    url = Create<T>(webServiceRootUrl).Url;
+                    Alvovio.Installation.Logging.LogActivity.ReportInfo(string.Format("Verifying webservice is available at Url: {0}", url));
                     System.Net.WebRequest request = WebRequest.Create(url);
                     request.Credentials = CredentialCache.DefaultCredentials;
                     request.Timeout = (int) SimRegistry.GetSimSetting(SimConfigurationSetting.ConfigurationWebServiceTimeout);
                     // This runs on every attempt, so each pass adds the handler again to the
                     // process-wide callback.
                     System.Net.ServicePointManager.ServerCertificateValidationCallback += new System.Net.Security.RemoteCertificateValidationCallback(ValidateRemoteCertificate);
-                    System.Net.HttpWebResponse response = (System.Net.HttpWebResponse)null;
+                    System.Net.HttpWebResponse response = null;
                     // The response is closed in the finally block, and only its status code is
                     // read after that.
                     try
@@ -82,18 +82,18 @@ namespace Alvovio.Installation
                     if (response == null || response.StatusCode != System.Net.HttpStatusCode.OK)
                     {
                         if (response != null)
-                            Alvovio.Installation.Logging.LogActivity.ReportInfo(string.Format("Webservice is not available at Url: {0}: Response returned status code {1}", (object) url, (object) response.StatusCode));
+                            Alvovio.Installation.Logging.LogActivity.ReportInfo(string.Format("Webservice is not available at Url: {0}: Response returned status code {1}", url, response.StatusCode));
                         else
-                            Alvovio.Installation.Logging.LogActivity.ReportInfo(string.Format("Webservice is not available at Url: {0}: Response was null", (object) url));
+                            Alvovio.Installation.Logging.LogActivity.ReportInfo(string.Format("Webservice is not available at Url: {0}: Response was null", url));
                         ShowCriticalErrorPopUp(new Exception(UIStrings.ServiceNotAvailable), url);
                         return false;
                     }
-                    Alvovio.Installation.Logging.LogActivity.ReportInfo(string.Format("Webservice found at Url: {0}", (object) url));
+                    Alvovio.Installation.Logging.LogActivity.ReportInfo(string.Format("Webservice found at Url: {0}", url));
                     return true;
                 }
                 catch (Exception ex)
                 {
-                    Alvovio.Installation.Logging.LogActivity.ReportWarning(string.Format("Exception encountered while verifying webservice: {0}", (object) ex));
+                    Alvovio.Installation.Logging.LogActivity.ReportWarning(string.Format("Exception encountered while verifying webservice: {0}", ex));
                     // The post-increment lets the first exception through as a retry (0 < 1),
                     // while the second one (1 < 1) falls through to the final failure.
                     if (retryCounter++ < 1)
@@ -139,7 +139,7 @@ namespace Alvovio.Installation
             if (exception != null && !string.IsNullOrEmpty(url))
             {
                 string strErrMsg = exception.InnerException == null ? exception.Message : exception.InnerException.Message;
-                Alvovio.Installation.Context.SimApplicationContext.Current.PromptUser((IPromptDialog) MessageBoxSIM.Create(string.Format(UIStrings.UnableToAccessService, (object) url) + "\r\n\r\n" + strErrMsg + " ", UIStrings.ConfigurationFailed, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Exclamation));
+                Alvovio.Installation.Context.SimApplicationContext.Current.PromptUser((IPromptDialog) MessageBoxSIM.Create(string.Format(UIStrings.UnableToAccessService, url) + "\r\n\r\n" + strErrMsg + " ", UIStrings.ConfigurationFailed, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Exclamation));
             }
         }
 
