@@ -551,9 +551,9 @@ namespace Alvovio.Installation
             currentCtx = SimApplicationContext.Current;
 			if (currentCtx != null)
 			{
-				var log1 = currentCtx.MetricsLog; if (log1 == null) throw new ArgumentNullException("end_log");
+				var metricsLog = currentCtx.MetricsLog; if (metricsLog == null) throw new ArgumentNullException("end_log");
 
-				log1.EndTransaction(configureMetric);
+				metricsLog.EndTransaction(configureMetric);
 			}
 
 

@@ -90,22 +90,22 @@ namespace Alvovio.Installation
             int maxRetryCount = MaxTryCount)
         {
             long fs = 0;
-            DateTime flwd = new DateTime();
-            DateTime fcd = new DateTime();
+            DateTime lastWriteDate = new DateTime();
+            DateTime creationDate = new DateTime();
             FileDownloadResult result;
 
             if (fileUri.IsFile || fileUri.IsUnc)
             {
-                result = DownloadFile(fileUri, uri => GetUncFileInfo(uri, out fs, out flwd, out fcd), maxRetryCount);
+                result = DownloadFile(fileUri, uri => GetUncFileInfo(uri, out fs, out lastWriteDate, out creationDate), maxRetryCount);
             }
             else
             {
-                result = DownloadFile(fileUri, uri => GetHttpFileInfo(uri, out fs, out flwd, out fcd), maxRetryCount);
+                result = DownloadFile(fileUri, uri => GetHttpFileInfo(uri, out fs, out lastWriteDate, out creationDate), maxRetryCount);
             }
 
             fileSize = fs;
-            fileLastWriteDate = flwd;
-            fileCreationDate = fcd;
+            fileLastWriteDate = lastWriteDate;
+            fileCreationDate = creationDate;
 
             return result;
         }
@@ -233,8 +233,8 @@ namespace Alvovio.Installation
         {
             LogActivity.ReportInfo("Get file info from: " + fileUri.AbsolutePath);
             long fs = 0;
-            DateTime flwd = new DateTime();
-            DateTime fcd = new DateTime();
+            DateTime lastWriteDate = new DateTime();
+            DateTime creationDate = new DateTime();
             try
             {
                 FileDownloadResult cr = CreateConnection(fileUri);
@@ -246,16 +246,16 @@ namespace Alvovio.Installation
                                          {
                                              FileInfo file = new FileInfo(fileUri.LocalPath);
                                              fs = file.Length;
-                                             flwd = file.LastWriteTime;
-                                             fcd = file.CreationTime;
+                                             lastWriteDate = file.LastWriteTime;
+                                             creationDate = file.CreationTime;
                                              return FileDownloadResult.Success;
                                          });
             }
             finally
             {
                 fileSize = fs;
-                fileLastWriteDate = flwd;
-                fileCreationDate = fcd;
+                fileLastWriteDate = lastWriteDate;
+                fileCreationDate = creationDate;
             }
         }
         private FileDownloadResult OpenHttpStream(Uri fileUri, Func<WebResponse, FileDownloadResult> func, Action<HttpWebRequest> initRequest = null)
@@ -323,8 +323,8 @@ namespace Alvovio.Installation
         {
             LogActivity.ReportInfo("Get file info from: " + fileUri.AbsoluteUri);
             long fs = 0;
-            DateTime flwd = new DateTime();
-            DateTime fcd = new DateTime();
+            DateTime lastWriteDate = new DateTime();
+            DateTime creationDate = new DateTime();
             try
             {
                 return OpenHttpStream(fileUri, (webResponse) =>
@@ -341,8 +341,8 @@ namespace Alvovio.Installation
                         {
                             try
                             {
-                                flwd = Convert.ToDateTime(webResponse.Headers[HttpResponseHeader.LastModified]);
-                                fcd = Convert.ToDateTime(DateTime.MinValue);
+                                lastWriteDate = Convert.ToDateTime(webResponse.Headers[HttpResponseHeader.LastModified]);
+                                creationDate = Convert.ToDateTime(DateTime.MinValue);
                             }
                             catch (FormatException ex)
                             {
@@ -355,7 +355,7 @@ namespace Alvovio.Installation
 
                         }
 
-                        if (flwd == new DateTime())
+                        if (lastWriteDate == new DateTime())
                         {
                             LogActivity.ReportError("Failed to detect PL modification time in response from " +
                                                     fileUri.AbsoluteUri +
@@ -369,8 +369,8 @@ namespace Alvovio.Installation
             finally
             {
                 fileSize = fs;
-                fileLastWriteDate = flwd;
-                fileCreationDate = fcd;
+                fileLastWriteDate = lastWriteDate;
+                fileCreationDate = creationDate;
             }
         }
 

@@ -211,13 +211,13 @@ namespace Alvovio.Installation
             UpdateDefaultPl();
 
             // following code is for updating torritix default pl
-            object IDo = GetSimSetting(SimProductListingsSetting.Current);
+            object storedIndex = GetSimSetting(SimProductListingsSetting.Current);
             // Falls back to listing 0 when no current index is stored.
-            int nActiveItem = 0;
-            if (IDo != null)
-                nActiveItem = (int)IDo;
+            int activeIndex = 0;
+            if (storedIndex != null)
+                activeIndex = (int)storedIndex;
 
-            ProductListingInfo torritixItem = ((ProductListingInfo)SimProductListings.GetItem(nActiveItem.ToString()));
+            ProductListingInfo torritixItem = ((ProductListingInfo)SimProductListings.GetItem(activeIndex.ToString()));
             // Only the active listing is moved from the torritix source to the _v2 zip.
             // NextPlUpdateTime is reset to now so the new source is fetched promptly.
             if (torritixItem != null && torritixItem.Source.ToLower().Contains("https://pl.vendor.example/solutions/pl/torritix.pl.xml"))
@@ -225,7 +225,7 @@ namespace Alvovio.Installation
                 torritixItem.Name = System.IO.Path.GetFileName("https://pl.vendor.example/solutions/pl/torritix_v2.pl.xml.zip");
                 torritixItem.Source = "https://pl.vendor.example/solutions/pl/torritix_v2.pl.xml.zip";
                 torritixItem.NextPlUpdateTime = System.DateTime.Now.ToString();
-                SimProductListings.SetItem(nActiveItem.ToString(), torritixItem);
+                SimProductListings.SetItem(activeIndex.ToString(), torritixItem);
             }
             // Runs last. Its failures are logged and do not stop initialization.
             DisableJustInDebuggerKeys();
@@ -328,9 +328,9 @@ namespace Alvovio.Installation
             int itemId;
 
             // Get the matching product listing with the current id
-            Object IDo = GetSimSetting(SimProductListingsSetting.Current);
-            if (IDo != null)
-                itemId = (int)IDo;
+            Object storedIndex = GetSimSetting(SimProductListingsSetting.Current);
+            if (storedIndex != null)
+                itemId = (int)storedIndex;
             else
             {
                 itemId = 0;

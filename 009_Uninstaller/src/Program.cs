@@ -91,8 +91,8 @@ namespace Uninstaller
 
 				// Pass 0 reads the 64-bit registry view and pass 1 the 32-bit view; a product
 				// visible in both views is added twice and uninstalled twice.
-				for (int jj = 0; jj < 2; jj++) {
-					if (jj == 0) {
+				for (int viewPass = 0; viewPass < 2; viewPass++) {
+					if (viewPass == 0) {
 						localKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64);
 					} else {
 						localKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32);

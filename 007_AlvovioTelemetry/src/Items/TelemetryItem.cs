@@ -30,10 +30,8 @@ namespace Alvovio.Telemetry.Items
 			        System.Security.AccessControl.MutexRights.FullControl,
 			        System.Security.AccessControl.AccessControlType.Allow));
 
-	        System.Threading.Mutex singleton;
-	        bool test;
-	        singleton = new System.Threading.Mutex(false, "Global\\Telemetry_CollectorUploaderSchedule", out test, securitySettings);
-	        return singleton;
+	        bool createdNew;
+	        return new System.Threading.Mutex(false, "Global\\Telemetry_CollectorUploaderSchedule", out createdNew, securitySettings);
         });
 
 		#endregion

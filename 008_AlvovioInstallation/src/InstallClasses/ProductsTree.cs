@@ -506,16 +506,16 @@ namespace Alvovio.Installation.InstallClasses
                     foreach (var supersede in product.Supersedes)
                     {
                         Node supersedeNode;
-                        Node supersede2 = prodNode;
+                        Node newestSuperseder = prodNode;
                         if (tree._supersedes.TryGetValue(supersede.ProductInstallGuid, out supersedeNode))
                         {
                             // For example, if the existing superseder has VersionValue 3 and this
                             // product has 2, the existing one stays mapped.
-                            supersede2 = supersedeNode.Product.VersionValue > prodNode.Product.VersionValue
+                            newestSuperseder = supersedeNode.Product.VersionValue > prodNode.Product.VersionValue
                                              ? supersedeNode
                                              : prodNode;
                         }
-                        tree._supersedes[supersede.ProductInstallGuid] = supersede2;
+                        tree._supersedes[supersede.ProductInstallGuid] = newestSuperseder;
                     }
                     // Initialization runs after registration, so a dependency cycle back to this
                     // GUID finds the existing node instead of recursing forever.

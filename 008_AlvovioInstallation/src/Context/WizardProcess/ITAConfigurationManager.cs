@@ -311,23 +311,23 @@ namespace Alvovio.Installation.Context.WizardProcess
         /// </summary>
         private void CallbackManager(IAsyncResult ar)
         {
-            int j = 0;
-            bool flag = false;
+            int attempts = 0;
+            bool unloaded = false;
 
-            var result = ar.AsyncState as Action<AppDomain>;
-            while ((flag == false) && (j < 5))
+            var unloadAction = ar.AsyncState as Action<AppDomain>;
+            while ((unloaded == false) && (attempts < 5))
             {
                 try
                 {
-                    result.EndInvoke(ar);
+                    unloadAction.EndInvoke(ar);
                     _evtITACheckDomainUnload.Set();
-                    flag = true;
+                    unloaded = true;
                     LogActivity.ReportInfo("SIM: Callback ITA check AppDomain Unloaded");
                 }
                 catch (Exception ex)
                 {
                     LogActivity.ReportException("Encountered exception while unloading of appdomain for ITA.", ex);
-                    j++;
+                    attempts++;
                     Thread.Sleep(2000);
                 }
             }
