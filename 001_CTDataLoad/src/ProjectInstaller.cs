@@ -159,10 +159,10 @@ namespace CTDataLoad
 					RegistryKey keyCore = Registry.LocalMachine.OpenSubKey("Software\\Brareza");
 					if (keyCore != null)
 					{
-						string installDir1 = keyCore.GetValue("InstallPath") as string;
+						string brarezaInstallPath = keyCore.GetValue("InstallPath") as string;
 						// Path.Combine throws on a null InstallPath. The catch leaves the path
 						// empty.
-						aeXAgentUtilPath = Path.Combine(installDir1, "Brareza Agent\\AeXAgentUtil.exe");
+						aeXAgentUtilPath = Path.Combine(brarezaInstallPath, "Brareza Agent\\AeXAgentUtil.exe");
 					}
 				}
 				catch (Exception)

@@ -132,17 +132,14 @@ namespace Alvovio.Installation.Automation.ConsoleWrapper
             _currentSIMVersion = new Version(simVer);
 
             StringBuilder commandBuilder = new StringBuilder();
-            foreach (string str in args)
+            foreach (string arg in args)
             {
-                // copy current string
-                string updated = str;
-
                 // wrap in quotes if current argument contains a space
-                if (str.Contains(" ")) commandBuilder.Append('\"');
+                if (arg.Contains(" ")) commandBuilder.Append('\"');
 
-                commandBuilder.Append(updated);
+                commandBuilder.Append(arg);
 
-                if (str.Contains(" ")) commandBuilder.Append('\"');
+                if (arg.Contains(" ")) commandBuilder.Append('\"');
 
                 commandBuilder.Append(" ");
             }

@@ -99,12 +99,12 @@ namespace Alvovio.Installation
 
                 if (Thread.CurrentThread.CurrentCulture.ToString() == "en-US")
                 {
-                    string code1 = "US";
-                    string countryName1 = UIStrings.US;
+                    string usCode = "US";
+                    string usName = UIStrings.US;
                     // Inserted after the sort so that the US always comes first for en-US users.
-                    _countries.Insert(0, countryName1);
-                    _countrycodes.Add(code1);
-                    _codehash.Add(countryName1, code1);
+                    _countries.Insert(0, usName);
+                    _countrycodes.Add(usCode);
+                    _codehash.Add(usName, usCode);
                 }
             }
             catch (Exception e)

@@ -785,8 +785,8 @@ namespace Alvovio.Installation.UI.Controls
 			int ypos;
 			int totalStaticHeight; // Gets the height of the delivered elements, used as an offset check
 			// The first link starts 6 px below the measured description height.
-			int ypos2 = labelDescription.Location.Y + _sizeDescription.Height + 6;
-			ypos = ypos2;
+			int linksTop = labelDescription.Location.Y + _sizeDescription.Height + 6;
+			ypos = linksTop;
 
 			// Removes all the tooltips from the previous list of tooltips
 			for (int index = this.Controls.Count - 1; index >= 0; index--)
@@ -826,7 +826,7 @@ namespace Alvovio.Installation.UI.Controls
             } // link label
 
 			// Modify the description's height to accomadate the updated dynamic features. Ideally, the true height should be about 32px.
-			totalStaticHeight = ypos - ypos2;
+			totalStaticHeight = ypos - linksTop;
 			// With buttons shown, description plus links is padded to at least 32 px so the
 			// bottom-aligned buttons have room. A 20 px description with no links becomes 32.
 			if (hideButtons == false && ((_sizeDescription.Height + totalStaticHeight) < 32))
@@ -839,8 +839,8 @@ namespace Alvovio.Installation.UI.Controls
 
 			// Apply the warning
 
-			Size warningBoxRight1 = new Size(0, 0);
-			Size warningBoxRight2 = new Size(0, 0);
+			Size warningTitleSize = new Size(0, 0);
+			Size warningTextSize = new Size(0, 0);
 
 			int warningExtraHeightOffset = 0;
 
@@ -869,25 +869,25 @@ namespace Alvovio.Installation.UI.Controls
 					pictureBoxWarningIcon.Image = Properties.Resources.warning16; 
 
 
-				warningBoxRight1 = new Size(this.Width - (labelDescription.Location.X + pictureBoxWarningIcon.Width + 16), int.MaxValue);
-				warningBoxRight1 = TextRenderer.MeasureText(labelWarningTitle.Text, labelWarningTitle.Font, warningBoxRight1, TextFormatFlags.WordBreak);
+				warningTitleSize = new Size(this.Width - (labelDescription.Location.X + pictureBoxWarningIcon.Width + 16), int.MaxValue);
+				warningTitleSize = TextRenderer.MeasureText(labelWarningTitle.Text, labelWarningTitle.Font, warningTitleSize, TextFormatFlags.WordBreak);
 			
-				warningBoxRight2 = new Size(this.Width - (labelDescription.Location.X + pictureBoxWarningIcon.Width + 16), int.MaxValue);
-				warningBoxRight2 = TextRenderer.MeasureText(labelWarningText.Text, labelWarningText.Font, warningBoxRight2, TextFormatFlags.WordBreak);
+				warningTextSize = new Size(this.Width - (labelDescription.Location.X + pictureBoxWarningIcon.Width + 16), int.MaxValue);
+				warningTextSize = TextRenderer.MeasureText(labelWarningText.Text, labelWarningText.Font, warningTextSize, TextFormatFlags.WordBreak);
 
-				labelWarningTitle.Size = warningBoxRight1;
+				labelWarningTitle.Size = warningTitleSize;
 				labelWarningTitle.Location = new Point(labelDescription.Location.X + pictureBoxWarningIcon.Width, ypos+10);
 				
-				labelWarningText.Size = warningBoxRight2;
+				labelWarningText.Size = warningTextSize;
 				// The text sits 10 px under the title. Together with the 10 px above the block,
 				// this is what warningExtraHeightOffset = 20 accounts for.
-				labelWarningText.Location = new Point(labelDescription.Location.X + pictureBoxWarningIcon.Width, ypos+10+warningBoxRight1.Height+10);
+				labelWarningText.Location = new Point(labelDescription.Location.X + pictureBoxWarningIcon.Width, ypos+10+warningTitleSize.Height+10);
 
 				warningExtraHeightOffset = 20;
 			}
 
 			// Calculate the expanded Height 
-			_expandedHeight = _sizeName.Height + _sizeDescription.Height + totalStaticHeight + labelWarningTitle.Height + warningBoxRight1.Height + warningBoxRight2.Height + warningExtraHeightOffset + 32;
+			_expandedHeight = _sizeName.Height + _sizeDescription.Height + totalStaticHeight + labelWarningTitle.Height + warningTitleSize.Height + warningTextSize.Height + warningExtraHeightOffset + 32;
 			// The collapsed row shows only the name line plus 16 px, so a 15 px name gives 31.
 			_collapsedHeight = _sizeName.Height + 16;
 			
