@@ -107,6 +107,14 @@ class Program
         /// (a control and its descendants), Click(text) and Check(product); an action that throws
         /// InvalidOperationException (its control not there yet) is tried again. Ends when the actions run out.
         /// </summary>
+        /// <summary>Walk actions from the product page to the analysis server page, with IT Analytics chosen and NS credentials set.</summary>
+        private static readonly string[] ToAnalysisServerPage =
+        {
+            @"SimWizardContext.Current.InstallManager.ITAConfigurationManager.IsITASelectedForInstallation = true; Check(""Alvovio IT Analytics Product 8.1.0"");
+              var ns = SimWizardContext.Current.InstallManager.ConfigParams; ns.NsUserName = ""ita""; ns.NsPassword = new System.Security.SecureString(); ns.NsPassword.AppendChar('x');",
+            @"Click(""Next >"");", @"Click(""I accept the terms in the license agreements"");", @"Click(""Next >"");"
+        };
+
         private static string WalkWizard(ProcessRun run, string mode, params string[] actions)
         {
             return RunProgram(run, "Walk", WizardWindow(mode) + @"
@@ -250,13 +258,10 @@ class Program
             {
                 Assert.StartsWith("Listening", analysis.StandardOutput.ReadLine());
                 Assert.StartsWith("Listening", server.StandardOutput.ReadLine());
-                string output = WalkWizard(run, "Install",
-                        @"SimWizardContext.Current.InstallManager.ITAConfigurationManager.IsITASelectedForInstallation = true; Check(""Alvovio IT Analytics Product 8.1.0"");
-                      var ns = SimWizardContext.Current.InstallManager.ConfigParams; ns.NsUserName = ""ita""; ns.NsPassword = new System.Security.SecureString(); ns.NsPassword.AppendChar('x');",
-                    @"Click(""Next >"");", @"Click(""I accept the terms in the license agreements"");", @"Click(""Next >"");",
+                string output = WalkWizard(run, "Install", ToAnalysisServerPage.Concat(new[] {
                     @"all(form).OfType<TextBox>().First(t => t.Parent.Name == ""txtServerName"").Text = ""127.0.0.1:" + ports[0] + @"""; Click(""Verify Connection"");",
                     @"Click(""Next >"");",
-                    @"all(form).OfType<TextBox>().First(t => t.Parent.Name == ""txtServerURL"").Text = """ + url + @"""; Click(""Next >"");");
+                    @"all(form).OfType<TextBox>().First(t => t.Parent.Name == ""txtServerURL"").Text = """ + url + @"""; Click(""Next >"");" }).ToArray());
                 Assert.Contains("12 AnalysisServerConfigurationView", output);
                 Assert.Contains("13 ReportServerConfigurationView", output);
                 Assert.Contains("report server: " + url + " Browser", output);
@@ -276,13 +281,10 @@ class Program
             silent.Start();
             try
             {
-                string output = WalkWizard(Sandbox(SampleListing, Platform810), "Install",
-                    @"SimWizardContext.Current.InstallManager.ITAConfigurationManager.IsITASelectedForInstallation = true; Check(""Alvovio IT Analytics Product 8.1.0"");
-                      var ns = SimWizardContext.Current.InstallManager.ConfigParams; ns.NsUserName = ""ita""; ns.NsPassword = new System.Security.SecureString(); ns.NsPassword.AppendChar('x');",
-                    @"Click(""Next >"");", @"Click(""I accept the terms in the license agreements"");", @"Click(""Next >"");",
+                string output = WalkWizard(Sandbox(SampleListing, Platform810), "Install", ToAnalysisServerPage.Concat(new[] {
                     @"all(form).OfType<TextBox>().First(t => t.Parent.Name == ""txtServerName"").Text = ""127.0.0.1:" + ((System.Net.IPEndPoint)silent.LocalEndpoint).Port + @"""; form.BeginInvoke((Action)(() => Click(""Verify Connection"")));",
                     @"Application.OpenForms.OfType<WorkingDialog>().Single().Controls.OfType<Button>().Single(b => b.Text == ""Cancel"" && b.Visible).PerformClick();",
-                    @"Console.WriteLine(""progress dialogs: "" + Application.OpenForms.OfType<WorkingDialog>().Count());");
+                    @"Console.WriteLine(""progress dialogs: "" + Application.OpenForms.OfType<WorkingDialog>().Count());" }).ToArray());
                 Assert.Contains("12 AnalysisServerConfigurationView", output);
                 Assert.Contains("progress dialogs: 0", output);
             }

@@ -40,9 +40,9 @@ namespace Alvovio.Installation.InstallClasses.PL
 
         /// <summary>
         /// Replacement is followed transitively; among selected products the newest match is kept,
-        /// and an installed match overrides it, so installed products win over selected ones. A chain that loops back on itself, with
-        /// versions rising at each step, cannot form, because every step must strictly raise the
-        /// version.
+        /// and an installed match overrides it, so installed products win over selected ones. A
+        /// chain that loops back on itself, with versions rising at each step, cannot form,
+        /// because every step must strictly raise the version.
         /// </summary>
         private Product CheckForReplacement(Product productToCheck)
         {

@@ -32,8 +32,7 @@ namespace Alvovio.Installation.UI.Controls
 
 				// Deferred with BeginInvoke so the resize happens outside the current layout pass;
 				// the change is only acted on once the handle exists.
-				if ( this.Created )
-					this.BeginInvoke( new MethodInvoker( AdjustPanel ) );
+				this.BeginInvoke( new MethodInvoker( AdjustPanel ) );
 			}
 		}
 		private void AdjustPanel()
