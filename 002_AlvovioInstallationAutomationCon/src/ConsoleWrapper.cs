@@ -79,16 +79,23 @@ namespace Alvovio.Installation.Automation.ConsoleWrapper
         {
             // grab current SIM version
             Version currentVer = _currentSIMVersion;
+            DateTime deadline = DateTime.Now.AddMinutes(UpgradeTimeoutMinutes);
 
             try
             {
                 // until we detect the version has changed, we wait
                 while (currentVer == _currentSIMVersion)
                 {
+                    // An upgrade that fails or never records a new version ends the wait with a
+                    // failure instead of polling forever.
+                    if (DateTime.Now > deadline)
+                    {
+                        throw new TimeoutException(string.Format("The SIM version did not change within {0} minutes.", UpgradeTimeoutMinutes));
+                    }
                     Console.Write(".");
-                    // Re-reads the installed version each pass; the loop ends only once it differs
-                    // from the value ExecuteSIM recorded, with no timeout, and a missing registry
-                    // value or key counts as "7.0.0".
+                    // Re-reads the installed version each pass; the loop ends once it differs
+                    // from the value ExecuteSIM recorded, and a missing registry value or key
+                    // counts as "7.0.0".
                     currentVer = new Version((string)Microsoft.Win32.Registry.GetValue(AIMREGKEY, "ProductVersion", "7.0.0") ?? "7.0.0");
 
                     // we'll wait for a second and then check again
@@ -152,19 +159,18 @@ namespace Alvovio.Installation.Automation.ConsoleWrapper
 
             // strip out the extension so that we can check for both dll and exe
             string exeNameStripped = Path.GetFileNameWithoutExtension(exeName);
-            // Relative paths are checked against the current working directory, not exePath, while
-            // the launch below combines the name with exePath; if no variant exists, the registry
-            // name is used unchanged.
-            if (File.Exists(exeNameStripped + ".dll"))
+            // The variants are looked for in exePath, where the launch below runs the name; if
+            // none exists, the registry name is used unchanged.
+            if (File.Exists(Path.Combine(exePath, exeNameStripped + ".dll")))
             {
                 exeName = exeNameStripped + ".dll";
             }
-            else if (File.Exists(exeNameStripped + ".exe"))
+            else if (File.Exists(Path.Combine(exePath, exeNameStripped + ".exe")))
             {
                 exeName = exeNameStripped + ".exe";
             }
             // this accounts for missing file projection extensions
-            else if (File.Exists(exeNameStripped + ".dll.exe"))
+            else if (File.Exists(Path.Combine(exePath, exeNameStripped + ".dll.exe")))
             {
                 exeName = exeNameStripped + ".dll.exe";
             }
@@ -223,5 +229,6 @@ namespace Alvovio.Installation.Automation.ConsoleWrapper
 
         #endregion Methods (private)
         private const string AIMREGKEY = @"HKEY_LOCAL_MACHINE\SOFTWARE\Brareza\AIM";
+        private const int UpgradeTimeoutMinutes = 30;
     }
 }

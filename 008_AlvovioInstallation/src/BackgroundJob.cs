@@ -32,8 +32,8 @@ namespace Alvovio.Installation
 
         void RunManagerThread()
         {
-            // The count reflects only workers that have already begun running, since pooled
-            // threads add themselves when they start.
+            // The count reflects only workers that are running, since pooled threads add
+            // themselves when they start and leave when their work returns.
             LogActivity.ReportInfo(String.Format("BackgroundJob - Starting Job: {0} containing {1} worker threads", Name, Threads.Count));
             if (JobStarted != null)
                 JobStarted(this, EventArgs.Empty);
@@ -124,7 +124,8 @@ namespace Alvovio.Installation
             if (!_resetEvents.ContainsKey(resetEventId))
             {
                 // Wraps the caller's callback so each pooled thread takes the event id as its name
-                // and registers itself in Threads before running the work with a null state.
+                // and stands in Threads while it runs the work with a null state; it leaves the
+                // list when the work returns, so Abort never reaches a pool thread reused elsewhere.
                 WaitCallback workmethod = (object state) =>
                 {
                     Thread.CurrentThread.Name = (String)state;
@@ -132,6 +133,8 @@ namespace Alvovio.Installation
                         _threads.Add(Thread.CurrentThread);
                     LogActivity.ReportInfo(String.Format("BackgroundJob - Executing Job '{0}'", Thread.CurrentThread.Name));
                     workMethod(null);
+                    lock (_threads)
+                        _threads.Remove(Thread.CurrentThread);
                 };
 
                 ManualResetEvent mre = new ManualResetEvent(false);

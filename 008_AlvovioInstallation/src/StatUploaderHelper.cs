@@ -245,7 +245,7 @@ namespace Alvovio.Installation
         /// <summary>
         /// Splits values into form posts of at most MAX_DATA_LENGTH characters, starting a new post
         /// whenever the product changes. Returns true when there are no values or when at least one
-        /// post was delivered. Throws on a null list.
+        /// post was delivered, false when transmission is not enabled. Throws on a null list.
         /// </summary>
         internal static bool ReportToTelemetryServer(string telemetryServerUrl, DateTime utcTimestamp,
             Guid installationId, List<IStatisticValue> values, ReportingOptions options, out int incurredTrafficBytes, ProxySettings overrideProxySettings)
@@ -262,10 +262,11 @@ namespace Alvovio.Installation
             {
                 return true;
             }
-            // This check only logs; sending goes ahead whatever the registry value is.
+            // Nothing is sent unless the registry value enables it.
             if (IsTransmissionEnabled() == false)
             {
                 LogActivity.ReportInfo("Telemetry data is not reported to telemetry server as non-production installation is detected.");
+                return false;
             }
 
             bool success = false;

@@ -64,11 +64,13 @@ class Child
         [Fact]
         public void FindsTheConsoleUnderEachFileNameItMayHave()
         {
-            var runs = new[] { "Sim.dll", "Sim.exe", "Sim.dll.exe" }.Select(file =>
+            // The last one is started from another folder: the names are looked for beside the wrapper.
+            var runs = new[] { ("Sim.dll", false), ("Sim.exe", false), ("Sim.dll.exe", false), ("Sim.exe", true) }.Select(c =>
             {
+                var (file, elsewhere) = c;
                 var run = Sandbox(file);
                 run.SetRegistryValue(AimKey, "LaunchAppCmd", file == "Sim.dll" ? "Sim.exe" : "Sim.dll");
-                return (file, run, process: run.Start(Path.Combine(run.Dir, WrapperName), "x"));
+                return (file, run, process: run.Start(Path.Combine(run.Dir, WrapperName), "x", elsewhere ? run.Temp : null));
             }).ToList();
 
             foreach (var (file, run, process) in runs)

@@ -48,8 +48,8 @@ namespace Alvovio.Installation.InstallClasses
         {
             get
             {
-                // The name is built once and cached, so later reads return the same file name even
-                // if a build runs much later.
+                // The name is built once per package build and cached, so reads after a build
+                // return that build's file name.
                 if (string.IsNullOrEmpty(_supportpkgFilename))
                 {
                     DateTime supportPkgTimestamp = DateTime.Now;
@@ -113,6 +113,9 @@ namespace Alvovio.Installation.InstallClasses
             List<string> folderPaths = new List<string>();
             List<string> fileList = new List<string>();
             List<string> tempFileList = new List<string>();
+            // Each build takes a new timestamped name, so a later build does not open the earlier
+            // package.
+            _supportpkgFilename = null;
 
             string smpLogFolder = GetSMPLogDirectoryPath();
             if (!string.IsNullOrEmpty(smpLogFolder) && Directory.Exists(smpLogFolder))
@@ -212,8 +215,8 @@ namespace Alvovio.Installation.InstallClasses
             try
             {
                 LogActivity.ReportInfo("CreateSupportPackage: Create Support Package started");
-                // Create mode throws if the file already exists, which the cached timestamped name
-                // normally avoids within one run.
+                // Create mode throws if the file already exists, which the timestamped name taken
+                // for each build normally avoids.
                 using (ZipArchive zipFile = ZipFile.Open(SupportPackagePath + SupportPackageFileName, ZipArchiveMode.Create))
                 {
                     foreach (string path in folderPaths)
